@@ -1,0 +1,121 @@
+using System;
+using telrara.Model;
+using telrara.Buses;
+using telrara.Objects;
+using System.Windows;
+
+namespace telrara.Executors
+{
+    public class telraraModelRoutinsExecutor : CExecutor
+    { // telraraModelRoutinsExecutor
+        public override void initialize()
+        { // override
+            base.initialize();
+            addOperationCode(3);
+            addOperationCode(4);
+            addOperationCode(10);
+            addOperationCode(11);
+            addOperationCode(16);
+            addOperationCode(20);
+            addOperationCode(25);
+        }
+
+        public override bool isCreatable()
+        {
+            return true;
+        }
+
+        //-------------------------------------------------------------------------
+        public override void execute(IQuery query)
+        { // override
+            if(query==null)
+                return;
+            int operationCode = query.OperationCode;
+            switch(operationCode) {
+                case 3:
+                    clearModel(query);
+                    break;
+                case 4:
+                    createDefaultObjects(query);
+                    break;
+                case 10:
+                    setCurrentObject(query);
+                    break;
+                case 11:
+                    getCurrentObject(query);
+                    break;
+                case 16:
+                    restorePointers(query);
+                    break;
+                case 20:
+                    executeAfterLoad(query);
+                    break;
+                case 25:
+                    setCursorToDefaultObject(query);
+                    break;
+            }
+            return;
+        }
+
+        private void clearModel(telrara.IQuery query)
+        { // clearModel
+            _model.clear();
+        }
+
+        private void createDefaultObjects(telrara.IQuery query)
+        {
+            telrara.Objects.IObject prevObject = null;
+            foreach (string defClassName in CModel.getDefaultObjectClassNames())
+            {
+                IQuery newQuery = new CQuery(1, "ClassName", defClassName);
+                MessageBus.sendMessage(1, newQuery);
+                IObject newObject = newQuery.getParameter<IObject>("Object");
+
+                if (newObject != null)
+                {
+                    IObject parent = newObject.castToParent(prevObject);
+                    newObject.setParent(parent);
+                }
+
+                prevObject = newObject;
+            }
+        }
+
+        private void setCurrentObject(telrara.IQuery query)
+        {
+            telrara.Objects.IObject obj = query.getParameter<IObject>("Object");
+            _model.Cursor.Object = obj;
+        }
+
+        private void getCurrentObject(telrara.IQuery query)
+        {
+            telrara.Objects.IObject obj = _model.Cursor.Object;
+            query.setParameter("Object", obj);
+        }
+
+        private void restorePointers(telrara.IQuery query)
+        {
+            _model.restorePointers();
+        }
+
+        private void executeAfterLoad(telrara.IQuery query)
+        {
+            _model.executeAfterLoad();
+        }
+
+        private void setCursorToDefaultObject(telrara.IQuery query)
+        {
+            IObject defaultObject = _model.getObjectPredicate(obj => obj.isDefaultSelectedObject());
+            if (defaultObject != null)
+            {
+                Window mainWindow = ParameterBus.getParameter<Window>("MainWindow", null);
+                mainWindow.Dispatcher.BeginInvoke(new Action<telrara.Objects.IObject>(setCursorToDefaultObject), defaultObject);
+            }
+        }
+
+        private void setCursorToDefaultObject(telrara.Objects.IObject defaultObject)
+        {
+            _model.Cursor.Object = defaultObject;
+        }
+    } // telraraModelRoutinsExecutor
+}

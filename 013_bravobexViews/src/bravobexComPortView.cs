@@ -1,0 +1,45 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using telrara;
+using telrara.Buses;
+using telrara.Controls;
+using telrara.Objects;
+using telrara.Script;
+using telrara.Views;
+using bravobex.Views;
+using bravobex.Objects;
+using bravobex.Adapters;
+
+
+namespace bravobex.Views
+{
+	/// <summary>
+	/// Log of serial-port traffic; entries use the base formatting.
+	/// </summary>
+	public class bravobexComPortView : CLogView
+	{
+		public override void initialize()
+		{
+			base.initialize();
+			MessageBus.subscribeToMessage((int)bravobexMessages.COM_PORT_LOG_EVENT, base.onMessage);
+			MessageBus.subscribeToMessage((int)bravobexMessages.SHOW_COM_PORT_LOG, onDialogShow);
+			base.setWindowTitle("COMPortLog");
+		}
+
+		#region IASFBase Members
+		public override bool isCreatable()
+		{
+			return true;
+		}
+		#endregion IASFBase Members
+
+
+		#region MESSAGE HANDLERS
+		public void onDialogShow(object args)
+		{
+			base.showDialog();
+		}
+		#endregion MESSAGE_HANDLERS
+	}
+}
