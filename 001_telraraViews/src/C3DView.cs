@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf;
-using telraraBaseClasses;
 using telrara.Objects;
 using System.Collections.Generic;
 using telrara.Data;

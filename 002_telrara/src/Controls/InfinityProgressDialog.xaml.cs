@@ -40,7 +40,7 @@ namespace telrara.Controls
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery(MessageTypes.REGISTER_WINDOW, "Window", this);
+            MessageBus.sendQuery((int)telrara.Info.QueryCode.LOCALIZE_WINDOW, "Window", this);
             // While indeterminate, the bar shows only its running animation, so values from
             // setProgress do not appear.
             pbrProgress.IsIndeterminate = true;

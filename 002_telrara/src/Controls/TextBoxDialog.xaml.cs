@@ -49,7 +49,7 @@ namespace telrara.Controls
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery(MessageTypes.REGISTER_WINDOW, "Window", this);
+            MessageBus.sendQuery((int)telrara.Info.QueryCode.LOCALIZE_WINDOW, "Window", this);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace telrara.Executors
         private Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
         //! Код результата выполнения.
-        private ResultCode _resultCode = null;
+        private ResultCode _resultCode = ResultCode.RESULT_UNKNOWN;
 
         /// <summary>
         /// Конструктор.

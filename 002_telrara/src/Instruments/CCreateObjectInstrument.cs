@@ -45,7 +45,7 @@ namespace telrara.Instruments
             // перебираем все классы и выбираем группу объектов
             foreach(string curClassName in _classNames)
             {
-                CQuery query = new CQuery((uint)telrara.Info.QueryType.QUERY_OBJECT_WITH_CLASSNAME, "ClassName", curClassName);
+                CQuery query = new CQuery((int)telrara.Info.QueryCode.CREATE_OBJECT, "ClassName", curClassName);
                 MessageBus.sendQuery(query);
 
                 // Queries that do not return an object are skipped, and the chain carries on from
@@ -82,7 +82,7 @@ namespace telrara.Instruments
             if (resObj != null)
             {
                 // блок со списком объектов должен перепрорисоваться
-                MessageBus.sendMessage((uint)telrara.Info.MessageType.MESSAGE_OBJECT_HIERARCHY_UPTATE, null);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, null);
 
                 // ставим текущим объектом созданный объект, выводим в органайзер
                 setCurrentObject(resObj);

@@ -30,10 +30,10 @@ namespace telrara.Instruments
             activateInstruments();
 
             /// подписываемся на сообщения, связанные с курсором 
-            MessageBus.subscribeToMessage((uint)telrara.Info.MessageType.MESSAGE_ON_CURSOR_CHANGED, onCursorChanged);
+            MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.CURSOR_CHANGED, onCursorChanged);
 
             // запуск функции на исполнение
-            MessageBus.subscribeToMessage((uint)telrara.Info.MessageType.MESSAGE_EXECUTE_INSTRUMENT_FUNCTION, onExecuteInstrumentFunction);
+            MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, onExecuteInstrumentFunction);
         }
 
         private void loadingInstruments()
@@ -96,7 +96,7 @@ namespace telrara.Instruments
                     string curComponentName = compNames[j];
 
                     // запрашиваем у программы интерфейса компонент по техническому имени
-                    CQuery query = new CQuery((uint)QueryType.QUERY_UI_COMPONENT, "ComponentName", curComponentName);
+                    CQuery query = new CQuery((int)QueryCode.GET_COMPONENT_BY_NAME, "ComponentName", curComponentName);
                     MessageBus.sendQuery(query);
 
                     object bindedObject = query.getParameter<object>("Component", null);

@@ -22,7 +22,7 @@ namespace telrara.Model
 
             if (isChanged && _isChangeMessageEnabled)
             {
-                MessageBus.sendMessage((uint)MessageType.MESSAGE_ON_CURSOR_CHANGED, obj);
+                MessageBus.sendMessage((int)MessageCode.CURSOR_CHANGED, obj);
             }
         }
 

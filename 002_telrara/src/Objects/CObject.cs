@@ -563,7 +563,7 @@ namespace telrara.Objects
 		public virtual object cloneSelf()
 		{
 
-            CQuery query = new CQuery(EQueryAction.NewObjectByClassName);
+            CQuery query = new CQuery((int)QueryCode.CREATE_OBJECT);
 
             query.setParameter("ClassName", this.GetType().Name);
             MessageBus.sendQuery(query);

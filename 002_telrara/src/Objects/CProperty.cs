@@ -181,7 +181,7 @@ namespace telrara.Objects
             {
                 // отправляем сообщение о том, что свойство поменяло свое значение
                 // данное мессадж присылает только проперти, т.к. только она знает об изменениях
-                MessageBus.sendMessage((uint)telrara.Info.MessageType.MESSAGE_ON_CHANGED_PROPERTY, this);
+                MessageBus.sendMessage((int)MessageCode.OBJECT_PROPERTY_CHANGED, this);
             }
 
 			// Any change marks the model as changed, even when change notifications are turned off

@@ -1,6 +1,5 @@
 using telrara.Common;
 using telrara.Data;
-using telrara.Plot.ValueFormatters;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
 using telrara.Objects;
-using telrara.Models.DBManager;
 
 namespace telrara.Views
 {

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
 using telrara.Objects;
-using telrara.Models.DBManager;
 using telrara.Buses;
 using telrara.Project;
 

@@ -27,7 +27,7 @@ namespace telrara.Views
             base.initialize();
 
             // Refreshes only when the message's argument is the current cursor object.
-            MessageBus.subscribeToMessage((int)EMessageCode.UPDATE_PROPERTIES_VIEW, onUpdatePropertyView);
+            MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.UPDATE_PROPERTY_VIEW, onUpdatePropertyView);
         }
 
         public override void linkWithControl(object control)

@@ -30,8 +30,8 @@ namespace telrara.Views
 			loadingViews();
 			activateViews();
 
-			MessageBus.subscribeToMessage((int)EMessageCode.UPDATE_ALL_VIEWS, onUpdateAllViews);
-			MessageBus.subscribeToMessage((int)EMessageCode.CURSOR_CHANGED, onCursorChanged);
+			MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, onUpdateAllViews);
+			MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.CURSOR_CHANGED, onCursorChanged);
 		}
 
 		private void loadingViews() {
@@ -75,7 +75,7 @@ namespace telrara.Views
 
 					var componentNames = view.getComponentNames();
 					foreach(var name in componentNames) {
-						var query = new CQuery((int)EMessageCode.GET_COMPONENT, "ComponentName", name);
+						var query = new CQuery((int)telrara.Info.QueryCode.GET_COMPONENT_BY_NAME, "ComponentName", name);
 						MessageBus.sendQuery(query);
 
 						var component = query.getParameter<object>("Component", null);

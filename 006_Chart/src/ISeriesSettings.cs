@@ -1,0 +1,9 @@
+namespace Chart
+{
+    /// <summary>
+    /// Settings of one series; no members yet.
+    /// </summary>
+    public interface ISeriesSettings
+    {
+    }
+}
