@@ -157,14 +157,14 @@ namespace telrara.Executors
             }
 
             string assemblyPath = string.Empty;
-            // Without an entry assembly the path stays empty, GetDirectoryName returns null, and
+            // Without an entry assembly the path stays empty, the directory is null, and
             // Replace with null removes the token instead of substituting a path.
             if (Assembly.GetEntryAssembly() != null)
             {
                 assemblyPath = Assembly.GetEntryAssembly().Location;
             }
 
-            string directory = Path.GetDirectoryName(assemblyPath);
+            string directory = string.IsNullOrEmpty(assemblyPath) ? null : Path.GetDirectoryName(assemblyPath);
             folderName = folderName.Replace(@"exepath", directory);
 
             if (_moduleFolders.Contains(folderName))

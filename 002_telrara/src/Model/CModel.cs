@@ -171,7 +171,7 @@ namespace telrara.Model
 						{
 							// на время сброса ссылки нотификации объекта выключаются
 							obj.IsChangeNotificationEnabled = false;
-                        	linkProperty.LinkedObject = null;
+                        	linkProperty.setValue(null);
 							obj.IsChangeNotificationEnabled = true;
 						}
                     }
