@@ -1,8 +1,10 @@
 using System;
 using System.Windows;
 using telrara.Buses;
+using telrara.Data;
 using telrara.Executors;
 using telrara.Instruments;
+using telrara.Model;
 using telrara.Objects;
 using telrara.Views;
 
@@ -33,6 +35,15 @@ namespace CSViewer
             ParameterBus.setParameter("ProgramBuild", 0);
             ParameterBus.setParameter("ProgramVersionString", "1.00.0");
             ParameterBus.setParameter("ProjectFileExtension", "bvproj");
+
+            // The collector flushes its records into the project's SQLite file.
+            CDataCollector.DiskDataStorageType = typeof(CSQLiteDataStorage);
+
+            // The singletons a new project holds; the bravobex code looks them up with getFirstObject.
+            CModel.addDefaultObjectClassName("bravobexRegistratorManager");
+            CModel.addDefaultObjectClassName("bravobexAnaliticManager");
+            CModel.addDefaultObjectClassName("bravobex3DModelManager");
+            CModel.addDefaultObjectClassName("bravobexZigBeeHost");
 
             base.OnStartup(e);
         }

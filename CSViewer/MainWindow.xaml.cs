@@ -1,5 +1,8 @@
 using System.Windows;
+using telrara.Buses;
 using telrara.Controllers;
+using telrara.Executors;
+using telrara.Info;
 
 namespace CSViewer
 {
@@ -16,7 +19,23 @@ namespace CSViewer
         public MainWindow()
         {
             InitializeComponent();
-            Loaded += (sender, e) => _mainController = new CMainController(this);
+            Loaded += onLoaded;
+        }
+
+        private void onLoaded(object sender, RoutedEventArgs e)
+        {
+            _mainController = new CMainController(this);
+            MessageBus.sendQuery((int)QueryCode.LOCALIZE_WINDOW, "Window", this);
+
+            // The update check runs only when the settings name a version file.
+            string updatesCheckUrl = ConfigBus.getParameter<string>("UpdatesCheckUrl", string.Empty);
+            if (!string.IsNullOrWhiteSpace(updatesCheckUrl))
+            {
+                CQuery queryCheckUpdates = new CQuery((int)QueryCode.CHECK_UPDATES);
+                queryCheckUpdates.setParameter("url", updatesCheckUrl);
+                queryCheckUpdates.setParameter("UpdatesUrl", ConfigBus.getParameter<string>("UpdatesUrl", string.Empty));
+                MessageBus.sendMessageAsync((int)MessageCode.QUERY, queryCheckUpdates);
+            }
         }
     }
 }

@@ -11,6 +11,8 @@ using telrara.Buses;
 
 using bravobex.Objects;
 using bravobex.Adapters;
+using IDataRecord = telrara.Data.IDataRecord;
+using ISensor = bravobex.Objects.ISensor;
 
 namespace bravobex.Views
 {

@@ -52,7 +52,7 @@ namespace bravobex.Instruments
 
       if (saveDialog.ShowDialog() == true)
       {
-        CQuery query = new CQuery(CQueryNames.ExportDataToBRAVOBEXQuery);
+        CQuery query = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.EXPORT_BRAVOBEX_DATA);
 
         // The whole object is passed, so the export query decides what data it contains.
         query.setParameter("CurrentObject", curObj);

@@ -66,7 +66,7 @@ namespace bravobex.Instruments
 
       List<string> fileNames = dialog.FileNames.ToList();
 
-      CQuery query = new CQuery(CQueryNames.ImportCYDETRADataFromBRAVOBEXFilesQuery);
+      CQuery query = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.IMPORT_DATA);
 
       query.setParameter("Registrator", registrator);
       query.setParameter("FileNames", fileNames);
@@ -84,7 +84,7 @@ namespace bravobex.Instruments
       MessageBus.sendQuery(query);
 
       // Sent after the query so that views refresh once the import has been requested.
-      MessageBus.sendMessage(CMessageNames.ChangesObjectsList, null);
+      MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, null);
     }
 
     protected override IObject castToParent(IObject obj)

@@ -79,7 +79,7 @@ namespace bravobex.Instruments
       if (obj is IRegistrator)
       {
 
-        CQuery query = new CQuery(CQueryNames.ImportCYDETRADataFromBRAVOBEXFilesQuery);
+        CQuery query = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.IMPORT_DATA);
 
         query.setParameter("Registrator", obj as IRegistrator);
 
@@ -94,14 +94,14 @@ namespace bravobex.Instruments
       }
 
       // If the selection is neither type, obj is null here and a null controller is passed on.
-      CQuery message = new CQuery(CQueryNames.ImportControllerDataFromFilesQuery);
+      CQuery message = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.IMPORT_SPR_FILE);
 
       message.setParameter("Controller", obj as IObjectControllerBase);
       message.setParameter("FileNames", fileNames);
       message.setParameter("IsUpdateControllerProperties", false);
 
       // The controller query is sent through a delegate message rather than sent directly.
-      MessageBus.sendMessage(CMessageNames.SendQueryDeligate, message);
+      MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, message);
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ namespace bravobex.Instruments
     {
       base.select();
 
-      CQuery query = new CQuery(CQueryNames.ImportCYDETRADataFromFTPFilesQuery);
+      CQuery query = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.IMPORT_DATA_FTP);
 
       MessageBus.sendQuery(query);
     }

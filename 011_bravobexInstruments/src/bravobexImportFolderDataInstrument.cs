@@ -81,7 +81,7 @@ namespace bravobex.Instruments
       // the query, with an empty list.
       List<string> fileNames = Directory.GetFiles(path, "*.bravobex").ToList();
 
-      CQuery query = new CQuery(CQueryNames.ImportCYDETRADataFromBRAVOBEXFilesQuery);
+      CQuery query = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.IMPORT_DATA);
 
       query.setParameter("Registrator", registrator);
       query.setParameter("FileNames", fileNames);

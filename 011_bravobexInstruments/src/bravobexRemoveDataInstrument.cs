@@ -95,7 +95,7 @@ namespace bravobex.Instruments
         // still runs, limited to the date range.
         if (_isCorrectValues || !_isCorrectPeaks)
         {
-          CQuery query = new CQuery(CQueryNames.RemoveSensorDataByRangeValuesQuery);
+          CQuery query = new CQuery((int)telrara.Info.QueryCode.REMOVE_RECORDS);
 
           query.setParameter("Filter", filter);
           
@@ -105,14 +105,14 @@ namespace bravobex.Instruments
         // Peak removal is a separate query and runs after the range query, when both are chosen.
         if (_isCorrectPeaks)
         {
-          CQuery query = new CQuery(CQueryNames.RemoveSensorDataByPeaksQuery);
+          CQuery query = new CQuery((int)telrara.Info.QueryCode.REMOVE_PEAKS);
 
           query.setParameter("Filter", filter);
 
           MessageBus.sendQuery(query);
         }
 
-        MessageBus.sendMessage(CMessageNames.ChangesObjectsList, null);
+        MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, null);
       }
 
     }

@@ -40,7 +40,7 @@ namespace bravobex.Instruments
       // If the selection is not a registrator, the command does nothing.
       if (registrator == null) return;
 
-      CQuery query = new CQuery(CQueryNames.SetActualTimeInDataLoggerByBRAVOBEXQuery);
+      CQuery query = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.SET_REGISTRATOR_TIME);
 
       query.setParameter("Registrator", registrator);
 

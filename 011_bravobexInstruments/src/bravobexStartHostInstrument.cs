@@ -38,7 +38,7 @@ namespace bravobex.Instruments
     /// </summary>
     public override void select()
     {
-      CQuery query = new CQuery(CQueryNames.StartHostQuery);
+      CQuery query = new CQuery((int)bravobex.Adapters.MELRILIOQueryCode.START_HOST);
 
       query.setParameter("channel_type", "ZIGBee");
 

@@ -37,7 +37,7 @@ namespace bravobex.Instruments
     /// </summary>
     public override void select()
     {
-      CQuery query = new CQuery(CQueryNames.StopHostQuery);
+      CQuery query = new CQuery((int)bravobex.Adapters.MELRILIOQueryCode.STOP_HOST);
 
       // The channel type string must match the one sent by the start command.
       query.setParameter("channel_type", "ZIGBee");

@@ -55,7 +55,7 @@ namespace bravobex.Instruments
         {
           // Clearing the flag brings back the commands marked as hidden while the file is locked.
           ParameterBus.setParameter("IsFileLocked", false);
-          MessageBus.sendMessage(CMessageNames.ChangesObjectsList, null);
+          MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, null);
         }
         else
         {

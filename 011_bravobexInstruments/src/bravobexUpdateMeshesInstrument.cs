@@ -33,7 +33,7 @@ namespace bravobex.Instruments
 
     public override void select()
     {
-      CQuery query = new CQuery(CQueryNames.UpdateMeshFromHostQuery);
+      CQuery query = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.UPDATE_3D_MESHES);
 
       MessageBus.sendQuery(query);
     }

@@ -47,10 +47,10 @@ namespace bravobex.Views
 			this.addComponentName("lblTime");
 			this.addComponentName("btnExportImage");
 
-			MessageBus.subscribeToMessage((int)msgCodes.NEW_DATA_ADDED, onNewDataAdded);
-			MessageBus.subscribeToMessage((int)msgCodes.CHANGE_DATA_FILTER, onDataFilterChanged);
-			MessageBus.subscribeToMessage((int)bravobexMessages.VIEW_MODE_CHANGED, onViewModeChanged);
-			MessageBus.subscribeToMessage((int)bravobexMessages.SETTINGS_CHANGED, onViewSettingsChanged);
+			MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.NEW_DATA_ADDED, onNewDataAdded);
+			MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.DATA_FILTER_CHANGED, onDataFilterChanged);
+			MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.VIEW_MODE_CHANGED, onViewModeChanged);
+			MessageBus.subscribeToMessage((int)BRAVOBEXMessageCode.VIEW_3D_SETTINGS_CHANGED, onViewSettingsChanged);
 
 			// Polls every 10 000 ms, so a burst of NEW_DATA_ADDED messages costs a single full
 			// update rather than one per message.
@@ -255,12 +255,12 @@ namespace bravobex.Views
 		#endregion BASE OVERRIDES
 
 		/// <summary>
-		/// Camera, time and export controls are shown only in AnalysisChart mode; Hidden keeps
+		/// Camera, time and export controls are shown only in 3D mode; Hidden keeps
 		/// their layout space.
 		/// </summary>
 		protected override void enableControls()
 		{
-			if (_viewMode == ViewMode.AnalysisChart)
+			if (_viewMode == ViewMode.VIEW_MODE_3D)
 			{
 				if (_btnSaveCameraSettings != null)
 					_btnSaveCameraSettings.Visibility = Visibility.Visible;

@@ -49,7 +49,7 @@ namespace bravobex.Views
         Timer _updateTimer = null;
         
         TabControl _tcntMode = null;
-        ViewMode _viewMode = ViewMode.BigTable;
+        ViewMode _viewMode = ViewMode.VIEW_MODE_3D;
         
     #endregion
 
@@ -90,8 +90,8 @@ namespace bravobex.Views
 
             // Both subscriptions are made once per initialize call; the handlers are never
             // unsubscribed here, so the bus keeps this view alive.
-            MessageBus.subscribeToMessage(eMessages.NEW_DATA_ADDED, onNewDataAdded);
-            MessageBus.subscribeToMessage(eMessages.MIN_MAX_INDICATOR_CHANGED, onMinMaxIndicatorChanged);
+            MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.NEW_DATA_ADDED, onNewDataAdded);
+            MessageBus.subscribeToMessage((int)BRAVOBEXMessageCode.MIN_MAX_INDICATOR_CHANGED, onMinMaxIndicatorChanged);
 
             // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread, every
             // 10 000 ms (10 s) while enabled.
@@ -174,7 +174,7 @@ namespace bravobex.Views
         /// </summary>
         public override void fullUpdateChart()
         {
-            if (_viewMode != ViewMode.Chart)
+            if (_viewMode != ViewMode.VIEW_MODE_CHART)
                 return;
 
             _isNeedUpdate = false;
@@ -273,6 +273,23 @@ namespace bravobex.Views
                 _tcntMode.SelectionChanged += new SelectionChangedEventHandler(_tcntMode_SelectionChanged);
             }
 		}
+
+        /// <summary>
+        /// The tabs of tbMode follow the order of ViewMode: tab 0 is the 3D view, tab 1 the chart.
+        /// The new mode is sent on VIEW_MODE_CHANGED, which the 3D view follows, and the chart is
+        /// redrawn; fullUpdateChart draws only in chart mode.
+        /// </summary>
+        void _tcntMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // SelectionChanged also bubbles up from selectors inside the tabs; only the tab
+            // control's own change switches the mode.
+            if (e.Source != _tcntMode)
+                return;
+
+            _viewMode = (ViewMode)_tcntMode.SelectedIndex;
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.VIEW_MODE_CHANGED, _viewMode);
+            fullUpdateChart();
+        }
 
         /// <summary>
         /// The setting is stored before the rebuild so the redraw reads the new value.
@@ -416,7 +433,7 @@ namespace bravobex.Views
             filter.IsAutoScaleX = _isAutoScaleX;
             filter.IsUserDefinedInterval = _isUserDefinedInterval;
             
-            MessageBus.sendMessage(eMessages.CRITERIA_FILTER, filter);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.DATA_FILTER_CHANGED, filter);
         }
 
         public override bool isCreatable()
@@ -434,7 +451,7 @@ namespace bravobex.Views
         #region Control visibile
 
         /// <summary>
-        /// In Chart mode all controls follow isVisible. In BigTable mode the range controls are
+        /// In Chart mode all controls follow isVisible. In 3D mode the range controls are
         /// always shown and the print and marker controls always hidden, whatever isVisible says.
         /// Other modes change nothing beyond the base class.
         /// </summary>
@@ -442,7 +459,7 @@ namespace bravobex.Views
         {
             base.setControlsVisible(isVisible);
 
-            if (_viewMode == ViewMode.Chart)
+            if (_viewMode == ViewMode.VIEW_MODE_CHART)
             {
                 if (isVisible)
                 {
@@ -531,7 +548,7 @@ namespace bravobex.Views
                     }
                 }
             }
-            else if (_viewMode == ViewMode.BigTable)
+            else if (_viewMode == ViewMode.VIEW_MODE_3D)
             {
                 if (_btnUpdateInterval != null)
                 {

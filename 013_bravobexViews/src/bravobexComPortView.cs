@@ -5,7 +5,6 @@ using telrara;
 using telrara.Buses;
 using telrara.Controls;
 using telrara.Objects;
-using telrara.Script;
 using telrara.Views;
 using bravobex.Views;
 using bravobex.Objects;
@@ -22,8 +21,8 @@ namespace bravobex.Views
 		public override void initialize()
 		{
 			base.initialize();
-			MessageBus.subscribeToMessage((int)bravobexMessages.COM_PORT_LOG_EVENT, base.onMessage);
-			MessageBus.subscribeToMessage((int)bravobexMessages.SHOW_COM_PORT_LOG, onDialogShow);
+			MessageBus.subscribeToMessage((int)MELRILIOMessageCode.COM_PORT_NEW_DATA, base.onMessage);
+			MessageBus.subscribeToMessage((int)bravobex.Info.BRAVOBEXMessageCode.SHOW_COM_PORT_LOG, onDialogShow);
 			base.setWindowTitle("COMPortLog");
 		}
 

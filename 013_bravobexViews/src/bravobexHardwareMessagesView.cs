@@ -5,7 +5,6 @@ using telrara;
 using telrara.Buses;
 using telrara.Controls;
 using telrara.Objects;
-using telrara.Script;
 using telrara.Views;
 using bravobex.Views;
 using bravobex.Objects;
@@ -15,15 +14,15 @@ using bravobex.Adapters;
 namespace bravobex.Views
 {
 	/// <summary>
-	/// Log of hardware events; the dialog opens on SHOW_HARDWARE_EVENTS_LOG.
+	/// Log of hardware events; the dialog opens on SHOW_HARDWARE_MESSAGE_LOG.
 	/// </summary>
 	public class bravobexHardwareMessagesView : CLogView
 	{
 		public override void initialize()
 		{
 			base.initialize();
-			MessageBus.subscribeToMessage((int)bravobexMessages.HARDWARE_EVENT, base.onMessage);
-			MessageBus.subscribeToMessage((int)bravobexMessages.SHOW_HARDWARE_EVENTS_LOG, onDialogShow);
+			MessageBus.subscribeToMessage((int)MELRILIOMessageCode.NEW_HARDWARE_EVENT, base.onMessage);
+			MessageBus.subscribeToMessage((int)bravobex.Info.BRAVOBEXMessageCode.SHOW_HARDWARE_MESSAGE_LOG, onDialogShow);
 			base.setWindowTitle("HardwareMessagesLog");
 		}
 

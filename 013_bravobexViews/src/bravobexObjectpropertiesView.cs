@@ -31,14 +31,13 @@ namespace bravobex.Views
 		protected override UIElement getPropertyEditor(IProperty property)
 		{
 			UIElement editor = base.getPropertyEditor(property);
-			// Falls back to EditorType, read as "assembly,class"; only the class part is used,
-			// loaded via a null assembly name.
+			// Falls back to EditorType, read as "TypeName,Assembly" like the base view.
 			if (editor == null && property.EditorType != null)
 			{
 				string[] editorSettings = property.EditorType.Split(',');
-				string assembly = editorSettings[0];
-				string className = editorSettings[1];
-				editor = (UIElement)Activator.CreateInstance(null, className).Unwrap();
+				string className = editorSettings[0];
+				string assembly = editorSettings[1];
+				editor = (UIElement)Activator.CreateInstance(assembly, className).Unwrap();
 			}
 
 			return editor;

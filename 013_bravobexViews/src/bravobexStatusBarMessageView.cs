@@ -19,7 +19,7 @@ namespace bravobex.Views
 			base.initialize();
 
 			addComponentName("txtStatusBarLog");
-			MessageBus.subscribeToMessage((int)bravobexMessages.STATUS_MESSAGE, onStatusMessage);
+			MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.SHOW_STATUS_MESSAGE, onStatusMessage);
 		}
 
 

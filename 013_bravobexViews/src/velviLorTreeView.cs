@@ -22,7 +22,7 @@ namespace bravobex.Views
 			base.initialize();
 
 			base.addComponentName("trvObjects");
-			base.setCreateContextMenuQueryCode((int)msgCodes.GET_CONTEXT_MENU_FOR_CLASS);
+			base.setCreateContextMenuQueryCode((int)bravobex.Info.BRAVOBEXQueryCode.CREATE_OBJECT_TREE_CONTEXT_MENU);
 			base.addClassName("bravobexRegistrator");
 			base.addClassName("bravobexRegistratorManager");
 			base.addClassName("bravobexChannel");

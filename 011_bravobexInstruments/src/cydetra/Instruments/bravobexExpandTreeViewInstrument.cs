@@ -28,7 +28,7 @@ namespace cydetra.Instruments
       base.select();
 
       // The message has no payload, so every receiver decides for itself which items to expand.
-      MessageBus.sendMessage(CMessageNames.EnterExpandItemsMode, null);
+      MessageBus.sendMessage((int)telrara.Info.MessageCode.EXPAND_ALL_TREE_VIEW_ITEMS, null);
     }
   }
 }
