@@ -24,7 +24,7 @@ namespace telrara.Views
             _closeTimer = new Timer();
             _closeTimer.Elapsed += _closeTimer_Elapsed;
 
-            MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.SHOW_STATUS_MESSAGE, onMessage);
+            MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, onMessage);
         }
 
         /// <summary>
