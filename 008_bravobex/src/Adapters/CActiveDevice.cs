@@ -164,6 +164,8 @@ namespace bravobex.Adapters
         /// <param name="state">Новое состояние устройства.</param>
         public void updateActivityTime(MELRILIOConnectionState state)
         {
+            ConnectionState = state;
+            _state_parameters.setParameterValue("LastActivityTime", CHardwareHelper.getHardwareTime());
         }
 
         /// <summary>
@@ -172,6 +174,9 @@ namespace bravobex.Adapters
         /// <param name="state">Новый статус.</param>
         public void updateInformationalActivityTime(MELRILIOConnectionState state)
         {
+            // Ответ без данных: устройство на связи, время последних данных не меняется.
+            // An answer without data: the device is connected, the time of its last data stays.
+            ConnectionState = state;
         }
 
         /// <summary>

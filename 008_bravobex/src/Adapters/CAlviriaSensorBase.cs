@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using telrara.Objects;
-using telrara.Properties;
 using telrara.Helpers;
 using telrara.Info;
-using telrara.Classifiers;
-using telrara.Information;
-using bravobex.Alviria;
 using System.Linq.Expressions;
 
 

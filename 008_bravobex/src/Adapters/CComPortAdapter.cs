@@ -29,7 +29,7 @@ namespace bravobex.Adapters {
 
             _serial_port = new SerialPort();
 
-            telrara.Buses.MessageBus.subscribeToMessage((int)EMessageCodes.COM_PORT_SETTINGS_CHANGED, onPortSettingChange);
+            telrara.Buses.MessageBus.subscribeToMessage((int)MELRILIOMessageCode.COM_PORT_SETTINGS_CHANGED, onPortSettingChange);
 
             // Applies the stored settings once at start, the same way a later settings change
             // does.

@@ -34,14 +34,14 @@ namespace bravobex.Adapters
         /// <param name="parameter_list_name">Имя списка параметров.</param>
         public void updateParametersList(string parameter_list_name)
         {
-            // The descriptor list is filled as a side effect of the synchronous MT_QUERY message
+            // The descriptor list is filled as a side effect of the synchronous QUERY message
             // before the list is read back from it.
             IParameterDescriptorList descr_list = new CParameterDescriptorList();
             descr_list.DescriptorListName = parameter_list_name;
-            IQuery query = new CQuery(QUERY_DB.SELECT_PARAMETER_DECRIPTORS_LIST);
+            IQuery query = new CQuery((int)MELRILIOQueryCode.FILL_PARAMETER_DESCRIPTOR_LIST);
             query.setParameter("type_name", parameter_list_name);
             query.setParameter("descriptor_list", descr_list);
-            telrara.Buses.MessageBus.sendMessage(telrara.Buses.MessageType.MT_QUERY, query);
+            telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
             updateParametersList(descr_list.getParameterDescriptors());
         }
 

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 
-using Xceed.Wpf.Toolkit.PropertyGrid;
-using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 
 using bravobex;
 

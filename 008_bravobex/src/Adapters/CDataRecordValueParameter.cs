@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using Xceed.Wpf.Toolkit.PropertyGrid;
-using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 
 
 namespace bravobex.Adapters

@@ -14,7 +14,7 @@ namespace bravobex.Adapters {
         /// </summary>
         public static bool isAutorizationAllowed(CAutorizationRequestParameters parameters) {
             CQuery query = new CQuery();
-            query.OperationCode = (int)EQueryTypes.AUTORIZATION;
+            query.OperationCode = (int)MELRILIOQueryCode.AUTORIZE_DEVICE;
 
             query.setParameter("uid", parameters.UID);
             query.setParameter("serial_number", parameters.Serial);
@@ -26,7 +26,7 @@ namespace bravobex.Adapters {
             // This overload also passes the host device; InterfaceType is not sent.
             query.setParameter("host_object", parameters.HostDevice);
 
-            MessageBus.sendMessage((int)EBusMessageCodes.EXECUTE_QUERY, query);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
 
             // If nobody answers, the result is whatever getParameter returns for a missing key.
             bool result = query.getParameter<bool>("autorization_result");
@@ -35,7 +35,7 @@ namespace bravobex.Adapters {
 
         public static bool isAutorizationAllowed(object host_object, string uid, string serial, string group, string type, string code) {
             CQuery query = new CQuery();
-            query.OperationCode = (int)EQueryTypes.AUTORIZATION;
+            query.OperationCode = (int)MELRILIOQueryCode.AUTORIZE_DEVICE;
 
             query.setParameter("uid", uid);
             query.setParameter("serial_number", serial);
@@ -46,7 +46,7 @@ namespace bravobex.Adapters {
 
             query.setParameter("host_object", host_object);
 
-            MessageBus.sendMessage((int)EBusMessageCodes.EXECUTE_QUERY, query);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
 
             bool result = query.getParameter<bool>("autorization_result");
             return result;
@@ -57,7 +57,7 @@ namespace bravobex.Adapters {
         /// </summary>
         public static bool isAutorizationAllowed(string uid, string serial, string group, string type, string code) {
             CQuery query = new CQuery();
-            query.OperationCode = (int)EQueryTypes.AUTORIZATION;
+            query.OperationCode = (int)MELRILIOQueryCode.AUTORIZE_DEVICE;
 
             query.setParameter("uid", uid);
             query.setParameter("serial_number", serial);
@@ -66,7 +66,7 @@ namespace bravobex.Adapters {
             query.setParameter("device_type", type);
             query.setParameter("device_code", code);
 
-            MessageBus.sendMessage((int)EBusMessageCodes.EXECUTE_QUERY, query);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
 
             bool result = query.getParameter<bool>("autorization_result");
             return result;

@@ -138,7 +138,7 @@ namespace bravobex.Adapters
                             // The attempt number shown is the retry count plus one, counting the
                             // first send. Example: after the first retry it reads 2.
                             message += "Код операции: " + hardware_message.CommandCode.ToString("X2") + ". Попытка отправки № " + (hardware_message.TimeoutEventCount + 1).ToString();
-                            CHardwareEventSender.sendNewHardwareEvent(CHardwareEvents.RETRANSMIT_BY_TIMEOUT_RQUEST, device, message);
+                            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.REPEAT_MESSAGE_SENDING, device, message);
                         }
                         else
                         {
@@ -148,7 +148,7 @@ namespace bravobex.Adapters
                             var device = CHardwareHelper.getDeviceByUID(hardware_message.DestinationDeviceUID);
                             string message = (device != null) ? device.getName() + ". " : "";
                             message += "Код операции: " + hardware_message.CommandCode.ToString("X2") + ". Превышено количество попыток передачи";
-                            CHardwareEventSender.sendNewHardwareEvent(CHardwareEvents.RETRANSMIT_BY_TIMEOUT_PACKET_LOST, device, message);
+                            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.MESSAGE_SENDING_ATTEMPT_OVER, device, message);
                         }
                     }
 

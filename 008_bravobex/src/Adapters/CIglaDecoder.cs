@@ -6,14 +6,9 @@ using System.Windows;
 
 using bravobex;
 using bravobex.Objects;
-using bravobex.Protocols;
 using telrara.Executors;
-using telrara.Strings;
 using telrara.Objects;
 using telrara.Buses;
-using telrara.Files;
-using telrara.Xml;
-using telrara.LogFile;
 
 namespace bravobex.Adapters
 {
@@ -1563,12 +1558,12 @@ namespace bravobex.Adapters
                     // For a sensor UID the passed device is replaced, so the returned list never
                     // contains it; new_device_created reflects only the last creation.
                     device = createDeviceUsingPrecreatingInfo(uid + "_T", ref new_device_created) as IActiveDevice;
-                    ISensor s = device as ISensor;
+                    bravobex.Objects.ISensor s = device as bravobex.Objects.ISensor;
                     if (s != null)
                         s.QuantityName = "T";
                     result.Add(device);
                     device = createDeviceUsingPrecreatingInfo(uid + "_F", ref new_device_created) as IActiveDevice;
-                    s = device as ISensor;
+                    s = device as bravobex.Objects.ISensor;
                     if (s != null)
                         s.QuantityName = "VW";
                     result.Add(device);
@@ -1787,7 +1782,7 @@ namespace bravobex.Adapters
                 if (CHardwareHelper.isTimeRelevant() && 
                     isDeviceSupportCommand(
                     controller as IActiveDevice,
-                    (int)ZigBeeCommandCodes.CMD_GET_DEVICE_TIME))
+                    (int)CommandCode.CMD_CODE_GET_TIME))
                 {
                     controller.CycleStageState = MELRILIOControllerCycleStageState.STAGE_WORKING;
                     CZigBeeDecoderHelper.getDeviceTime(uid, controller, false);
@@ -2536,7 +2531,7 @@ namespace bravobex.Adapters
             int minor_ver = 0;
             int.TryParse(device.FirmwareRevision, out minor_ver);
 
-            if((int)ZigBeeCommandCodes.CMD_GET_DEVICE_TIME == command &&
+            if((int)CommandCode.CMD_CODE_GET_TIME == command &&
                 major_ver < 1)
             {
                 return false;

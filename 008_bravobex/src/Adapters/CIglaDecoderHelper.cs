@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using telrara.Objects;
-using telrara.Hardware;
 using telrara.Buses;
 
 
@@ -95,7 +94,7 @@ namespace bravobex.Adapters
                 message_string = controller.getName() + ". ";
             message_string = message_string + LocalizerBus.getL("SendGetDataCommand");
             // The event is raised even when AdaptersOwner is null and nothing was actually sent.
-            CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_GET_DATA_COMMAND, controller, message_string);
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_GET_DATA_COMMAND, controller, message_string);
         }
 
 
@@ -180,7 +179,7 @@ namespace bravobex.Adapters
                     message_string = message_string + LocalizerBus.getL("SendGetDataCountCommand") + " (" + start_time.ToString() + " - " + end_time.ToString() + ")";
                     // The event is attributed to the controller interface rather than to the raw
                     // device object.
-                    CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_GET_MEMORY_DATA_COUNT, controller, message_string);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_GET_DATA_COUNT_COMMAND, controller, message_string);
                 }
             }
             else
@@ -238,7 +237,7 @@ namespace bravobex.Adapters
             // dump is used here without a null check, even though the assignment above tolerated a
             // null dump.
             message_string2 = message_string2 + LocalizerBus.getL("MemoryDataCount") + ": " + count.ToString() + " (с " + dump.start_time.ToString() + ")";
-            CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.GET_MEMORY_DATA_COUNT, controller, message_string2);
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DATA_COUNT_RECEIVED, controller, message_string2);
         }
 
 
@@ -314,7 +313,7 @@ namespace bravobex.Adapters
                     if (dev != null)
                         message_string = dev.getName() + ". ";
                     message_string = message_string + LocalizerBus.getL("SendGetMemoryData") + " (" + start_time.ToString() + ", Count:" + count.ToString() + ")";
-                    CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_GET_MEMORY_DATA, controller, message_string);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_GET_DATA_FROM_MEMORY_COMMAND, controller, message_string);
                 }
             }
             else
@@ -390,7 +389,7 @@ namespace bravobex.Adapters
             if (time > DateTime.MinValue)
                 message_string2 = message_string2 + time.ToString() + " ";
             message_string2 = message_string2 + " #" + index.ToString();
-            CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.GET_MEMORY_DATA, controller, message_string2);
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.MEMORY_DATA_RECEIVED, controller, message_string2);
         }
 
 
@@ -458,7 +457,7 @@ namespace bravobex.Adapters
                     if (dev != null)
                         message_string2 = dev.getName() + ". ";
                     message_string2 = message_string2 + LocalizerBus.getL("SendExtendedInfo") + " (UID: " + sensor_uid + ", Page: " + page_number.ToString() + ", Data:" + data_string + ")";
-                    CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_WRITE_EXENDED_INFO_COMMAND, device, message_string2);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_WRITE_EXTENDED_INFO_COMMAND, device, message_string2);
                 }
             }
             else
@@ -505,7 +504,7 @@ namespace bravobex.Adapters
                     telrara.Objects.IObject dev = device as telrara.Objects.IObject;
                     string message_string2 = dev != null ? dev.getName() + ". " : "";
                     message_string2 = message_string2 + LocalizerBus.getL("SEND_GET_DEVICE_STATUS_COMMAND");
-                    CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_GET_DEVICE_STATUS_COMMAND, device, message_string2);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_GET_DEVICE_STATUS_COMMAND, device, message_string2);
                 }
             }
             else
@@ -553,7 +552,7 @@ namespace bravobex.Adapters
                     telrara.Objects.IObject dev = device as telrara.Objects.IObject;
                     string message_string2 = dev != null ? dev.getName() + ". " : "";
                     message_string2 = message_string2 + "Отправлена команда получить статус устройства";
-                    CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_GET_DEVICE_STATUS_COMMAND, device, message_string2);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_GET_DEVICE_STATUS_COMMAND, device, message_string2);
                 }
             }
             else
@@ -763,7 +762,7 @@ namespace bravobex.Adapters
                 debug_str.Append(" (" + flags_str.ToString() + ")");
 
             // Фиксируем событие получения ответа на запрос запроса состояния устройства
-            CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.GET_LAST_DEVICE_STATUS, message.SenderDevice, debug_str.ToString());
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.OC_STATE_RECEIVED, message.SenderDevice, debug_str.ToString());
 
             // The record is returned even when parseControllerStateDataString gave null, that is,
             // for a controller without a data source description.
@@ -959,7 +958,7 @@ namespace bravobex.Adapters
                     if (dev != null)
                         err_str = dev.getName() + ". ";
                     err_str = err_str + "Отправлена команда перемещения блока. Блок: " + block_index.ToString();
-                    CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_MOVE_DATA_BLOCK, device, err_str);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_FIRMWARE_BLOCK_MOVE, device, err_str);
                 }
             }
             else
@@ -1020,7 +1019,7 @@ namespace bravobex.Adapters
                         err_str = dev.getName() + ". ";
                     err_str = err_str + LocalizerBus.getL("SendEraseFirmwareMemoryCommand");
 
-                    CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_ERASE_FIRMWARE_MEMORY_COMMAND, device, err_str);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_ERASE_FIRMWARE_MEMORY_COMMAND, device, err_str);
                     
                     
                     // Возводим флаг, чтобы активировать кнопку Set Ready.
@@ -1079,7 +1078,7 @@ namespace bravobex.Adapters
                 if (dev != null)
                     message_string = dev.getName() + ". ";
                 message_string = message_string + "Отправлена команда смены каталога: " + folder_name;
-                CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_CHANGE_TO_DIRECTORY, device, message_string);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_CHANGE_DIRECTORY_COMMAND, device, message_string);
             }
         }
 
@@ -1124,7 +1123,7 @@ namespace bravobex.Adapters
                 if (dev != null)
                     err_str = dev.getName() + ". ";
                 err_str = err_str + "Отправлена команда получения списка файлов.";
-                CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.SEND_GET_DIRECTORY_FILES, device, err_str);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SEND_GET_FILE_LIST_COMMAND, device, err_str);
             }
         }
 
@@ -1403,7 +1402,7 @@ namespace bravobex.Adapters
                 active_device.StateParameters.setParameterValue("DeviceBaseTime", AdaptersCommonFunctions.SecondsToTimeSpan(base_time));
 
                 string event_str = device_name + ". Получено значение параметра. Базовое время: " + base_time.ToString();
-                CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.DEVICE_BASE_TIME_RECEIVED, device, event_str);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_BASE_TIME_RECEIVED, device, event_str);
                 // The return value is the raw number of seconds, while the state parameter stores
                 // a TimeSpan.
                 return base_time;
@@ -1420,7 +1419,7 @@ namespace bravobex.Adapters
                     return null;
 
                 string event_str = device_name + ". Получено значение параметра. Период: " + period.ToString();
-                CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.DEVICE_PERIOD_RECEIVED, device, event_str);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_PERIOD_RECEIVED, device, event_str);
 
                 // Гоним настройки времени на контроллер.
                 COCDecoderHelper.setPeriodSettingsToController(device as IObjectControllerBase, period);
@@ -1447,7 +1446,7 @@ namespace bravobex.Adapters
                 }
 
                 string event_str = device_name + ". Получено значение параметра. Таймаут Zigbee: " + timeout.ToString();
-                CHardwareEventSender.sendNewHardwareEvent((int)CSystemHardwareEvents.DEVICE_ZIGBEE_TIMEOUT_RECEIVED, device, event_str);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_ZIGBEE_TIMEOUT_RECEIVED, device, event_str);
                 return timeout;
             }
             // Дополнительная информация

@@ -165,9 +165,9 @@ namespace bravobex.Adapters
             {
                 // The logging flag is read again on every chunk, so logging can be switched on or
                 // off while the adapter runs.
-                if (ConfigBus.isParameterExists("ComPortLogging"))
+                if (ConfigBus.isParameterExists(_com_port_logging_config_setting))
                 {
-                    _enable_logging = ConfigBus.getParameter<bool>("ComPortLogging");
+                    _enable_logging = ConfigBus.getParameter<bool>(_com_port_logging_config_setting);
                 }
 
                 if (_enable_logging)

@@ -9,10 +9,6 @@ using System.Threading;
 using telrara;
 using telrara.Buses;
 using telrara.Objects;
-using telrara.Common.Serialization;
-using bravobex.telrara.Objects.Actions;
-using bravobex.telrara.Objects.Alerts;
-using bravobex.Tables;
 
 #endregion
 
@@ -134,7 +130,7 @@ namespace bravobex.Adapters
                 queue.isWaitAnswer = false;
                 string code_name = current_message.Message.CommandCode.ToString("X2");
                 string log_message_string = string.Format(LocalizerBus.getL("CommandRemovedFromQuery"), code_name);
-                CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.COMMAND_REMOVED_FROM_QUEUE), obj, log_message_string);
+                CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.COMMAND_REMOVED_FROM_QUERY), obj, log_message_string);
                 current_message = queue.getNextMessage();
             }
 
@@ -198,7 +194,7 @@ namespace bravobex.Adapters
         private static void onTimeoutTimer(object obj)
         {
             string log_message_string = LocalizerBus.getL("DeviceAnswerTimeout");
-            CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.DEVICE_ANSWER_TIMEOUT), obj, log_message_string);
+            CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.DEVICE_ANSWER_TIMEOUT), obj, log_message_string);
             checkMessageQueue(null, obj, null);
         }
 
@@ -263,7 +259,7 @@ namespace bravobex.Adapters
             if (_obj != null)
                 log_string = _obj.getName() + ": ";
             log_string = log_string + LocalizerBus.getL("SendHostInfoCommand");
-            CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.SEND_HOST_INFO), controller, log_string);
+            CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.SEND_HOST_INFO_COMMAND), controller, log_string);
 
         }
 
@@ -306,7 +302,7 @@ namespace bravobex.Adapters
             if (_obj != null)
                 log_string = _obj.getName() + ": ";
             log_string = log_string + LocalizerBus.getL(command_name);
-            CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.SEND_SLEEP_COMMAND), controller, log_string);
+            CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.SEND_SLEEP_COMMAND), controller, log_string);
         }
 
         private static bool checkAllDevicesSetTimeSlot(IActiveDevice device)
@@ -348,7 +344,7 @@ namespace bravobex.Adapters
 
             // This event is logged whether or not all clients are in their slots.
             string log_string = "All devices in time slots";
-            CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.NONE), root_router, log_string);
+            CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.INFORMATION), root_router, log_string);
 
             return all_in_timeslots;
         }
@@ -469,7 +465,7 @@ namespace bravobex.Adapters
                 if (!Int32.TryParse(AdaptersCommonFunctions.rotateBytes(message_string.Substring(0, 8)), NumberStyles.HexNumber, null, out value))
                     return;
                 string log_message_string = device_name + ". Получено значение параметра. Базовое время: " + value.ToString();
-                CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.DEVICE_PARAMETER_TIMETABLE_BASE_RECEIVED), device, log_message_string);
+                CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.DEVICE_BASE_TIME_RECEIVED), device, log_message_string);
                 return;
             }
             if (tag == 0x01)
@@ -481,7 +477,7 @@ namespace bravobex.Adapters
                 if (!Int32.TryParse(AdaptersCommonFunctions.rotateBytes(message_string.Substring(0, 8)), NumberStyles.HexNumber, null, out value))
                     return;
                 string log_message_string = device_name + ". Получено значение параметра. Период: " + value.ToString();
-                CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.DEVICE_PARAMETER_TIMETABLE_PERIOD_RECEIVED), device, log_message_string);
+                CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.DEVICE_PERIOD_RECEIVED), device, log_message_string);
                 return;
             }
             if (tag == 0x02)
@@ -493,7 +489,7 @@ namespace bravobex.Adapters
                 if (!Int32.TryParse(AdaptersCommonFunctions.rotateBytes(message_string.Substring(0, 8)), NumberStyles.HexNumber, null, out value))
                     return;
                 string log_message_string = device_name + ". Получено значение параметра. Таймаут Zigbee: " + value.ToString();
-                CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.DEVICE_PARAMETER_TIMETABLE_ZIGBEE_TIMEOUT_RECEIVED), device, log_message_string);
+                CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.DEVICE_ZIGBEE_TIMEOUT_RECEIVED), device, log_message_string);
                 return;
             }
         }
@@ -550,7 +546,7 @@ namespace bravobex.Adapters
                         // This line runs whether or not the device has a name. Only the name
                         // prefix depends on the check above it.
                         log_string = log_string + LocalizerBus.getL("SendGetDataCountCommand") + " (" + start_time.ToString() + " - " + end_time.ToString() + ")";
-                    CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.SEND_GET_DATA_COUNT), controller, log_string);
+                    CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.SEND_GET_DATA_COUNT_COMMAND), controller, log_string);
                 }
             }
             else
@@ -591,7 +587,7 @@ namespace bravobex.Adapters
             // table is used here without the null check above. The log assumes the controller
             // always has a memory table.
             log_string = log_string + LocalizerBus.getL("MemoryDataCount") + data_count.ToString() + "(from " + table.start_time.ToString() + ")";
-            CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.GET_MEMORY_DATA_COUNT_RECIEVED), controller, log_string);
+            CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.DATA_COUNT_RECEIVED), controller, log_string);
 
             // A non-zero count starts the record read from the same start time, queued behind the
             // current command.
@@ -644,7 +640,7 @@ namespace bravobex.Adapters
                     if (_device != null)
                         log_string = _device.getName() + ". ";
                     log_string = log_string + LocalizerBus.getL("SendGetMemoryData") + " (" + start_time.ToString() + ", Count:" + count.ToString() + ")";
-                    CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.SEND_GET_MEMORY_DATA), controller, log_string);
+                    CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.SEND_GET_DATA_FROM_MEMORY_COMMAND), controller, log_string);
                 }
             }
             else
@@ -699,7 +695,7 @@ namespace bravobex.Adapters
                 if (_controller != null)
                     log_string = _controller.getName() + ". ";
                 log_string = log_string + LocalizerBus.getL("DataReceived") + " #" + table.ReceivedDataCount.ToString() + ": " + data_time_string + " " + data_value_string;
-                CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.DATA_RECORD_RECEIVED), controller, log_string);
+                CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.MEMORY_DATA_RECEIVED), controller, log_string);
 
                 //Получили все записи, выходим
                 if (table.ReceivedDataCount == table.AvaibleDataCount)
@@ -752,7 +748,7 @@ namespace bravobex.Adapters
                     if (_device != null)
                         log_string = _device.getName() + ". ";
                     log_string += "Отправлена команда обновления данных.";
-                    CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.SEND_UPDATE_SENSORS_DATA), device, log_string);
+                    CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.SEND_UPDATE_SENSORS_DATA), device, log_string);
                     
                     //Дополнительные действия при ручном обновлении данных
                     CHardwareHelper.sendMessageToClients(log_string, false, 0, "");
@@ -798,7 +794,7 @@ namespace bravobex.Adapters
                     if (_device != null)
                     log_string = _device.getName() + ". ";
                     log_string = log_string + LocalizerBus.getL("SendEraseCardCommand");
-                    CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.SEND_ERASE_CARD_MEMORY), device, log_string);
+                    CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.SEND_ERASE_SD_CARD_COMMAND), device, log_string);
                 }
             }
             else
@@ -825,7 +821,7 @@ namespace bravobex.Adapters
             if (_controller != null)
                 log_string = _controller.getName();
             log_string = log_string + LocalizerBus.getL("MemoryCardCleared") + " " + message.Flags.ToString();
-            CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.ERASE_CARD_MEMORY_COMPLETED), controller, log_string);
+            CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.SD_CARD_ERASED), controller, log_string);
         }
 
         #endregion
@@ -894,7 +890,7 @@ namespace bravobex.Adapters
                 object device = CHardwareHelper.getDeviceByUID(device_uid);
                 string device_name = (device == null) ? "UID: " + device_uid : (device as IObject).getName();
                 string log_string = controller_name + ". Отправлена команда чтения расширенной информации устройства " + device_name + ". Страница: " + page_number.ToString();
-                CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.SEND_GET_EXTENDED_INFO), controller, log_string);
+                CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.SEND_GET_EXTENDED_INFO_COMMAND), controller, log_string);
             }
         }
 
@@ -957,7 +953,7 @@ namespace bravobex.Adapters
                 sb.Append("GSM; ");
             if ((interfaces & 0x08) != 0)
                 sb.Append("Wi-Fi; ");
-            CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.RECEIVED_EXTENDED_INFO), controller, sb.ToString());
+            CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.EXTENDED_INFO_RECEIVED), controller, sb.ToString());
         }
 
         /// <summary>
@@ -999,7 +995,7 @@ namespace bravobex.Adapters
                 if (device_cont.IsWorksInCorrectTimeSlot())
                 {
                     string log_string = "Device in correct time slot";
-                    CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.NONE), device, log_string);
+                    CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.INFORMATION), device, log_string);
                     device_cont.SetTimeSlotStage = SetTimeSlotStage.WAIT_OTHER_DEVICE_SET_TIMESLOT;
                     checkAllDevicesSetTimeSlot(device);
                     return true;
@@ -1312,7 +1308,7 @@ namespace bravobex.Adapters
             log_string = log_string + "Period: " + period.ToString() + ", ";
             log_string = log_string + "Timeout: " + zigbee_activity_timeout.ToString();
 
-            CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.DEVICE_PARAMETER_TIMETABLE_PERIOD_RECEIVED), controller, log_string);
+            CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.DEVICE_PERIOD_RECEIVED), controller, log_string);
         }
 
         public static void sendGetWorkTimeTable(string uid, object device, bool add_to_queue)
@@ -1377,7 +1373,7 @@ namespace bravobex.Adapters
             log_string = log_string + "Period: " + period.ToString() + ", ";
             log_string = log_string + "Timeout: " + zigbee_activity_timeout.ToString();
 
-            CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.DEVICE_PARAMETER_TIMETABLE_PERIOD_RECEIVED), controller, log_string);
+            CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.DEVICE_PERIOD_RECEIVED), controller, log_string);
 
         }
 
@@ -1459,7 +1455,7 @@ namespace bravobex.Adapters
                 if (_obj != null)
                     log_message_string = _obj.getName() + ": ";
                 log_message_string = log_message_string + "Отправлен Ping";
-                CHardwareEventSender.sendNewHardwareEvent((int)(HardwareEventCodes.SEND_PING), device, log_message_string);
+                CHardwareEventSender.sendNewHardwareEvent((int)(MELRILIOHardwareEventCode.SEND_PING), device, log_message_string);
             }
         }
 

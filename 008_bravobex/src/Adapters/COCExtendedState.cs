@@ -1,4 +1,3 @@
-using bravobex.Devices;
 using System;
 
 namespace bravobex.Adapters

@@ -1,6 +1,5 @@
 namespace bravobex.Adapters
 {
-    using telrara.Layers;
     using telrara.Objects;
     using bravobex;
 

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using telrara.Properties;
-using telrara.Properties.Array;
-using telrara.Properties.Enum;
 using System.Linq;
 
 namespace bravobex.Adapters

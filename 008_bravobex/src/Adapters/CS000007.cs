@@ -5,14 +5,11 @@ using System.Linq;
 
 using telrara.Buses;
 using telrara.Data;
-using telrara.DataAggregation;
 using telrara.Executors;
 using telrara.Model;
 using telrara.Modules;
 using telrara.Objects;
-using telrara.Tasks;
 using System.Windows;
-using telrara.Descriptions;
 
 namespace bravobex.Adapters
 {
@@ -395,7 +392,10 @@ namespace bravobex.Adapters
 		/// <returns></returns>
 		public static List<IDataSourceDescriptionOwner> GetAllDescriptorOwner()
 		{
-			return null;
+			IModel model = ParameterBus.getParameter<IModel>("Model", null);
+			if (model == null)
+				return new List<IDataSourceDescriptionOwner>();
+			return model.getObjectsCast<IDataSourceDescriptionOwner>();
 		}
 
 		//Получить список всех устройств и источников из модели

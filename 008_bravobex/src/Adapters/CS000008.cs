@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 
-using telrara.DataAggregation;
 using System.Collections.Generic;
 using telrara.Buses;
 using telrara.Executors;
@@ -312,9 +311,9 @@ namespace bravobex.Adapters
 		/// <returns>Аппаратное время коммуникации.</returns>
 		public DateTime getHardwareTime()
 		{
-			// Unlike CHardwareHelper.getHardwareTime there is no fallback to the system zone, so
-			// this relies on "local_time_offset" being set.
-			TimeSpan offset = ParameterBus.getParameter<TimeSpan>("local_time_offset");
+			// "local_time_offset" is written nowhere, so, as in CHardwareHelper.getHardwareTime,
+			// the system zone's offset stands in when it is missing.
+			TimeSpan offset = ParameterBus.getParameter<TimeSpan>("local_time_offset", TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now));
 			return DateTime.Now - offset;
 		}
 
@@ -337,7 +336,7 @@ namespace bravobex.Adapters
 				// sent, not even records already converted.
 				if (crv == null)
 					return;
-				foreach (var param in crv.getParameters())
+				foreach (CDataRecordValueParameter param in crv.getParameters())
 				{
 					// Only parameters "T" and "F" are forwarded; all others are dropped.
 					if (param.Symbol == "T" || param.Symbol == "F")

@@ -1,4 +1,3 @@
-using telrara.Classifiers;
 using telrara.Info;
 
 

@@ -58,7 +58,7 @@ namespace bravobex.Adapters
 
             _zigbee_nodes_cache = new Dictionary<String, CZigBeeNodeDescriptor>();
 
-            MessageBus.subscribeToMessage(MessageDictionary.DELETE_OBJECT, onObjectDelete);
+            MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.OBJECT_WAS_DELETED, onObjectDelete);
         }
 
         /// <summary>
@@ -138,15 +138,15 @@ namespace bravobex.Adapters
                 {
                     open();
 
-                    MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_WAIT_START, (Int32)(HardwareHostWaitKind.WAIT_KIND_RESTART));
+                    MessageBus.sendMessage((int)MELRILIOMessageCode.SHOW_PROGRESS, (Int32)(HardwareHostWaitKind.WAIT_KIND_RESTART));
 
                 }
                 catch (Exception ex)
                 {
 
-                    MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_CANT_OPEN_COM_PORT, (IObject)this);
+                    MessageBus.sendMessage((int)MELRILIOMessageCode.CONNECTION_STATE_CHANGED, this);
 
-                    MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_WAIT_STOP, (Int32)(HardwareHostWaitKind.WAIT_KIND_RESTART));
+                    MessageBus.sendMessage((int)MELRILIOMessageCode.HIDE_PROGRESS, (Int32)(HardwareHostWaitKind.WAIT_KIND_RESTART));
 
                     return;
                 }
@@ -210,7 +210,7 @@ namespace bravobex.Adapters
             // A null pan_descriptor marks the host as not in any network.
             ParameterBus.setParameter("pan_descriptor", null);
 
-            MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_DISABLED, this);
+            MessageBus.sendMessage((int)MELRILIOMessageCode.PAN_STATE_CHANGED, this);
 
 
         }
@@ -372,7 +372,7 @@ namespace bravobex.Adapters
             String ss = LocalizerBus.getL("NewNode") + ": ID=" + zigbee_node_descriptor.NodeID + ", EUI64=" + zigbee_node_descriptor.EUI + ", ParentID=" + zigbee_node_descriptor.ParentNodeID;
             ParameterBus.setParameter("status_message", ss);
 
-            MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_NEW_NODE_FOUND, this);
+            MessageBus.sendMessage((int)MELRILIOMessageCode.PAN_STATE_CHANGED, this);
         }
 
         private void onJoinNetwork(Object data_string)
@@ -412,11 +412,11 @@ namespace bravobex.Adapters
         /// <param name="obj"></param>
         private void onAtTimeout(Object obj)
         {
-            MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_CANT_OPEN_COM_PORT, (IObject)this);
-            MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_WAIT_STOP, (Int32)(HardwareHostWaitKind.WAIT_KIND_RESTART));
+            MessageBus.sendMessage((int)MELRILIOMessageCode.CONNECTION_STATE_CHANGED, this);
+            MessageBus.sendMessage((int)MELRILIOMessageCode.HIDE_PROGRESS, (Int32)(HardwareHostWaitKind.WAIT_KIND_RESTART));
 
             String msg = "Модем не отвечает";
-            CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_AT_CMD_TIMEOUT, "SoftwareHost", msg);
+            CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.FINDING_ADAPTER_FALTURE, "SoftwareHost", msg);
             
 
         }
@@ -440,7 +440,7 @@ namespace bravobex.Adapters
                 //Просто сказал, что не находимся в сети
                 ParameterBus.setParameter("pan_descriptor", null);
 
-                MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_DISABLED, (IObject)this);
+                MessageBus.sendMessage((int)MELRILIOMessageCode.PAN_STATE_CHANGED, this);
 
             }
             else
@@ -450,7 +450,7 @@ namespace bravobex.Adapters
                 {
                     cmd.CommandState = ATCommandState.SUCCESS;
                     ParameterBus.setParameter("pan_descriptor", null);
-                    MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_DISABLED, (IObject)this);
+                    MessageBus.sendMessage((int)MELRILIOMessageCode.PAN_STATE_CHANGED, this);
 
                 }
                 else
@@ -475,7 +475,7 @@ namespace bravobex.Adapters
 
         /// <summary>
         /// The result of AT+EN is read from the FFD or SINK line in the answer. Both on success and
-        /// on failure it then sends DISABLED, CANT_OPEN_COM_PORT and WAIT_STOP.
+        /// on failure it then sends PAN_STATE_CHANGED, CONNECTION_STATE_CHANGED and HIDE_PROGRESS.
         /// </summary>
         private void onPanCreated(Object obj)
         {
@@ -500,7 +500,7 @@ namespace bravobex.Adapters
                 //Запись в лог
                 String message = LocalizerBus.getL("PanCreatedSuccess") + ". Ch:" + pan.Channel + ", PID:" + pan.PID;
 
-                CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_NEW_ZIGBEE_NODE, soft_host, message);
+                CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.PAN_CREATED_SUCCESS, soft_host, message);
 
 
 
@@ -510,12 +510,12 @@ namespace bravobex.Adapters
             {
                 //Ошибка создания сети
                 ParameterBus.setParameter("pan_descriptor", null);
-                CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_PAN_CREATE_ERROR, soft_host, "PAN created error");
+                CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.PAN_CREATED_ERROR, soft_host, "PAN created error");
             }
 
-            MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_DISABLED, (IObject)this);
-            MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_CANT_OPEN_COM_PORT, (IObject)this);
-            MessageBus.sendMessage(MessageDictionary.HARDWARE_HOST_WAIT_STOP, (Int32)(HardwareHostWaitKind.WAIT_KIND_RESTART));
+            MessageBus.sendMessage((int)MELRILIOMessageCode.PAN_STATE_CHANGED, this);
+            MessageBus.sendMessage((int)MELRILIOMessageCode.CONNECTION_STATE_CHANGED, this);
+            MessageBus.sendMessage((int)MELRILIOMessageCode.HIDE_PROGRESS, (Int32)(HardwareHostWaitKind.WAIT_KIND_RESTART));
 
         }
 
@@ -538,7 +538,7 @@ namespace bravobex.Adapters
 
             //Определяем период таймера хоста
             CQuery query = new CQuery(QueryKind.WCF_GET_LAST_MESSAGE_TIME_PERIOD);
-            MessageBus.sendMessage(MessageDictionary.QUERY, query);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
             TimeSpan query_time_period = query.getParameter<TimeSpan>("period");
 
             // The limit is twice the host's last-message period, with a floor of 10 minutes, e.g.
@@ -554,7 +554,7 @@ namespace bravobex.Adapters
             {
                 
                 String evt = LocalizerBus.getL("ComPortActivityTimeout");
-                CHardwareEventSender.sendNewHardwareEvent((Int32)EventType.BASE_HOST_TIMEOUT, "SoftwareHost", evt);
+                CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.COM_PORT_ACTIVITY_TIMEOUT, "SoftwareHost", evt);
 
 
                 disableHost();
@@ -568,11 +568,11 @@ namespace bravobex.Adapters
             if ((_last_activity_time - _last_message_to_decoder) > self_time_period)
             {
                 query = new CQuery(QueryKind.WCF_IS_MESSAGE_TO_CLIENT_EXIST);
-                MessageBus.sendMessage(MessageDictionary.QUERY, query);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
                 if (query.isParameterExists("result") && query.getParameter<bool>("result") == true)
                 {
                     String evt = LocalizerBus.getL("CorrectMessagesTimeout");
-                    CHardwareEventSender.sendNewHardwareEvent((Int32)EventType.VSOH_TIMEOUT, "SoftwareHost", evt);
+                    CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.CORRECT_MESSAGES_ACTIVITY_TIMEOUT, "SoftwareHost", evt);
 
                     disableHost();
                     Thread.Sleep(2000);
@@ -591,7 +591,7 @@ namespace bravobex.Adapters
 
             //Если хост долго не отвечает от него приходит - READY (раз в секунду)
             TimeSpan ready_time = new TimeSpan(0, 1, 0);
-            if (State != SoftwareHostState.READY && (DateTime.Now - _last_adapter_ready_time) > ready_time)
+            if (State != ModemAdapterState.READY && (DateTime.Now - _last_adapter_ready_time) > ready_time)
             {
                 resetHost();
                 return;

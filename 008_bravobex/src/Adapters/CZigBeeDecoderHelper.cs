@@ -1,8 +1,8 @@
 using System;
 
 using telrara.Objects;
+using telrara.Buses;
 using bravobex.Objects;
-using bravobex.ObjectsHelpers;
 
 
 
@@ -54,7 +54,7 @@ namespace bravobex.Adapters
                     }
 
                     ss = ss + "Отправлена команда получения версии прошивки";
-                    CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_STARTED_CMD_GET_FW_VERSION, device, ss);
+                    CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.SEND_GET_FIRMWARE_COMMAND, device, ss);
 
                     return;
                 }
@@ -126,7 +126,7 @@ namespace bravobex.Adapters
             }
             evt = evt + "Получена версия прошивки: " + String.Format("{0:00}.{1:00}", version, revision);
 
-            CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_RECEIVED_CMD_GET_FW_VERSION, active_device, evt);
+            CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.FIRMWARE_VERSION_RECEIVED, active_device, evt);
         }
 
 
@@ -153,7 +153,7 @@ namespace bravobex.Adapters
                     }
 
                     ss = ss + LocalizerBus.getL("GetTimeCommandEvent");
-                    CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_STARTED_GET_TIME_COMMAND, device, ss);
+                    CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.SEND_GET_TIME_COMMAND, device, ss);
                     return;
                 }
             }
@@ -185,7 +185,7 @@ namespace bravobex.Adapters
                 device.HardwareTimeDifference = hardware_time - self_time;
 
                 String evt = device.getName() + ". " +LocalizerBus.getL("DeviceTimeReceived")+": " + device.HardwareTimeDifference.ToString();
-                CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_RECEIVED_TIME_RESPOND, device, evt);
+                CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.DEVICE_TIME_RECEIVED, device, evt);
             }
         }
 
@@ -217,7 +217,7 @@ namespace bravobex.Adapters
 
 
                     ss = ss + ". Отправлена команда установки времени.";
-                    CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_STARTED_SET_TIME_COMMAND, device, ss);
+                    CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.SEND_SET_TIME_COMMAND, device, ss);
                     return;
                 }
             }
@@ -245,7 +245,7 @@ namespace bravobex.Adapters
                 device.HardwareTimeDifference = hardware_time - self_time;
 
                 String evt = device.getName() + ". Получено подтверждение изменения времени. Разница времени с хостом: " + device.HardwareTimeDifference.ToString();
-                CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_RECEIVED_SET_TIME_RESPOND, device, evt);
+                CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.DEVICE_TIME_CHANGED, device, evt);
             }
         }
 
@@ -285,7 +285,7 @@ namespace bravobex.Adapters
 
 
                     ss = ss + "Отправлена команда установки параметра (tag=" + parameter_tag.ToString() + "; value=" + val_str + "  )";
-                    CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_STARTED_CMD_SET_PARAMETR, device, ss);
+                    CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.SEND_SET_DEVICE_PARAMETER_COMMAND, device, ss);
                     return;
                 }
             }
@@ -320,7 +320,7 @@ namespace bravobex.Adapters
 
 
                     ss = ss + "Отправлена команда чтения параметра (tag=" + parameter_tag.ToString() + ")";
-                    CHardwareEventSender.sendNewHardwareEvent((UInt32)EventType.VSOH_STARTED_CMD_GET_PARAMETR, device, ss);
+                    CHardwareEventSender.sendNewHardwareEvent((Int32)MELRILIOHardwareEventCode.SEND_GET_DEVICE_PARAMETER_COMMAND, device, ss);
                     return;
                 }
             }

@@ -1,5 +1,4 @@
 using telrara.Objects;
-using bravobex.Baseconstructions.Visuals;
 using System;
 using System.Windows.Controls;
 

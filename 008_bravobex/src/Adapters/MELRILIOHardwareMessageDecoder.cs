@@ -4,11 +4,8 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using telrara.Buses;
-using telrara.Constants;
 using telrara.Executors;
 using telrara.Objects;
-using bravobex.Constants;
-using MELRILIO_Zbee;
 using bravobex.Objects;
 using System.Timers;
 

@@ -1,7 +1,5 @@
 using telrara;
-using telrara.Managers;
 using telrara.Objects;
-using telrara.Objects.Procedures;
 
 namespace bravobex.Adapters
 {

@@ -1,9 +1,6 @@
 using telrara.Buses;
-using telrara.Constants;
 using telrara.Executors;
 using telrara.Objects;
-using telrara.TypeLibraries;
-using bravobex.Constants;
 using System;
 using System.Collections.Generic;
 

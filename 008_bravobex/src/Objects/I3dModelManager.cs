@@ -1,10 +1,6 @@
 using telrara.Objects;
-using telrara.Objects.Primitives;
-using telrara.Objects.Entities;
-using telrara.Objects.Procedures;
 using bravobex.Adapters;
 using telrara.Data;
-using telrara.UI.Objects.Tables;
 
 namespace bravobex.Objects
 {

@@ -1,11 +1,6 @@
 using telrara.Objects;
-using telrara.Objects.Primitives;
-using telrara.Objects.Entities;
-using telrara.Objects.Procedures;
 using bravobex.Adapters;
 using telrara.Data;
-using telrara.UI.Objects.Tables;
-using telrara.UI.Managers;
 using bravobex.Info;
 
 namespace bravobex.Objects

@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 
 using telrara.Objects;
-using telrara.Objects.Primitives;
-using telrara.Objects.Entities;
-using telrara.Objects.Procedures;
 using telrara.Data;
-using telrara.UI.Objects.Tables;
 using System.Data;
-using telrara.UI.Managers;
 using bravobex.Info;
+using IDataRecord = telrara.Data.IDataRecord;
 
 namespace bravobex.Objects
 {

@@ -1,12 +1,8 @@
 using telrara.Objects;
-using telrara.Objects.Primitives;
-using telrara.Objects.Entities;
-using telrara.Objects.Procedures;
-using telrara.Managers;
 using telrara.Data;
 using bravobex.Adapters;
-using telrara.UI.Objects.Tables;
 using System.Data;
+using IDataRecord = telrara.Data.IDataRecord;
 
 namespace bravobex.Objects
 {
