@@ -66,7 +66,7 @@ namespace telrara.Executors
         }
 
         //-------------------------------------------------------------------------
-        public override void execute(telrara.IQuery query) { // override
+        public override void execute(telrara.Executors.IQuery query) { // override
             if(query==null)
                 return;
             int operationCode = query.OperationCode;
@@ -118,14 +118,14 @@ namespace telrara.Executors
             return;
         }
 
-        private void addDataRecord(telrara.IQuery query)
+        private void addDataRecord(telrara.Executors.IQuery query)
         {
             IDataRecord dataRecord = query.getParameter<IDataRecord>("DataRecord", null);
             string sectionId = query.getParameter<string>("SectionId", string.Empty);
             _collector.addData(sectionId, dataRecord);
         }
 
-        private void addDataRecords(telrara.IQuery query)
+        private void addDataRecords(telrara.Executors.IQuery query)
         {
             List<IDataRecord> dataRecords = query.getParameter<List<IDataRecord>>("DataRecords", null);
             string sectionId = query.getParameter<string>("SectionId", string.Empty);
@@ -133,7 +133,7 @@ namespace telrara.Executors
             MessageBus.sendMessage(17, dataRecords);
         }
 
-        private void getRecords(telrara.IQuery query)
+        private void getRecords(telrara.Executors.IQuery query)
         {
             string sectionId = query.getParameter<string>("SectionId", string.Empty);
             string sourceId = query.getParameter<string>("SourceId", string.Empty);
@@ -142,7 +142,7 @@ namespace telrara.Executors
             query.setParameter("DataRecords", records);
         }
 
-        private void getLastRecords(telrara.IQuery query)
+        private void getLastRecords(telrara.Executors.IQuery query)
         {
             string sectionId = query.getParameter<string>("SectionId", string.Empty);
             string sourceId = query.getParameter<string>("SourceId", string.Empty);
@@ -151,30 +151,30 @@ namespace telrara.Executors
             query.setParameter("DataRecords", records);
         }
 
-        private void removeAllRecords(telrara.IQuery query)
+        private void removeAllRecords(telrara.Executors.IQuery query)
         {
             _collector.clear();
         }
 
-        private void removeRecords(telrara.IQuery query)
+        private void removeRecords(telrara.Executors.IQuery query)
         {
             IFindFilter filter = query.getParameter<IFindFilter>("Filter", null);
             _collector.removeRecords(filter);
         }
 
-        private void copyRecords(telrara.IQuery query)
+        private void copyRecords(telrara.Executors.IQuery query)
         {
             IFindFilter filter = query.getParameter<IFindFilter>("Filter", null);
             _collector.copyRecords(filter);
         }
 
-        private void removePeaks(telrara.IQuery query)
+        private void removePeaks(telrara.Executors.IQuery query)
         {
             IFindFilter filter = query.getParameter<IFindFilter>("Filter", null);
             _collector.removePeaks(filter);
         }
 
-        private void getRelativeTimeValueGreater(telrara.IQuery query)
+        private void getRelativeTimeValueGreater(telrara.Executors.IQuery query)
         {
             double minRelativeTime = double.NaN;
             double maxRelativeTime = double.NaN;
@@ -200,7 +200,7 @@ namespace telrara.Executors
             query.setParameter("MaxCalculationTime", maxRelativeTime);
         }
 
-        private void getRelativeTimeValueLower(telrara.IQuery query)
+        private void getRelativeTimeValueLower(telrara.Executors.IQuery query)
         {
             double minRelativeTime = double.NaN;
             double maxRelativeTime = double.NaN;
@@ -227,17 +227,17 @@ namespace telrara.Executors
             query.setParameter("MaxCalculationTime", maxRelativeTime);
         }
 
-        private void getAllData(telrara.IQuery query)
+        private void getAllData(telrara.Executors.IQuery query)
         {
             query.setParameter("Data", _collector.getAllData());
         }
 
-        private void setAllData(telrara.IQuery query)
+        private void setAllData(telrara.Executors.IQuery query)
         {
             Dictionary<string, List<IDataRecord>> values = query.getParameter<Dictionary<string, List<IDataRecord>>>("Data");
             _collector.setAllData(values);
         }
-        private void dublicateDataSection(telrara.IQuery query)
+        private void dublicateDataSection(telrara.Executors.IQuery query)
         {
             string sourceSection = query.getParameter<string>("SourceSectionId", string.Empty);
             string destSection = query.getParameter<string>("DestinationSectionId", string.Empty);

@@ -21,7 +21,7 @@ namespace telrara.Executors
         }
 
         //-------------------------------------------------------------------------
-        public override void execute(telrara.IQuery query)
+        public override void execute(telrara.Executors.IQuery query)
         {
             if (query == null)
                 return;
@@ -43,7 +43,7 @@ namespace telrara.Executors
         /// Вернуть объект интерфейса по его имени
         /// </summary>
         /// <param name="query"></param>
-        private void getComponentByName(telrara.IQuery query)
+        private void getComponentByName(telrara.Executors.IQuery query)
         {
             if (_mainWindow == null)
                 _mainWindow = ParameterBus.getParameter<Window>("MainWindow");
@@ -57,7 +57,7 @@ namespace telrara.Executors
             query.setParameter("Component", Component);
         }
 
-        private void localizeWindow(telrara.IQuery query)
+        private void localizeWindow(telrara.Executors.IQuery query)
         {
             Window window = query.getParameter<Window>("Window", null);
             if (window == null)

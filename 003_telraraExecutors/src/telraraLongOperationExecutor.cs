@@ -1,7 +1,6 @@
 using System;
 using telrara.Buses;
 using System.Windows;
-using telrara.Primitives;
 using System.Timers;
 using System.Windows.Controls;
 using telrara.Utils;

@@ -8,9 +8,15 @@ namespace telrara.Executors
 {
     public class telraraModelRoutinsExecutor : CExecutor
     { // telraraModelRoutinsExecutor
+        private CObjectFactory _objectFactory;
+
         public override void initialize()
         { // override
             base.initialize();
+            _objectFactory = new CObjectFactory();
+            _objectFactory.initialize();
+            addOperationCode(1);
+            addOperationCode(2);
             addOperationCode(3);
             addOperationCode(4);
             addOperationCode(10);
@@ -32,6 +38,12 @@ namespace telrara.Executors
                 return;
             int operationCode = query.OperationCode;
             switch(operationCode) {
+                case 1:
+                    createObject(query);
+                    break;
+                case 2:
+                    newProject(query);
+                    break;
                 case 3:
                     clearModel(query);
                     break;
@@ -57,12 +69,25 @@ namespace telrara.Executors
             return;
         }
 
-        private void clearModel(telrara.IQuery query)
+        private void createObject(telrara.Executors.IQuery query)
+        {
+            query.setParameter("Object", _objectFactory.createObject(query.getParameter<string>("ClassName", string.Empty)));
+        }
+
+        private void newProject(telrara.Executors.IQuery query)
+        {
+            clearModel(query);
+            createDefaultObjects(query);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.NEW_PROJECT, _model);
+            setCursorToDefaultObject(query);
+        }
+
+        private void clearModel(telrara.Executors.IQuery query)
         { // clearModel
             _model.clear();
         }
 
-        private void createDefaultObjects(telrara.IQuery query)
+        private void createDefaultObjects(telrara.Executors.IQuery query)
         {
             telrara.Objects.IObject prevObject = null;
             foreach (string defClassName in CModel.getDefaultObjectClassNames())
@@ -81,29 +106,29 @@ namespace telrara.Executors
             }
         }
 
-        private void setCurrentObject(telrara.IQuery query)
+        private void setCurrentObject(telrara.Executors.IQuery query)
         {
             telrara.Objects.IObject obj = query.getParameter<IObject>("Object");
             _model.Cursor.Object = obj;
         }
 
-        private void getCurrentObject(telrara.IQuery query)
+        private void getCurrentObject(telrara.Executors.IQuery query)
         {
             telrara.Objects.IObject obj = _model.Cursor.Object;
             query.setParameter("Object", obj);
         }
 
-        private void restorePointers(telrara.IQuery query)
+        private void restorePointers(telrara.Executors.IQuery query)
         {
             _model.restorePointers();
         }
 
-        private void executeAfterLoad(telrara.IQuery query)
+        private void executeAfterLoad(telrara.Executors.IQuery query)
         {
             _model.executeAfterLoad();
         }
 
-        private void setCursorToDefaultObject(telrara.IQuery query)
+        private void setCursorToDefaultObject(telrara.Executors.IQuery query)
         {
             IObject defaultObject = _model.getObjectPredicate(obj => obj.isDefaultSelectedObject());
             if (defaultObject != null)

@@ -95,9 +95,9 @@ namespace telrara.Executors
             updatesDialog.setVersion(serverProgramName);
             updatesDialog.ShowDialog();
             UpdatesDialog.UpdatesDialogResult res = updatesDialog.getDialogResult();
-            if (res == UpdatesDialog.UpdatesDialogResult.No)
+            if (res == UpdatesDialog.UpdatesDialogResult.REPEAT_LATER)
                 return;// не надо скачивать обновления
-            else if (res == UpdatesDialog.UpdatesDialogResult.NoForever)
+            else if (res == UpdatesDialog.UpdatesDialogResult.SKIP_VERSION)
             {
                 // запомнить выбор
                 ConfigBus.setParameter("SkipUpdatesVersion", serverProgramName);

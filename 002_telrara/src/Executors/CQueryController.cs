@@ -52,14 +52,6 @@ namespace telrara.Executors
 
             int operationCode = query.OperationCode;
 
-            // The original code must itself have an executor, even when it is redirected; codes at
-            // or below zero are always rejected.
-            if (operationCode <= 0 || !_executors.ContainsKey(operationCode))
-            {
-                ErrorBus.addError(MessagePriority.MESSAGE_PRIORITY_WARNING, @"CQueryController. Executor not found for operation code " + operationCode.ToString());
-                return;
-            }
-
             // Redirection is applied once, not followed in chains, and the query's code is
             // overwritten so the executor sees the target code.
             if (_redirectionQueryTable.ContainsKey(operationCode))
@@ -68,7 +60,14 @@ namespace telrara.Executors
                 query.OperationCode = operationCode;
             }
 
-            // Throws KeyNotFoundException if the redirect target has no registered executor.
+            // The code reached after redirection must have an executor; codes at or below zero
+            // are always rejected.
+            if (operationCode <= 0 || !_executors.ContainsKey(operationCode))
+            {
+                ErrorBus.addError(MessagePriority.MESSAGE_PRIORITY_WARNING, @"CQueryController. Executor not found for operation code " + operationCode.ToString());
+                return;
+            }
+
             IExecutor executor = _executors[operationCode];
 
             if (executor == null)

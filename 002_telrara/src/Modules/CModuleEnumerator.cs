@@ -60,9 +60,19 @@ namespace telrara.Modules
                     return;
                 }
 
-                // A type that cannot be loaded makes GetTypes throw, and then no type at all is
-                // taken from that file.
-                foreach (Type type in assembly.GetTypes())
+                // A type that cannot be loaded makes GetTypes throw; the types that did load are
+                // still taken from that file.
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = Array.FindAll(e.Types, t => t != null);
+                }
+
+                foreach (Type type in types)
                 {
                     // если это абстрактный класс, то пропускаем 
                     if (type.IsAbstract)
@@ -76,19 +86,21 @@ namespace telrara.Modules
                     if (type.IsGenericType)
                         continue;
 
-                    // проверяем, реализует ли данный класс данный интерфейс
-                    if (typeof(T).IsAssignableFrom(type))
+                    // A type that cannot be loaded (e.g. a field of a type from a missing assembly) is
+                    // skipped alone, and the other types of the file are still taken.
+                    try
                     {
-                        try
+                        // проверяем, реализует ли данный класс данный интерфейс
+                        if (typeof(T).IsAssignableFrom(type))
                         {
                             // создаем экземпляр класса
                             T module = (T)Activator.CreateInstance(type);
                             modules.Add(module);
                         }
-                        catch(Exception e)
-                        {
-                            ErrorBus.addError(MessagePriority.MESSAGE_PRIORITY_WARNING, "CModuleEnumerator. Error loading type " + type.ToString() + " from file " + fileName + " Message: " + e.Message);
-                        }
+                    }
+                    catch(Exception e)
+                    {
+                        ErrorBus.addError(MessagePriority.MESSAGE_PRIORITY_WARNING, "CModuleEnumerator. Error loading type " + type.ToString() + " from file " + fileName + " Message: " + e.Message);
                     }
                 }
             }
