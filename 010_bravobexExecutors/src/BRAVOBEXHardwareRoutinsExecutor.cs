@@ -30,11 +30,12 @@ namespace bravobex.Executors
 
             initializeAdapters();
 
-            this.addOperationCode(MELRILIOOperationCodes.OPERATION_ENABLE_HOST);
-			this.addOperationCode(MELRILIOOperationCodes.OPERATION_DISABLE_HOST);
-			this.addOperationCode(MELRILIOOperationCodes.OPERATION_GET_GLOBAL_MONITORING_PERIOD);
-			this.addOperationCode(MELRILIOOperationCodes.OPERATION_CREATE_DEVICE);
-            this.addOperationCode(MELRILIOOperationCodes.OPERATION_GET_DEVICE_BY_UID);
+            this.addOperationCode((int)MELRILIOQueryCode.ENABLE_HOST);
+			this.addOperationCode((int)MELRILIOQueryCode.DISABLE_HOST);
+			this.addOperationCode((int)MELRILIOQueryCode.GET_GLOBAL_PERIOD);
+			this.addOperationCode((int)MELRILIOQueryCode.CREATE_DEVICE);
+            this.addOperationCode((int)MELRILIOQueryCode.GET_DEVICE_BY_UID);
+            this.addOperationCode(QueryKind.WCF_GET_LAST_MESSAGE_TIME_PERIOD);
 
             _message_decoder = new MELRILIOHardwareMessageDecoder();
             _message_decoder.AdaptersOwner = this;
@@ -70,15 +71,15 @@ namespace bravobex.Executors
 		{
 			if (query == null)
 				return;
-			if (query.OperationCode == MELRILIOOperationCodes.OPERATION_ENABLE_HOST)
+			if (query.OperationCode == (int)MELRILIOQueryCode.ENABLE_HOST)
 				enableHost(query);
-			else if (query.OperationCode == MELRILIOOperationCodes.OPERATION_GET_DEVICE_BY_UID)
+			else if (query.OperationCode == (int)MELRILIOQueryCode.GET_DEVICE_BY_UID)
 				getDeviceByUID(query);
-			else if (query.OperationCode == MELRILIOOperationCodes.OPERATION_CREATE_DEVICE)
+			else if (query.OperationCode == (int)MELRILIOQueryCode.CREATE_DEVICE)
 				createDevice(query);
-			else if (query.OperationCode == MELRILIOOperationCodes.OPERATION_GET_GLOBAL_MONITORING_PERIOD)
+			else if (query.OperationCode == (int)MELRILIOQueryCode.GET_GLOBAL_PERIOD || query.OperationCode == QueryKind.WCF_GET_LAST_MESSAGE_TIME_PERIOD)
 				getGlobalPeriod(query);
-			else if (query.OperationCode == MELRILIOOperationCodes.OPERATION_DISABLE_HOST)
+			else if (query.OperationCode == (int)MELRILIOQueryCode.DISABLE_HOST)
 				disableHost(query);
 		}
         #endregion
@@ -123,17 +124,17 @@ namespace bravobex.Executors
 
         private void enableHost(telrara.Executors.IQuery query)
         {
-            string channel_type = query.getParameter<string>(CQueryParameterNames.CHANNEL_TYPE_PNAME);
+            string channel_type = query.getParameter<string>("channel_type");
             if (string.IsNullOrEmpty(channel_type))
             {
-                MessageBus.sendMessage(MELRILIOMessageCodes.MessageHostEnablingError, this);
+                MessageBus.sendMessage((int)MELRILIOMessageCode.HOST_STOPED, this);
                 return;
             }
 
             IHardwareAdapter adapter = getAdapter(channel_type);
             if (adapter == null)
             { 
-                MessageBus.sendMessage(MELRILIOMessageCodes.MessageHostEnablingError, this);
+                MessageBus.sendMessage((int)MELRILIOMessageCode.HOST_STOPED, this);
                 return;
             }
 
@@ -251,23 +252,23 @@ namespace bravobex.Executors
 
         private void getDeviceByUID(telrara.Executors.IQuery query)
         {
-            string uid = query.getParameter<string>(CQueryParameterNames.UID_PNAME);
+            string uid = query.getParameter<string>("uid");
             IModel model = query.Model;
             if (model == null)
                 return;
             IObject device_object = CHardwareHelper.getDeviceByUID(uid, model);
 
-            query.setParameter(CQueryParameterNames.OBJECT_PNAME, device_object);
+            query.setParameter("object", device_object);
         }
 
         private void createDevice(telrara.Executors.IQuery query)
         {
-            int device_group = query.getParameter<int>(CQueryParameterNames.DEVICE_GROUP_PNAME);
-            int device_type = query.getParameter<int>(CQueryParameterNames.DEVICE_TYPE_PNAME);
-            int device_code = query.getParameter<int>(CQueryParameterNames.DEVICE_CODE_PNAME);
-            string uid = query.getParameter<string>(CQueryParameterNames.UID_PNAME);
-            bool add_to_model = query.getParameter<bool>(CQueryParameterNames.ADD_OBJECT_TO_MODEL_PNAME);
-            bool set_parent = query.getParameter<bool>(CQueryParameterNames.TRY_SET_PARENT_PNAME);
+            int device_group = query.getParameter<int>("device_group");
+            int device_type = query.getParameter<int>("device_type");
+            int device_code = query.getParameter<int>("device_code");
+            string uid = query.getParameter<string>("uid");
+            bool add_to_model = query.getParameter<bool>("add_to_model");
+            bool set_parent = query.getParameter<bool>("try_set_parent");
             
             IDeviceHandbookDescription description = CHardwareHelper.getDeviceHandbookDescription(device_group, device_type);
             if (description == null)
@@ -305,7 +306,7 @@ namespace bravobex.Executors
             CHardwareHelper.setDefaultSettings(device);
             if (add_to_model)
                 device.addToPredefinedModel();
-            query.setParameter(CQueryParameterNames.NEW_OBJECT_PNAME, created_object);
+            query.setParameter("new_object", created_object);
         }
 
         private void getGlobalPeriod(IQuery query)
@@ -314,23 +315,23 @@ namespace bravobex.Executors
             IMonitoringObject monitoring = query.Model.getFirstObject<IMonitoringObject>() as IMonitoringObject;
             if (monitoring != null)
                 global_period = monitoring.Period;
-            query.setParameter(CQueryParameterNames.PERIOD_PNAME, global_period);
+            query.setParameter("period", global_period);
 
             IMMEProjectSettings settings = query.Model.getFirstObject<IMMEProjectSettings>() as IMMEProjectSettings;
             TimeSpan base_time = new TimeSpan(0, 0, 0);
             if (settings != null)
                 base_time = settings.BaseTime;
-            query.setParameter(CQueryParameterNames.BASETIME_PNAME, base_time);
+            query.setParameter("base_time", base_time);
 
             int zigbee_timeout = 30;
             if(settings != null)
                 zigbee_timeout = settings.ZigBeeActivityTimeout;
-            query.setParameter(CQueryParameterNames.ZIGBEE_TIMEOUT_PNAME, zigbee_timeout);
+            query.setParameter("zigbee_timeout", zigbee_timeout);
         }
 
         private void disableHost(telrara.Executors.IQuery query)
         {
-            string channel_type = query.getParameter<string>(CQueryParameterNames.CHANNEL_TYPE_PNAME);
+            string channel_type = query.getParameter<string>("channel_type");
             if (string.IsNullOrEmpty(channel_type))
                 return;
 
@@ -338,7 +339,7 @@ namespace bravobex.Executors
             if (adapter == null)
                 return;
             adapter.disableHost();
-            CHardwareEventSender.sendNewHardwareEvent(MELRILIOEventCodes.SoftwarePassEventOccured, "SoftwareHost", "Host stoped");
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.HOST_STOPPED, "SoftwareHost", "Host stoped");
         }
 
         private IHardwareMessageProtocol getProtocol(string protocol_name)

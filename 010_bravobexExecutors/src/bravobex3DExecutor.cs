@@ -26,9 +26,9 @@ namespace bravobex.Executors
         {
             base.initialize();
             //---
-            addOperationCode((int)ExecutorEnum.UPDATE_3D_MESHES);
-            addOperationCode((int)ExecutorEnum.HIDE_UNUSED_MESHES);
-            addOperationCode((int)ExecutorEnum.HIDE_ALL_MESHES);
+            addOperationCode((int)bravobex.Info.BRAVOBEXQueryCode.UPDATE_3D_MESHES);
+            addOperationCode((int)bravobex.Info.BRAVOBEXQueryCode.HIDE_UNUSED_MESHES);
+            addOperationCode((int)bravobex.Info.BRAVOBEXQueryCode.HIDE_ALL_MESHES);
         }
 
         public override bool isCreatable()
@@ -41,17 +41,17 @@ namespace bravobex.Executors
             if (query == null) return;
             switch(query.OperationCode)
             {
-                case (int)ExecutorEnum.UPDATE_3D_MESHES:
+                case (int)bravobex.Info.BRAVOBEXQueryCode.UPDATE_3D_MESHES:
                     {
                         update3DMeshes(query);
                         break;
                     }
-                case (int)ExecutorEnum.HIDE_UNUSED_MESHES:
+                case (int)bravobex.Info.BRAVOBEXQueryCode.HIDE_UNUSED_MESHES:
                     {
                         hideUnusedMeshes(query);
                         break;
                     }
-                case (int)ExecutorEnum.HIDE_ALL_MESHES:
+                case (int)bravobex.Info.BRAVOBEXQueryCode.HIDE_ALL_MESHES:
                     {
                         hideAllMeshes(query);
                         break;
@@ -76,7 +76,7 @@ namespace bravobex.Executors
             updateMeshObjects(manager, group3d, createIfNoExists);
             //--
            
-            MessageBus.sendMessage((int)ExecutorEnum.MODEL_UPDATE_FORM, null);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace bravobex.Executors
                 }
                 // The mesh is created through the bus, so a null result leaves the model unlinked
                 // and the next check returns.
-                CQuery query = new CQuery((int)ObjectEnum.CREATE_OBJECT, "ClassName", "bravobex3DModelMesh");
+                CQuery query = new CQuery((int)telrara.Info.QueryCode.CREATE_OBJECT, "ClassName", "bravobex3DModelMesh");
                 MessageBus.sendQuery(query);
                 mesh = query.getParameter<I3DModelMesh>("Object", null);
                 
@@ -149,11 +149,11 @@ namespace bravobex.Executors
                 }    
             }
             // The dialog is suppressed so the hide is applied without asking the user.
-            CQuery qr = new CQuery((int)ChartEnum.CREATE_HIDE_OBJECT_QUERY);
+            CQuery qr = new CQuery((int)telrara.Info.QueryCode.DELETE_OBJECT);
             qr.setParameter("Objects", hiddenObjects);
             qr.setParameter("IsShowQueryDialog", false);
             MessageBus.sendQuery(qr);
-            MessageBus.sendMessage((int)ExecutorEnum.MODEL_UPDATE_FORM, null);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, null);
         }
         public void hideAllMeshes(IQuery query)
         {
@@ -169,7 +169,7 @@ namespace bravobex.Executors
             }
   
             // Unlike hideUnusedMeshes, no form update message follows this hide request.
-            CQuery qr = new CQuery((int)ChartEnum.CREATE_HIDE_OBJECT_QUERY);
+            CQuery qr = new CQuery((int)telrara.Info.QueryCode.DELETE_OBJECT);
             qr.setParameter("Objects", hiddenObjects);
             qr.setParameter("IsShowQueryDialog", false);
             MessageBus.sendQuery(qr);

@@ -6,11 +6,11 @@ using telrara.Executors;
 using telrara.Buses;
 using telrara.Data;
 using telrara.Objects;
-using telrara.GraphicObjects;
 using telrara.Utils;
-using bravobex.GraphicObjects;
 using bravobex.Objects;
 using bravobex.Adapters;
+using IDataRecord = telrara.Data.IDataRecord;
+using ISensor = bravobex.Objects.ISensor;
 
 namespace bravobex.Executors
 {

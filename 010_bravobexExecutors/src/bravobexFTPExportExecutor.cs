@@ -23,7 +23,7 @@ namespace bravobex.Executors
         {
             base.initialize();
             //---
-            addOperationCode((int)ExecutorEnum.EXPORT_STRUCTURE_FTP);
+            addOperationCode((int)bravobex.Info.BRAVOBEXQueryCode.EXPORT_STRUCTURE_TO_FTP);
         }
 
         public override bool isCreatable()
@@ -37,7 +37,7 @@ namespace bravobex.Executors
             int opCode = query.OperationCode;
             switch (opCode)
             {
-                case (int)ExecutorEnum.EXPORT_STRUCTURE_FTP:
+                case (int)bravobex.Info.BRAVOBEXQueryCode.EXPORT_STRUCTURE_TO_FTP:
                     {
                         exportStructureToFtp(query);
                         break;
@@ -167,14 +167,14 @@ namespace bravobex.Executors
                         //----
                         FTPHelper.uploadFile(ftpconnection.Url, ftpconnection.UserName, ftpconnection.Password, filename, ms);
                         message = registrator.getName()+". Сохранение файла топологии для ftp://"+registrator.IPAddress+" Файл "+filename+" сохранен.";
-                        MessageBus.sendMessage((int)ExecutorEnum.APPEND_LOG_MESSAGE, message);
+                        MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
                     }
                 }
             }
             catch(Exception e)
             {
                 message = registrator.getName() + ". Ошибка FTP: " + e.Message;
-                MessageBus.sendMessage((int)ExecutorEnum.APPEND_LOG_MESSAGE, message);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
             }
         }
 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Threading;
 using telrara.Buses;
 using telrara.Executors;
-using telrara.GUIInfo;
 using telrara.Objects;
 using bravobex.Adapters;
 
@@ -17,14 +16,14 @@ namespace bravobex.Executors
 		public override void initialize()
 		{
 			base.initialize();
-			this.addOperationCode(MELRILIOOperationCodes.OPERATION_AUTORIZE_DEVICE);
+			this.addOperationCode((int)MELRILIOQueryCode.AUTORIZE_DEVICE);
 		}
 
 		public override void execute(IQuery query)
 		{
 			if (query == null)
 				return;
-			if (query.OperationCode == MELRILIOOperationCodes.OPERATION_AUTORIZE_DEVICE)
+			if (query.OperationCode == (int)MELRILIOQueryCode.AUTORIZE_DEVICE)
 				autorizeDevice(query);
 		}
 		public override bool isCreatable()
@@ -33,10 +32,10 @@ namespace bravobex.Executors
 		}
 		private void autorizeDevice(IQuery query)
 		{
-			string uid = query.getParameter<string>(CQueryParameterNames.UID_PNAME);
+			string uid = query.getParameter<string>("uid");
 			if(string.IsNullOrEmpty(uid))
 			{
-				query.setParameter(CQueryParameterNames.AUTORIZATION_RESULT_PNAME, false);
+				query.setParameter("autorization_result", false);
 				return;
 			}
 			bool authorized = false;
@@ -49,14 +48,14 @@ namespace bravobex.Executors
 			{
 				authorized = autorizeNewDevice(query);
 			}
-			query.setParameter(CQueryParameterNames.AUTORIZATION_RESULT_PNAME, authorized);
+			query.setParameter("autorization_result", authorized);
 		}
 
 		private bool autorizeExistingDevice(IQuery query, IObject device_object)
 		{
 			if (device_object == null)
 				return false;
-            if (query.isParameterExists(CQueryParameterNames.HOST_OBJECT_PNAME))
+            if (query.isParameterExists("host_object"))
 			{
 				return true;
 			}
@@ -74,12 +73,12 @@ namespace bravobex.Executors
 
 		private bool autorizeNewDevice(IQuery query)
 		{
-			MELRILIOAutorizationType autorization_type = MELRILIOAutorizationType.NonAutorization;
+			MELRILIOAutorizationType autorization_type = MELRILIOAutorizationType.AUTORIZATION_DISABLED;
 
-            if (query.isParameterExists(CQueryParameterNames.HOST_OBJECT_PNAME))
+            if (query.isParameterExists("host_object"))
 			{
-                if (query.getParameter<object>(CQueryParameterNames.HOST_OBJECT_PNAME) == null)
-					autorization_type = MELRILIOAutorizationType.ManualAutorization;
+                if (query.getParameter<object>("host_object") == null)
+					autorization_type = MELRILIOAutorizationType.AUTORIZATION_ALL;
 			}
 			else
 			{
@@ -89,14 +88,14 @@ namespace bravobex.Executors
 				autorization_type = host.AuthorizationType;
 			}
 
-            if (autorization_type == MELRILIOAutorizationType.NonAutorization)
+            if (autorization_type == MELRILIOAutorizationType.AUTORIZATION_DISABLED)
                 return false;
 
-            string uid = query.getParameter<string>(CQueryParameterNames.UID_PNAME);
-            string serial_number = query.getParameter<string>(CQueryParameterNames.SERIAL_NUMBER_PNAME);
-            string device_group_text = query.getParameter<string>(CQueryParameterNames.DEVICE_GROUP_PNAME);
-            string device_type_text = query.getParameter<string>(CQueryParameterNames.DEVICE_TYPE_PNAME);
-            string device_code_text = query.getParameter<string>(CQueryParameterNames.DEVICE_CODE_PNAME);
+            string uid = query.getParameter<string>("uid");
+            string serial_number = query.getParameter<string>("serial_number");
+            string device_group_text = query.getParameter<string>("device_group");
+            string device_type_text = query.getParameter<string>("device_type");
+            string device_code_text = query.getParameter<string>("device_code");
 
             string device_name = string.Empty;
             try
@@ -113,10 +112,10 @@ namespace bravobex.Executors
 
             }
 
-			if (autorization_type == MELRILIOAutorizationType.ManualAutorization)
+			if (autorization_type == MELRILIOAutorizationType.AUTORIZATION_ALL)
 			{
-                ParameterBus.setParameter(EParameters.StatusMessage, LocalizerBus.getL("AutorizationRequest") + ": "+ (uid));
-                MessageBus.sendMessage(telrara.Common.CMessageCodes.MessageHostPlaySound, this);
+                ParameterBus.setParameter("status_message", LocalizerBus.getL("AutorizationRequest") + ": "+ (uid));
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_STATUS_MESSAGE, this);
                 return true;
 			}
 			return false;

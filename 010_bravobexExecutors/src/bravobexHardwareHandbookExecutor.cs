@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using telrara.Executors;
 using telrara.Buses;
-using telrara.SQLite;
-using telrara.Developers.DataMarkers;
-using telrara.Developers.ValueTypes;
 using bravobex.Adapters;
 
 namespace bravobex.Executors

@@ -36,12 +36,12 @@ namespace bravobex.Executors
         public override void initialize()
         {
             base.initialize();
-            addOperationCode(bravobexOperationCodes.StartSoftwareHostOperationCode);
-            addOperationCode(bravobexOperationCodes.StopSoftwareHostOperationCode);
+            addOperationCode((int)MELRILIOQueryCode.START_HOST);
+            addOperationCode((int)MELRILIOQueryCode.STOP_HOST);
 
-            MessageBus.subscribeToMessage(telraraMessage.OnPanStateChange, OnChangePanState);
-            MessageBus.subscribeToMessage(telraraMessage.ProjectOpenFinished, OnProjectOpenFinished);
-            MessageBus.subscribeToMessage(telraraMessage.NewProject, OnNewProject);
+            MessageBus.subscribeToMessage((int)MELRILIOMessageCode.PAN_STATE_CHANGED, OnChangePanState);
+            MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.PROJECT_OPEN_FINISHED, OnProjectOpenFinished);
+            MessageBus.subscribeToMessage((int)telrara.Info.MessageCode.NEW_PROJECT, OnNewProject);
         }
 
         public override bool isCreatable()
@@ -58,11 +58,11 @@ namespace bravobex.Executors
 
             switch (op_code)
             {
-                case bravobexOperationCodes.StartSoftwareHostOperationCode:
+                case (int)MELRILIOQueryCode.START_HOST:
                     startHost(query);
                     break;
 
-                case bravobexOperationCodes.StopSoftwareHostOperationCode:
+                case (int)MELRILIOQueryCode.STOP_HOST:
                     stopHost(query);
                     break;
 
@@ -78,7 +78,7 @@ namespace bravobex.Executors
         private void OnProjectOpenFinished(object args)
         {
             // сначала отключим пан
-            IQuery q = new CQuery(bravobexOperationCodes.StopSoftwareHostOperationCode);
+            IQuery q = new CQuery((int)MELRILIOQueryCode.STOP_HOST);
             q.setParameter("channel_type", "ZIGBee");
             stopHost(q);
 
@@ -87,7 +87,7 @@ namespace bravobex.Executors
             // иначе создается при старте
             if (host != null && host.IsAutoCreatePan == true)
             {
-                q = new CQuery(bravobexOperationCodes.StartSoftwareHostOperationCode);
+                q = new CQuery((int)MELRILIOQueryCode.START_HOST);
                 q.setParameter("channel_type", "ZIGBee");
                 startHost(q);
             }
@@ -100,7 +100,7 @@ namespace bravobex.Executors
         private void OnNewProject(object args)
         {
             // при создании нового проекта отключим пан
-            IQuery q = new CQuery(bravobexOperationCodes.StopSoftwareHostOperationCode);
+            IQuery q = new CQuery((int)MELRILIOQueryCode.STOP_HOST);
             q.setParameter("channel_type", "ZIGBee");
             stopHost(q);
         }
@@ -132,9 +132,9 @@ namespace bravobex.Executors
                 _channel_type = query.getParameter<string>("channel_type");
 
             // отправим запрос интерфейсу, чтобы отключил модем
-            IQuery q2 = new CQuery(bravobexOperationCodes.StopHardwareInterfaceOperationCode);
+            IQuery q2 = new CQuery((int)MELRILIOQueryCode.DISABLE_HOST);
             q2.setParameter("channel_type", _channel_type);
-            MessageBus.sendMessage(telraraBusesMessages.Single, q2);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, q2);
         }
 
         /// <summary>
@@ -173,14 +173,14 @@ namespace bravobex.Executors
         private bool enableZigBeeHost()
         {
             string message = LocalizerBus.getL("AdapterFoundingStarted");
-            CHardwareEventSender.sendNewHardwareEvent(bravobexHardwareInterfaceMessages.AdapterFoundingStartedMessage, "SoftwareHost", message);
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.FINDING_ADAPTER_STARTED, "SoftwareHost", message);
             ParameterBus.setParameter("status_message", message);
-            MessageBus.sendMessage(telraraMessage.RefreshInformationPanel, this);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_STATUS_MESSAGE, this);
 
             // No parameters are set before sending. Whatever answers the find request fills in
             // "port_name" and possibly "adapter_id".
-            IQuery q_find = new CQuery(bravobexOperationCodes.FindSoftwareHostOperationCode);
-            MessageBus.sendMessage(telraraBusesMessages.Single, q_find);
+            IQuery q_find = new CQuery((int)MELRILIOQueryCode.FIND_ZIGBEE_ADAPTER);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, q_find);
 
             string port_name = "";
             if (q_find.isParameterExists("port_name"))
@@ -194,9 +194,9 @@ namespace bravobex.Executors
             {
                 // не найден пан, если надо - пытаемся снова через таймер
                 message = LocalizerBus.getL("AdapterFoundingError");
-                CHardwareEventSender.sendNewHardwareEvent(bravobexHardwareInterfaceMessages.AdapterFoundingErrorMessage, "SoftwareHost", message);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.FINDING_ADAPTER_FALTURE, "SoftwareHost", message);
                 ParameterBus.setParameter("status_message", message);
-                MessageBus.sendMessage(telraraMessage.RefreshInformationPanel, this);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_STATUS_MESSAGE, this);
 
                 // On failure the retry timer is armed and false returned. The timer keeps firing
                 // every interval until a start succeeds or a stop disables it.
@@ -208,32 +208,34 @@ namespace bravobex.Executors
                 // adapter_id is passed but not used by the lookup; the first ISoftwareHost in the
                 // model is returned, or null when the model is null.
                 IObject host = findSoftwareHost(_model, adapter_id);
+                ParameterBus.setParameter("SoftwareHost", host);
 
                 message = LocalizerBus.getL("ZigBeeAdapterFound") + " ";
-                CHardwareEventSender.sendNewHardwareEvent(bravobexHardwareInterfaceMessages.AdapterFoundMessage, host, message + port_name);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.FINDING_ADAPTER_SUCCESS, host, message + port_name);
 
                 // сохраним имя порта, чтобы дальше использовать в ситуациях когда пойдет обмен по некольким СОМ-портам,
                 // например - Модем в режиме программирования, или доступ к таблице нескольких модемов
-                ParameterBus.setParameter("ZigBeeModemComPortName", port_name);
+                ConfigBus.setParameter("ZigBeeModemComPortName", port_name);
+                MessageBus.sendMessage((int)MELRILIOMessageCode.COM_PORT_SETTINGS_CHANGED, this);
 
                 message = LocalizerBus.getL("CreatingPan");
-                CHardwareEventSender.sendNewHardwareEvent(bravobexHardwareInterfaceMessages.CreatingPanMessage, host, message);
-                MessageBus.sendMessage(bravobexBusesMessages.ShowErrorSoftwareHostWindow, this);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.PAN_CREATING_STARTED, host, message);
+                MessageBus.sendMessage((int)bravobex.Info.BRAVOBEXMessageCode.SHOW_HARDWARE_MESSAGE_LOG, this);
 
                 // A program process with Timeout 30 is registered with the text "creating PAN" so
                 // the UI shows progress while the hardware interface brings the network up.
                 IProcess process = new CProgramProcess();
                 process.Timeout = 30;
                 process.Text = message;
-                MessageBus.sendMessage(telraraBusesMessages.AddProcess, process);
+                MessageBus.sendMessage((int)MELRILIOMessageCode.NEW_PROCESS, process);
 
                 ParameterBus.setParameter("status_message", message);
-                MessageBus.sendMessage(telraraMessage.RefreshInformationPanel, this);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_STATUS_MESSAGE, this);
 
                 // запускаем пан
-                q_find = new CQuery(bravobexOperationCodes.StartHardwareInterfaceOperationCode);
+                q_find = new CQuery((int)MELRILIOQueryCode.ENABLE_HOST);
                 q_find.setParameter("channel_type", "ZIGBee");
-                MessageBus.sendMessage(telraraBusesMessages.Single, q_find);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, q_find);
             }
 
             // true means only that the adapter was found and a start was requested, not that the
@@ -285,8 +287,8 @@ namespace bravobex.Executors
         {
             string pan_status = "";
             CPANDescriptor pan_descriptor = null;
-            if (ParameterBus.isParameterExists(bravobexParameters.PANDesriptorParameter))
-                pan_descriptor = ParameterBus.getParameter<CPANDescriptor>(bravobexParameters.PANDesriptorParameter);
+            if (ParameterBus.isParameterExists("pan_descriptor"))
+                pan_descriptor = ParameterBus.getParameter<CPANDescriptor>("pan_descriptor");
 
             if (pan_descriptor == null)
             {
@@ -306,7 +308,7 @@ namespace bravobex.Executors
             // The object update is sent only when the host is the selected object, so the property
             // view reflects the new state.
             if (_model.Cursor.Object is ISoftwareHost)
-                MessageBus.sendMessage(telraraMessage.UpdateObject, _model.Cursor.Object);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_PROPERTY_VIEW, _model.Cursor.Object);
         }
     }
 }

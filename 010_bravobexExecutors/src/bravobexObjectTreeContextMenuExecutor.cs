@@ -11,6 +11,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
+using ISensor = bravobex.Objects.ISensor;
 
 namespace bravobex.Executors
 {
@@ -27,7 +28,7 @@ namespace bravobex.Executors
         {
             base.initialize();
 
-            addOperationCode(telraraOperationCodes.CreateObjectTreeContextMenuOperationCode);
+            addOperationCode((int)bravobex.Info.BRAVOBEXQueryCode.CREATE_OBJECT_TREE_CONTEXT_MENU);
         }
 
         public override bool isCreatable()
@@ -44,7 +45,7 @@ namespace bravobex.Executors
 
             switch (op_code)
             {
-                case telraraOperationCodes.CreateObjectTreeContextMenuOperationCode:
+                case (int)bravobex.Info.BRAVOBEXQueryCode.CREATE_OBJECT_TREE_CONTEXT_MENU:
                     createObjectTreeContextMenu(query);
                     break;
 
@@ -67,7 +68,7 @@ namespace bravobex.Executors
             // stale items from the last open.
             menu.Items.Clear();
 
-           if (ParameterBus.getParameter<bool>(telraraParameters.IsFileLockedParameter, false))
+           if (ParameterBus.getParameter<bool>("IsFileLocked", false))
                 return;
 
             IObject current_object = _model.Cursor.Object;
@@ -135,8 +136,8 @@ namespace bravobex.Executors
             // The Stop/Start choice follows the same PAN descriptor parameter that
             // OnChangePanState uses: a non-null descriptor means the PAN is running.
             CPANDescriptor pan_desriptor = null;
-            if (ParameterBus.isParameterExists(bravobexParameters.PANDesriptorParameter))
-                pan_desriptor = ParameterBus.getParameter<CPANDescriptor>(bravobexParameters.PANDesriptorParameter);
+            if (ParameterBus.isParameterExists("pan_descriptor"))
+                pan_desriptor = ParameterBus.getParameter<CPANDescriptor>("pan_descriptor");
 
             if (pan_desriptor != null)
                 addMenuItem(menu, "StopZigBeeHost", onStopZigBeeHost);
@@ -224,7 +225,7 @@ namespace bravobex.Executors
             if (current_object != null)
             {
                 current_object.IsInEditMode = false;
-                MessageBus.sendMessage(telraraMessage.UpdateObject, current_object);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_PROPERTY_VIEW, current_object);
             }
         }
 
@@ -234,7 +235,7 @@ namespace bravobex.Executors
             if (current_object != null)
             {
                 current_object.IsInEditMode = true;
-                MessageBus.sendMessage(telraraMessage.UpdateObject, current_object);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_PROPERTY_VIEW, current_object);
             }
         }
 
@@ -244,12 +245,12 @@ namespace bravobex.Executors
         /// </summary>
         private void onRemoveData(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.RemoveDataInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexRemoveDataInstrument");
         }
 
         private void onImportDataForSensor(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.ImportDataForSensorInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexImportDataForSensorInstrument");
         }
 
         private void onExportTopology(object sender, RoutedEventArgs e)
@@ -257,7 +258,7 @@ namespace bravobex.Executors
             // The cast yields null when the selection is an IRegistratorManager, which also offers
             // this item; the export query then carries a null "Registrator".
             IRegistrator registrator = _model.Cursor.Object as IRegistrator;
-            IQuery q_export_topology = new CQuery(bravobexOperationCodes.ExportRegistratorTopolodyOperationCode, "Registrator", registrator);
+            IQuery q_export_topology = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.EXPORT_STRUCTURE_TO_FTP, "Registrator", registrator);
             MessageBus.sendQuery(q_export_topology);
         }
 
@@ -322,7 +323,7 @@ namespace bravobex.Executors
                 return;
 
             convertor.addDataSource(obj);
-            MessageBus.sendMessage(telraraMessage.RefreshTree);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, null);
         }
 
         private void onAddObjectToMeshClick(object sender, RoutedEventArgs e)
@@ -341,7 +342,7 @@ namespace bravobex.Executors
                 return;
 
             mesh.addDataSource(obj);
-            MessageBus.sendMessage(telraraMessage.RefreshTree);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, null);
         }
 
         /// <summary>
@@ -366,90 +367,90 @@ namespace bravobex.Executors
             IFindFilter filter = new CFindFilter("sensors", source.getDataSourceID());
             filter.DestinationID = current_object.getDataSourceID();
 
-            MessageBus.sendQuery(new CQuery(telraraOperationCodes.MeasureCopyDataFromOperationCode, "Filter", filter));
-            MessageBus.sendMessage(telraraBusesMessages.WaitForProcesses);
+            MessageBus.sendQuery(new CQuery((int)telrara.Info.QueryCode.COPY_RECORDS, "Filter", filter));
+            MessageBus.sendMessage((int)MELRILIOMessageCode.LONG_OPERATION_FINISHED, null);
         }
 
         private void onUpdateMeshes(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.UpdateMeshesInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexUpdateMeshesInstrument");
         }
 
         private void onHideUnusedMeshes(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery(bravobexOperationCodes.HideUnusedMeshesOperationCode);
+            MessageBus.sendQuery((int)bravobex.Info.BRAVOBEXQueryCode.HIDE_UNUSED_MESHES);
         }
 
         private void onAddRegistrator(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.AddRegistratorInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexAddRegistratorInstrument");
         }
 
         private void onAddIglaDatalogger(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.AddIglaDataloggerInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexAddIglaDataloggerInstrument");
         }
 
         private void onImportData(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.ImportDataInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexImportDataInstrument");
         }
 
         private void onImportDataFTP(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.ImportFTPDataInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexImportFTPDataInstrument");
         }
 
         private void onSetTime(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.SetTimeInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexSetTimeInstrument");
         }
 
         private void onAddPolynom(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.AddPolynomConvertorInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexAddPolynomConvertorInstrument");
         }
 
         private void onAddFormula(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.AddConvertorInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexAddConvertorInstrument");
         }
 
         private void onAddDeformation(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.AddDeformationConvertorInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexAddDeformationConvertorInstrument");
         }
 
         private void onAddTension(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.AddTensionConvertorInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexAddTensionConvertorInstrument");
         }
 
         private void onAddDistance(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, bravobexAppPrograms.AddDistanceConvertorInstrument);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexAddDistanceConvertorInstrument");
         }
 
         private void onStartZigBeeHost(object sender, RoutedEventArgs e)
         {
             // The host is started and stopped through instruments named by string, not through the
             // executor's operation codes directly.
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, "bravobexStartHostInstrument");
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexStartHostInstrument");
         }
 
         private void onStopZigBeeHost(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, "bravobexStopHostInstrument");
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.EXECUTE_INSTRUMENT_FUNCTION, "bravobexStopHostInstrument");
         }
 
         private void onComPortLog(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraMessage.ShowCommunicationLogWindow);
+            MessageBus.sendMessage((int)bravobex.Info.BRAVOBEXMessageCode.SHOW_COM_PORT_LOG, null);
         }
 
         private void onHardwareMessagesLog(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraMessage.ShowNewHardwareEventsWindow);
+            MessageBus.sendMessage((int)bravobex.Info.BRAVOBEXMessageCode.SHOW_HARDWARE_MESSAGE_LOG, null);
         }
 
         /// <summary>
@@ -483,11 +484,15 @@ namespace bravobex.Executors
         }
 
         /// <summary>
-        /// The Tag set above is not read; the delete instrument works on the current selection.
+        /// The Tag set above is not read; the current selection goes to the delete executor
+        /// (query 12), which asks first and then moves the cursor to what remains.
         /// </summary>
         private void onDeleteItemClick(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendMessage(telraraBusesMessages.RunProgram, "telraraDeleteObjectInstrument");
+            IQuery query = new CQuery((int)telrara.Info.QueryCode.DELETE_OBJECT, "Object", _model.Cursor.Object);
+            query.setParameter("IsShowQueryDialog", true);
+            query.setParameter("IsChangeCursorAfterDeleting", true);
+            MessageBus.sendQuery(query);
         }
 
         /// <summary>

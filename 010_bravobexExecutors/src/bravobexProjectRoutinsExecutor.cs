@@ -6,7 +6,6 @@ using telrara.Buses;
 using telrara.Objects;
 using telrara.Utils;
 using telrara.Data;
-using telrara.GraphicObjects;
 
 namespace bravobex.Executors
 {

@@ -11,6 +11,9 @@ using System.Timers;
 using bravobex.Adapters;
 using bravobex.Objects;
 using telrara.Buses;
+using IDataRecord = telrara.Data.IDataRecord;
+using CDataRecord = telrara.Data.CDataRecord;
+using ISensor = bravobex.Objects.ISensor;
 
 namespace bravobex.Executors
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using telrara;
 using telrara.Buses;
 using telrara.Executors;
-using telrara.Executors.BaseRoutins;
 using bravobex.Adapters;
-using bravobex.Exceptions;
 
 namespace bravobex.Executors
 {
@@ -21,13 +19,16 @@ namespace bravobex.Executors
         private IParameterDescriptorListContainer _sensor_types = null;
 
         /// <summary>
-        /// Only 2304 is registered here, yet execute also answers 2055, 2056, 2090 and 2197; those
-        /// reach this executor only through whatever routing the base class sets up for them.
+        /// Registers every code execute answers: 2304, 2055, 2056, 2090 and 2197.
         /// </summary>
         public override void initialize()
         {
             base.initialize();
             addOperationCode(2304);
+            addOperationCode(2055);
+            addOperationCode(2056);
+            addOperationCode(2090);
+            addOperationCode(2197);
             // The container must exist before createStandartSensorTypes runs, because every type
             // is added to it.
             _sensor_types = new CParameterDescriptorListContainer();

@@ -79,7 +79,7 @@ namespace bravobex.Instruments
 
       query.setParameter("DataSourceID", dataSourceIDs);
 
-      query.setParameter("IsCheckUnique", true);
+      query.setParameter("IsCheckMeasureTime", true);
 
       MessageBus.sendQuery(query);
 

@@ -85,7 +85,7 @@ namespace bravobex.Instruments
 
         query.setParameter("FileNames", fileNames);
         query.setParameter("FileName", path);
-        query.setParameter("IsCheckUnique", true);
+        query.setParameter("IsCheckMeasureTime", true);
 
         MessageBus.sendQuery(query);
 

@@ -86,9 +86,8 @@ namespace bravobex.Instruments
       query.setParameter("Registrator", registrator);
       query.setParameter("FileNames", fileNames);
 
-      // Unlike the single-file import, this also asks for measure times to be checked.
+      // Like the single-file import, this asks for measure times to be checked.
       query.setParameter("IsCheckMeasureTime", true);
-      query.setParameter("IsCheckUnique", true);
 
 
 
