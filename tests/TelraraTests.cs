@@ -71,21 +71,6 @@ namespace tests
 
     public class TelraraTests
     {
-        private static readonly CModel _routingModel = new CModel();
-        private static readonly Lazy<CQueryController> _queryController = new Lazy<CQueryController>(() =>
-        {
-            // A folder holding only this assembly, so the plug-ins of other projects built beside the
-            // tests are not loaded here.
-            string folder = Path.Combine(Path.GetTempPath(), "telrara-executors-" + Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
-            File.Copy(typeof(TelraraTests).Assembly.Location, Path.Combine(folder, "tests.dll"));
-            CQueryController.addModuleFolder(folder);
-            ParameterBus.setParameter("Model", _routingModel);
-            var controller = new CQueryController();
-            controller.initialize();
-            return controller;
-        });
-
         private static TelraraTestObject createObject(CModel model)
         {
             var obj = new TelraraTestObject();
@@ -110,20 +95,20 @@ namespace tests
         [Fact]
         public void QuerySentOnBusIsRedirectedToTargetCodeAndGetsModel()
         {
-            var unused = _queryController.Value;
+            var model = TelraraQueryHost.Model;
             var query = new CQuery(9001, "Value", 1);
 
             MessageBus.sendQuery(query);
 
             Assert.Equal(9002, query.getParameter<int>("ExecutedCode", 0));
             Assert.Equal(9002, query.OperationCode);
-            Assert.Same(_routingModel, query.getParameter<IModel>("ExecutedModel", null));
+            Assert.Same(model, query.getParameter<IModel>("ExecutedModel", null));
         }
 
         [Fact]
         public void QueryWithoutExecutorIsNotExecuted()
         {
-            var unused = _queryController.Value;
+            var model = TelraraQueryHost.Model;
             var query = new CQuery(9100);
 
             MessageBus.sendQuery(query);
