@@ -1,6 +1,8 @@
 using telrara.Objects;
 using System.Windows.Media.Media3D;
 using telrara.Buses;
+using telrara.Info;
+using bravobex.Info;
 
 namespace bravobex.Objects
 {
@@ -145,11 +147,11 @@ namespace bravobex.Objects
             CameraLookDirection = new Vector3D(double.NaN, double.NaN, double.NaN);
             CameraPosition = new Point3D(double.NaN, double.NaN, double.NaN);
 
-            // After the reset, the group box, the items list and the viewport items are told to
-            // refresh, in that order.
-            MessageBus.sendQuery(Query.UpdateGroupBoxModelFileName);
-            MessageBus.sendMessage(Message.ItemsListChanged, null);
-            MessageBus.sendQuery(Query.UpdateItemsManagerForViewport);
+            // After the reset, the 3D view (settings changed), the object tree and the model's
+            // meshes are told to refresh, in that order.
+            MessageBus.sendMessage((int)BRAVOBEXMessageCode.VIEW_3D_SETTINGS_CHANGED, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_TREE_VIEW, null);
+            MessageBus.sendQuery((int)BRAVOBEXQueryCode.UPDATE_3D_MESHES);
         }
 
         public override bool isCreatable()

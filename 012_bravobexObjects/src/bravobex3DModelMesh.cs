@@ -1,8 +1,9 @@
 using telrara.Buses;
 using telrara.Common;
+using telrara.Data;
 using telrara.Executors;
+using telrara.Info;
 using telrara.Objects;
-using bravobex.Sensors;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,7 +58,7 @@ namespace bravobex.Objects
             // second one being added.
             if (descs.Count == 0)
             {
-                CQuery createDataSourceQuery = new CQuery(((int)QRY.SESSION_CREATE_OBJECT_DESCRIPTION), "ClassName", ("bravobexDataSource"));
+                CQuery createDataSourceQuery = new CQuery(((int)QueryCode.CREATE_OBJECT), "ClassName", ("bravobexDataSource"));
                 MessageBus.sendQuery(createDataSourceQuery);
                 dsDesc = createDataSourceQuery.getParameter<IDataSource>("Object", null);
             }

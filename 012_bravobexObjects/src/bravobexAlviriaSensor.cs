@@ -5,6 +5,7 @@ using telrara.Buses;
 using bravobex.Adapters;
 using telrara.Executors;
 using telrara.Data;
+using telrara.Info;
 
 namespace bravobex.Objects
 {
@@ -104,7 +105,7 @@ namespace bravobex.Objects
         /// </summary>
         private void onZoneChanged(object args)
         {
-            MessageBus.sendMessage(Message.DataChanged, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         public override bool isCreatable()
@@ -117,14 +118,15 @@ namespace bravobex.Objects
         }
         /// <summary>
         /// Before the sensor is removed, its stored records in the "sensors" section are deleted by
-        /// its own ID. Without this step, data with no owning sensor would remain.
+        /// its data source ID (the device uid the records are stored under). Without this step,
+        /// data with no owning sensor would remain.
         /// </summary>
         public override void beforeRemove(List<IObject> removingObjects)
         {
             base.beforeRemove(removingObjects);
 
-            CFindFilter filter = new CFindFilter("sensors", getId());
-            CQuery query = new CQuery((int)Query.RemoveDataItems);
+            CFindFilter filter = new CFindFilter("sensors", getDataSourceID());
+            CQuery query = new CQuery((int)QueryCode.REMOVE_RECORDS);
             query.setParameter("Filter", filter);
             MessageBus.sendQuery(query);
         }

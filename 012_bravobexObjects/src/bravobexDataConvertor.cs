@@ -2,11 +2,9 @@ using telrara.Buses;
 using telrara.Common;
 using telrara.Data;
 using telrara.Executors;
+using telrara.Info;
 using telrara.Objects;
-using bravobex.DataConvertor;
-using bravobex.DataSource;
-using bravobex.Sensors;
-using LuaInterface;
+using NLua;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -134,7 +132,7 @@ namespace bravobex.Objects
         {
             // The message carries no payload, so the recalculation is session-wide rather than
             // limited to this object.
-            MessageBus.sendMessage((int)MSG.SESSION_RECULC_DATA, null);
+            MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
         }
         //===============================================
         public override bool isCreatable()
@@ -159,7 +157,7 @@ namespace bravobex.Objects
             if (dsDesc != null)
                 return;
 
-            CQuery createDataSourceQuery = new CQuery(((int)QRY.SESSION_CREATE_OBJECT_DESCRIPTION), "ClassName", ("bravobexDataSource"));
+            CQuery createDataSourceQuery = new CQuery(((int)QueryCode.CREATE_OBJECT), "ClassName", ("bravobexDataSource"));
             MessageBus.sendQuery(createDataSourceQuery);
             // Creation may fail and return null; in that case nothing is linked.
             dsDesc = createDataSourceQuery.getParameter<IDataSource>("Object", null);
@@ -272,7 +270,7 @@ namespace bravobex.Objects
             // replaced with this formula's own inputs.
             myFilter.SourceID = ids;
             
-            CQuery readRecordsQuery = new CQuery(((int)QRY.SESSION_READ_RECORDS));
+            CQuery readRecordsQuery = new CQuery(((int)QueryCode.GET_RECORDS));
             readRecordsQuery.setParameter("SectionId", "sensors");
             readRecordsQuery.setParameter("Filter", myFilter);
             MessageBus.sendQuery(readRecordsQuery);
@@ -375,7 +373,7 @@ namespace bravobex.Objects
                 {
                     _lua.DoString(script);
                 }
-                catch (LuaInterface.LuaException)
+                catch (NLua.Exceptions.LuaException)
                 {
                     return null;
                 }
@@ -522,7 +520,7 @@ namespace bravobex.Objects
         #endregion
 
         #region Fields
-        private LuaInterface.Lua _lua;
+        private NLua.Lua _lua;
         #endregion
     }
 }

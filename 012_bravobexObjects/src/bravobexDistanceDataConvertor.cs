@@ -6,7 +6,7 @@ using telrara.Data;
 using telrara.Objects;
 using telrara.Buses;
 using telrara.Executors;
-using bravobex.Data;
+using telrara.Info;
 
 namespace bravobex.Objects
 {
@@ -158,7 +158,7 @@ namespace bravobex.Objects
             filterForIn.SectionID = "sensors";
             filterForIn.SourceID = ids;
 
-            CQuery query = new CQuery((int)Query.GetData);
+            CQuery query = new CQuery((int)QueryCode.GET_RECORDS);
             query.setParameter("SectionId", "sensors");
             query.setParameter("Filter", filterForIn);
             MessageBus.sendQuery(query);

@@ -2,8 +2,6 @@
 
 using telrara.Buses;
 using telrara.Executors;
-using telrara.Enumerations;
-using telrara.Transfers;
 using telrara.Objects;
 using telrara.Data;
 using bravobex.Adapters;
@@ -65,9 +63,9 @@ namespace bravobex.Objects
         }
 
         /// <summary>
-        /// Defaults to network authorization until changed in the editor.
+        /// Defaults to authorizing all devices until changed in the editor.
         /// </summary>
-        private MELRILIOAutorizationType _authorizationType = MELRILIOAutorizationType.Network;
+        private MELRILIOAutorizationType _authorizationType = MELRILIOAutorizationType.AUTORIZATION_ALL;
         public MELRILIOAutorizationType AuthorizationType
         {
             get { return _authorizationType; }

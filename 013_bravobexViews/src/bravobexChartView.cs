@@ -137,12 +137,12 @@ namespace bravobex.Views
 
             List<string> checkIDs = new List<string>();
             IObject obj = getCurrentObject() as IObject;
-            // For a sensor the match is on its own id; for a converter it is on the ids of objects
+            // For a sensor the match is on its data-source id; for a converter on those of the objects
             // linked to its data-source children. Any other current object leaves checkIDs empty,
             // so no record can match.
             if (obj is ISensor)
             {
-                checkIDs.Add(obj.getId());
+                checkIDs.Add(obj.getDataSourceID());
             }
             else if (obj is IDataConvertor)
             {
@@ -152,7 +152,7 @@ namespace bravobex.Views
                 {
                     // Data sources with no linked object contribute no id.
                     if(source.LinkedObject != null)
-                        checkIDs.Add(source.LinkedObject.getId());
+                        checkIDs.Add(source.LinkedObject.getDataSourceID());
                 }
             }
 

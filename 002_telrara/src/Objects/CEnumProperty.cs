@@ -68,7 +68,7 @@ namespace telrara.Objects
         {
             var opts = Enum.GetValues(typeof(T)).OfType<object>().ToArray();
             // Matching is exact and case-sensitive; with no match, null is cast to T and throws.
-            this._value = (T)opts.FirstOrDefault(x => x.ToString() == str);
+            this.setValue((T)opts.FirstOrDefault(x => x.ToString() == str));
             return this._value;
         }
     }
