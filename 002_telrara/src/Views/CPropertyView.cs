@@ -161,7 +161,7 @@ namespace telrara.Views
 					string[] typeNames = property.EditorType.Split(new char[] {','});
 					string typeName = typeNames[0];
 					string typeAssemblyName = typeNames[1];
-					control = (UIElement)Activator.CreateInstance(typeName, typeAssemblyName).Unwrap();
+					control = (UIElement)Activator.CreateInstance(typeAssemblyName, typeName).Unwrap();
 				} catch {
 				}
 				return control;
