@@ -1,4 +1,6 @@
+using System.ComponentModel;
 using System.Windows;
+using System.Windows.Controls;
 using telrara.Buses;
 using telrara.Controllers;
 using telrara.Executors;
@@ -36,6 +38,31 @@ namespace CSViewer
                 queryCheckUpdates.setParameter("UpdatesUrl", ConfigBus.getParameter<string>("UpdatesUrl", string.Empty));
                 MessageBus.sendMessageAsync((int)MessageCode.QUERY, queryCheckUpdates);
             }
+        }
+
+        /// <summary>
+        /// Новый, открыть, сохранить, сохранить как: код запроса в Tag пункта меню.
+        /// New, open, save, save as: the item's Tag holds the query code. New and open first ask
+        /// whether the changes are to be saved.
+        /// </summary>
+        private void onProjectMenuClick(object sender, RoutedEventArgs e)
+        {
+            int queryCode = int.Parse((string)((MenuItem)sender).Tag);
+            if ((queryCode == (int)QueryCode.NEW_PROJECT || queryCode == (int)QueryCode.OPEN_PROJECT) && isCancelledByChangesCheck())
+                return;
+            MessageBus.sendQuery(new CQuery(queryCode));
+        }
+
+        private void onClosing(object sender, CancelEventArgs e)
+        {
+            e.Cancel = isCancelledByChangesCheck();
+        }
+
+        private bool isCancelledByChangesCheck()
+        {
+            CQuery queryCheckChanges = new CQuery((int)QueryCode.CHECK_MODEL_CHANGES_SAVED);
+            MessageBus.sendQuery(queryCheckChanges);
+            return queryCheckChanges.getParameter<bool>("IsOperationCancelled", false);
         }
     }
 }
