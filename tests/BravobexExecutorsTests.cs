@@ -25,28 +25,6 @@ namespace tests
     [Collection("Bus")]
     public class BravobexExecutorsTests : IDisposable
     {
-        private static readonly Lazy<IModel> _model = new Lazy<IModel>(() =>
-        {
-            // One query controller per program: when one already answers the model queries, the
-            // executors work on its model.
-            var probe = new CQuery(11);
-            MessageBus.sendQuery(probe);
-            if (probe.Model != null)
-                return probe.Model;
-
-            // As the start does: executors and object classes from the exe's folder (the test
-            // assembly itself runs from a shadow copy), SQLite as the collector's disk storage.
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            CQueryController.addModuleFolder(folder);
-            CObjectFactory.addModuleFolder(folder);
-            CDataCollector.DiskDataStorageType = typeof(CSQLiteDataStorage);
-            ConfigBus.setParameter("ExportIglaDataInterval", 1);
-            IModel model = new CModel();
-            ParameterBus.setParameter("Model", model);
-            new CQueryController().initialize();
-            return model;
-        });
-
         // Controller and sensor uids as the model keeps them; SPR files carry them byte-rotated.
         private const string ControllerUid = "00A1B2C3D4E5F601";
         private const string SensorUid = "0011223344556677";
@@ -55,14 +33,14 @@ namespace tests
 
         public BravobexExecutorsTests()
         {
-            var unused = _model.Value;
+            var unused = TelraraQueryHost.Model;
             Directory.CreateDirectory(_folder);
         }
 
         public void Dispose()
         {
             ParameterBus.setParameter("ProjectFileName", string.Empty);
-            _model.Value.clear();
+            TelraraQueryHost.Model.clear();
             MessageBus.sendQuery(9);
             Directory.Delete(_folder, true);
         }
@@ -342,7 +320,7 @@ namespace tests
             save(second);
             open(second);
 
-            IRegistrator opened = _model.Value.getObjectsCast<IRegistrator>().Single();
+            IRegistrator opened = TelraraQueryHost.Model.getObjectsCast<IRegistrator>().Single();
             Assert.NotSame(logger, opened);
             Assert.Equal("Logger4", opened.getName());
             Assert.Equal("007", opened.SerialNumber);
@@ -358,7 +336,7 @@ namespace tests
             var storage = new CSQLiteDataStorage();
             storage.createProjectDB(fileName);
             storage.DBFileName = fileName;
-            storage.saveObjects(_model.Value.getAllObjects());
+            storage.saveObjects(TelraraQueryHost.Model.getAllObjects());
             string currentDBFileName = ParameterBus.getParameter<string>("ProjectFileName", string.Empty);
             if (!string.IsNullOrWhiteSpace(currentDBFileName) && currentDBFileName != fileName)
                 storage.moveData(currentDBFileName);

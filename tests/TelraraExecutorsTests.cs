@@ -50,6 +50,8 @@ namespace tests
             CDataCollector.DiskDataStorageType = typeof(CSQLiteDataStorage);
             // Flushes come from query 31 only, not from the 10 s timer.
             ConfigBus.setParameter("SaveDataToProjectInterval", 3600);
+            // SPR exports are written every second.
+            ConfigBus.setParameter("ExportIglaDataInterval", 1);
             IModel model = new CModel();
             ParameterBus.setParameter("Model", model);
             new CQueryController().initialize();
