@@ -240,7 +240,7 @@ namespace bravobex.Executors
         }
 
         /// <summary>
-        /// These handlers only start named instruments through RunProgram; the instruments act on
+        /// These handlers only start named instruments through EXECUTE_INSTRUMENT_FUNCTION; the instruments act on
         /// the current selection.
         /// </summary>
         private void onRemoveData(object sender, RoutedEventArgs e)
@@ -347,8 +347,8 @@ namespace bravobex.Executors
 
         /// <summary>
         /// Copies measurements from the sensor held in the item's Tag into the selected object,
-        /// matched by their data source IDs. WaitForProcesses is sent right after the query, so the
-        /// copy is meant to finish before the UI continues.
+        /// matched by their data source IDs. LONG_OPERATION_FINISHED is sent once the query has
+        /// returned; nothing listens to it.
         /// </summary>
         private void onCopyDataClick(object sender, RoutedEventArgs e)
         {

@@ -100,7 +100,7 @@ namespace bravobex.Objects
             base.addProperty(criticalHighValue);
         }
         /// <summary>
-        /// Sends DataChanged with no payload, so listeners reload everything rather than just this
+        /// Sends UPDATE_ALL_VIEWS with no payload, so listeners reload everything rather than just this
         /// sensor.
         /// </summary>
         private void onZoneChanged(object args)

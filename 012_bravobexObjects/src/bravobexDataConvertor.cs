@@ -130,8 +130,8 @@ namespace bravobex.Objects
         //----------------------------------------------------------------------------
         private void onZoneChanged(object args)
         {
-            // The message carries no payload, so the recalculation is session-wide rather than
-            // limited to this object.
+            // The message carries no payload, so every view is redrawn rather than only what
+            // shows this object.
             MessageBus.sendMessage((int)MessageCode.UPDATE_ALL_VIEWS, null);
         }
         //===============================================

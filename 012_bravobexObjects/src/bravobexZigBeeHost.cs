@@ -63,9 +63,10 @@ namespace bravobex.Objects
         }
 
         /// <summary>
-        /// Defaults to authorizing all devices until changed in the editor.
+        /// Defaults to network authorization, which the authorization executor never grants, so new
+        /// devices are refused until changed in the editor.
         /// </summary>
-        private MELRILIOAutorizationType _authorizationType = MELRILIOAutorizationType.AUTORIZATION_ALL;
+        private MELRILIOAutorizationType _authorizationType = MELRILIOAutorizationType.AUTORIZATION_DISABLED;
         public MELRILIOAutorizationType AuthorizationType
         {
             get { return _authorizationType; }

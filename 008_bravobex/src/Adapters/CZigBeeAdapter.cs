@@ -372,7 +372,7 @@ namespace bravobex.Adapters
             String ss = LocalizerBus.getL("NewNode") + ": ID=" + zigbee_node_descriptor.NodeID + ", EUI64=" + zigbee_node_descriptor.EUI + ", ParentID=" + zigbee_node_descriptor.ParentNodeID;
             ParameterBus.setParameter("status_message", ss);
 
-            MessageBus.sendMessage((int)MELRILIOMessageCode.PAN_STATE_CHANGED, this);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_STATUS_MESSAGE, this);
         }
 
         private void onJoinNetwork(Object data_string)
