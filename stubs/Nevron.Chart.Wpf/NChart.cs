@@ -100,24 +100,14 @@ namespace Nevron.Chart
     {
         public NRange1DD(double begin, double end)
         {
-            Begin = begin;
-            End = end;
         }
-
-        public double Begin { get; }
-        public double End { get; }
     }
 
     public class NDockAxisAnchor
     {
         public NDockAxisAnchor(AxisDockZone dockZone, bool isBeforeOtherAxes)
         {
-            DockZone = dockZone;
-            IsBeforeOtherAxes = isBeforeOtherAxes;
         }
-
-        public AxisDockZone DockZone { get; }
-        public bool IsBeforeOtherAxes { get; }
     }
 
     public class NConstLineCollection : List<object>
@@ -173,11 +163,9 @@ namespace Nevron.Chart
         public NLegendData Data { get; } = new NLegendData();
         public NSizeL Size { get; set; }
         public bool UseAutomaticSize { get; set; } = true;
-        public PredefinedLegendStyle PredefinedStyle { get; private set; }
 
         public void SetPredefinedLegendStyle(PredefinedLegendStyle style)
         {
-            PredefinedStyle = style;
         }
     }
 

@@ -43,12 +43,10 @@ namespace Nevron.Chart.Wpf
     /// </summary>
     public class NPrintManager
     {
-        private readonly NDocument _document;
         private readonly PrintDialog _printDialog = new PrintDialog();
 
         public NPrintManager(NDocument document)
         {
-            _document = document;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for the Nevron graphics core lengths and units (vendor library, not served by NuGet
-// here). Written from the calls made by Chart.CChart only; plain values, no WPF types.
+// here). Written from the calls made by Chart.CChart only; nothing is drawn, so the values are
+// not kept. No WPF types.
 namespace Nevron.GraphicsCore
 {
     public enum NGraphicsUnit { Point, Pixel }
@@ -12,51 +13,23 @@ namespace Nevron.GraphicsCore
     {
         public NLength(float value) : this(value, NGraphicsUnit.Point) { }
 
-        public NLength(float value, NGraphicsUnit unit)
-        {
-            Value = value;
-            Unit = unit;
-            IsRelative = false;
-        }
+        public NLength(float value, NGraphicsUnit unit) { }
 
-        public NLength(float value, NRelativeUnit unit)
-        {
-            Value = value;
-            Unit = NGraphicsUnit.Point;
-            IsRelative = true;
-        }
-
-        public float Value { get; }
-        public NGraphicsUnit Unit { get; }
-        /// <summary>
-        /// True for a percentage of the parent.
-        /// </summary>
-        public bool IsRelative { get; }
+        public NLength(float value, NRelativeUnit unit) { }
     }
 
     public struct NPointL
     {
-        public NPointL(NLength x, NLength y) { X = x; Y = y; }
-        public NLength X { get; }
-        public NLength Y { get; }
+        public NPointL(NLength x, NLength y) { }
     }
 
     public struct NSizeL
     {
-        public NSizeL(NLength width, NLength height) { Width = width; Height = height; }
-        public NLength Width { get; }
-        public NLength Height { get; }
+        public NSizeL(NLength width, NLength height) { }
     }
 
     public struct NMarginsL
     {
-        public NMarginsL(NLength left, NLength top, NLength right, NLength bottom)
-        {
-            Left = left; Top = top; Right = right; Bottom = bottom;
-        }
-        public NLength Left { get; }
-        public NLength Top { get; }
-        public NLength Right { get; }
-        public NLength Bottom { get; }
+        public NMarginsL(NLength left, NLength top, NLength right, NLength bottom) { }
     }
 }

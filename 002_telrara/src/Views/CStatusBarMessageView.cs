@@ -10,7 +10,7 @@ using telrara.Utils;
 namespace telrara.Views
 {
     /// <summary>
-    /// Shows status bar text from SHOW_STATUS_BAR_MESSAGE messages and clears it after a timeout.
+    /// Shows status bar text from SHOW_PROGRESS_STATUS_BAR messages and clears it after a timeout.
     /// </summary>
     public abstract class CStatusBarMessageView : CView
     {
