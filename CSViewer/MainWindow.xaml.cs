@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -47,22 +48,43 @@ namespace CSViewer
         /// </summary>
         private void onProjectMenuClick(object sender, RoutedEventArgs e)
         {
-            int queryCode = int.Parse((string)((MenuItem)sender).Tag);
-            if ((queryCode == (int)QueryCode.NEW_PROJECT || queryCode == (int)QueryCode.OPEN_PROJECT) && isCancelledByChangesCheck())
+            sendProjectQuery(int.Parse((string)((MenuItem)sender).Tag));
+        }
+
+        private void sendProjectQuery(int queryCode)
+        {
+            if ((queryCode == (int)QueryCode.NEW_PROJECT || queryCode == (int)QueryCode.OPEN_PROJECT) && isCancelledByChangesCheck(() => sendProjectQuery(queryCode)))
                 return;
             MessageBus.sendQuery(new CQuery(queryCode));
         }
 
         private void onClosing(object sender, CancelEventArgs e)
         {
-            e.Cancel = isCancelledByChangesCheck();
+            e.Cancel = isCancelledByChangesCheck(Close);
         }
 
-        private bool isCancelledByChangesCheck()
+        /// <summary>
+        /// Спрашивает, сохранить ли изменения (запрос 21).
+        /// Asks whether the changes are to be saved (query 21). A save it starts runs in the
+        /// background: the action is then put off and run again once the save has finished
+        /// (message 9).
+        /// </summary>
+        private bool isCancelledByChangesCheck(Action repeatAfterSave)
         {
             CQuery queryCheckChanges = new CQuery((int)QueryCode.CHECK_MODEL_CHANGES_SAVED);
             MessageBus.sendQuery(queryCheckChanges);
-            return queryCheckChanges.getParameter<bool>("IsOperationCancelled", false);
+            if (queryCheckChanges.getParameter<bool>("IsOperationCancelled", false))
+                return true;
+            if (!queryCheckChanges.getParameter<bool>("WaitSaveFinished", false))
+                return false;
+
+            object saveFinishedHandle = null;
+            saveFinishedHandle = MessageBus.subscribeToMessage((int)MessageCode.PROJECT_SAVE_FINISHED, args =>
+            {
+                MessageBus.unsubscribeFromMessage((int)MessageCode.PROJECT_SAVE_FINISHED, saveFinishedHandle);
+                Dispatcher.BeginInvoke(repeatAfterSave);
+            });
+            return true;
         }
     }
 }

@@ -76,10 +76,19 @@ namespace telrara.Executors
 
         private void newProject(telrara.Executors.IQuery query)
         {
+            // The new project has no file yet and none of the previous project's records, so a save
+            // asks for a new file instead of writing over the previous one.
+            ParameterBus.setParameter("ProjectFileName", string.Empty);
+            ParameterBus.setParameter("ProjectName", string.Empty);
+            MessageBus.sendQuery((int)telrara.Info.QueryCode.REMOVE_ALL_RECORDS);
             clearModel(query);
             createDefaultObjects(query);
             MessageBus.sendMessage((int)telrara.Info.MessageCode.NEW_PROJECT, _model);
+            // The tree and the title show the new project, as after opening one.
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, null);
             setCursorToDefaultObject(query);
+            // An untouched new project has no changes to save, as after opening one.
+            ParameterBus.setParameter("IsModelChanged", false);
         }
 
         private void clearModel(telrara.Executors.IQuery query)

@@ -34,6 +34,14 @@ namespace telrara.Views
 
         protected void showDialog() 
         {
+            // The dialog is a window, so it is made and shown on the UI thread, as closeDialog does.
+            Window mainWindow = ParameterBus.getParameter<Window>("MainWindow");
+            if (mainWindow != null && !mainWindow.Dispatcher.CheckAccess())
+            {
+                mainWindow.Dispatcher.Invoke(new Action(showDialog));
+                return;
+            }
+
             if (_dialog == null)
             {
                 // Closed clears the field, so the next showDialog builds a new window instead of
