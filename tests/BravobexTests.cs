@@ -219,16 +219,18 @@ namespace tests
         public void TimeoutTableResendsUntilAttemptsAreOver()
         {
             var table = new CHardwareMessageTimeoutTable();
-            var message = new CHardwareMessage { DestinationDeviceUID = "0807060504030201", CommandCode = 0x40, AnswerTimeout = TimeSpan.FromMilliseconds(100), MaxTimeoutEventCount = 2 };
+            var message = new CHardwareMessage { DestinationDeviceUID = "0807060504030201", CommandCode = 0x5A, AnswerTimeout = TimeSpan.FromMilliseconds(100), MaxTimeoutEventCount = 2 };
             int resent = 0;
             message.setOnTimeout(m => Interlocked.Increment(ref resent));
+            // Only this message's events: other tests' tables may still be sending theirs.
+            Predicate<IHardwareEvent> ofMessage = e => e.Description != null && e.Description.Contains("5A.");
 
             table.add(message);
 
-            Assert.True(waitFor(() => { lock (_events) return _events.Exists(e => e.Code == (int)MELRILIOHardwareEventCode.MESSAGE_SENDING_ATTEMPT_OVER); }));
+            Assert.True(waitFor(() => { lock (_events) return _events.Exists(e => ofMessage(e) && e.Code == (int)MELRILIOHardwareEventCode.MESSAGE_SENDING_ATTEMPT_OVER); }));
             Assert.Equal(2, resent);
             lock (_events)
-                Assert.Equal(2, _events.FindAll(e => e.Code == (int)MELRILIOHardwareEventCode.REPEAT_MESSAGE_SENDING).Count);
+                Assert.Equal(2, _events.FindAll(e => ofMessage(e) && e.Code == (int)MELRILIOHardwareEventCode.REPEAT_MESSAGE_SENDING).Count);
         }
 
         [Fact]
