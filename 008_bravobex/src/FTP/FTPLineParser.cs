@@ -12,7 +12,7 @@ namespace bravobex.FTP
     {
         //! drwxr-xr-x 2 owner group 4096 Jan 10 12:34 name  (group may be missing)
         private static readonly Regex _unix_line = new Regex(
-            @"^(?<type>[-dlbcps])\S{9}\s+\d+\s+\S+(\s+\S+)?\s+(?<size>\d+)\s+(?<month>[A-Za-z]{3})\s+(?<day>\d{1,2})\s+(?<time>\d{1,2}:\d{2}|\d{4})\s+(?<name>.+)$");
+            @"^(?<type>[-dlbcps])\S{9,10}\s+\d+\s+\S+(\s+\S+)?\s+(?<size>\d+)\s+(?<month>[A-Za-z]{3})\s+(?<day>\d{1,2})\s+(?<time>\d{1,2}:\d{2}|\d{4})\s+(?<name>.+)$");
 
         //! 01-10-23  12:34PM  <DIR>  name   |   01-10-23  12:34PM  1234 name
         private static readonly Regex _dos_line = new Regex(
