@@ -13,6 +13,7 @@ using telrara.Executors;
 using telrara.Model;
 using telrara.Objects;
 using Xunit;
+using static tests.TelraraQueryHost;
 using IDataRecord = telrara.Data.IDataRecord;
 using CDataRecord = telrara.Data.CDataRecord;
 using ISensor = bravobex.Objects.ISensor;
@@ -45,39 +46,9 @@ namespace tests
             Directory.Delete(_folder, true);
         }
 
-        private static T create<T>(string className, IObject parent, string name) where T : class
-        {
-            var query = new CQuery(1, "ClassName", className);
-            MessageBus.sendQuery(query);
-            IObject obj = query.getParameter<IObject>("Object", null);
-            obj.setParent(parent);
-            if (name != null)
-                obj.setName(name);
-            return obj as T;
-        }
-
-        private static List<IDataRecord> records(IObject source)
-        {
-            var query = new CQuery(8, "Filter", new CFindFilter("sensors", source.getDataSourceID()));
-            MessageBus.sendQuery(query);
-            return query.getParameter<List<IDataRecord>>("DataRecords", null).OrderBy(r => r.MeasureTime).ToList();
-        }
-
         private static List<double> values(IObject source)
         {
             return records(source).Select(r => r.Value).ToList();
-        }
-
-        private static DateTime time(string text)
-        {
-            return DateTime.ParseExact(text, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-        }
-
-        private static bool waitFor(Func<bool> condition, int seconds)
-        {
-            for (int i = 0; i < seconds * 10 && !condition(); i++)
-                Thread.Sleep(100);
-            return condition();
         }
 
         private string file(string name, params string[] lines)

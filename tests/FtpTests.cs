@@ -12,6 +12,7 @@ using telrara.Data;
 using telrara.Executors;
 using telrara.Objects;
 using Xunit;
+using static tests.TelraraQueryHost;
 
 namespace tests
 {
@@ -95,16 +96,6 @@ namespace tests
                 Directory.Delete(_tempFolder, true);
         }
 
-        private static T create<T>(string className, IObject parent, string name)
-        {
-            var query = new CQuery(1, "ClassName", className);
-            MessageBus.sendQuery(query);
-            IObject obj = query.getParameter<IObject>("Object", null);
-            obj.setParent(parent);
-            obj.setName(name);
-            return (T)obj;
-        }
-
         /// <summary>A registrator under a new manager, pointed at the loopback server as user N.</summary>
         private IRegistrator registrator(int user, string name, string password = null)
         {
@@ -126,25 +117,6 @@ namespace tests
         private static string line(string time, int channel, string quantity, string value)
         {
             return time.Replace(' ', ';') + ";7;1.2;" + channel + ";" + quantity + ";" + value;
-        }
-
-        private static List<IDataRecord> records(ISensor sensor)
-        {
-            var query = new CQuery(8, "Filter", new CFindFilter("sensors", sensor.getId()));
-            MessageBus.sendQuery(query);
-            return query.getParameter<List<IDataRecord>>("DataRecords", null).OrderBy(r => r.MeasureTime).ToList();
-        }
-
-        private static DateTime time(string text)
-        {
-            return DateTime.ParseExact(text, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-        }
-
-        private static bool waitFor(Func<bool> condition, int seconds)
-        {
-            for (int i = 0; i < seconds * 10 && !condition(); i++)
-                Thread.Sleep(100);
-            return condition();
         }
 
         private bool hasMessage(Func<string, bool> predicate)

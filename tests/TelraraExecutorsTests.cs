@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Globalization;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -64,6 +66,38 @@ namespace tests
         {
             _model.Value.clear();
             ParameterBus.setParameter("ProjectFileName", ProjectFile);
+        }
+
+        /// <summary>An object made by class name (query 1) under a parent, with a name.</summary>
+        public static T create<T>(string className, IObject parent, string name) where T : class
+        {
+            var query = new CQuery(1, "ClassName", className);
+            MessageBus.sendQuery(query);
+            IObject obj = query.getParameter<IObject>("Object", null);
+            obj.setParent(parent);
+            if (name != null)
+                obj.setName(name);
+            return obj as T;
+        }
+
+        /// <summary>A source's records in the "sensors" section (query 8), oldest first.</summary>
+        public static List<IDataRecord> records(IObject source)
+        {
+            var query = new CQuery(8, "Filter", new CFindFilter("sensors", source.getDataSourceID()));
+            MessageBus.sendQuery(query);
+            return query.getParameter<List<IDataRecord>>("DataRecords", null).OrderBy(r => r.MeasureTime).ToList();
+        }
+
+        public static DateTime time(string text)
+        {
+            return DateTime.ParseExact(text, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+        }
+
+        public static bool waitFor(Func<bool> condition, int seconds)
+        {
+            for (int i = 0; i < seconds * 10 && !condition(); i++)
+                Thread.Sleep(100);
+            return condition();
         }
     }
 
