@@ -78,7 +78,11 @@ namespace telrara.Views
 			// The chart is created only once. Later calls with another control leave the existing
 			// chart unchanged.
 			if (_chart == null)
+			{
 				_chart = new CChart(control);
+				// The warning and critical levels are horizontal const lines.
+				_chart.IsEnableHorizontalConstLines = true;
+			}
 		}
 
 		#endregion

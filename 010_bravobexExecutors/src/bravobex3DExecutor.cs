@@ -149,7 +149,7 @@ namespace bravobex.Executors
                 }    
             }
             // The dialog is suppressed so the hide is applied without asking the user.
-            CQuery qr = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.HIDE_MESHES);
+            CQuery qr = new CQuery((int)telrara.Info.QueryCode.DELETE_OBJECT);
             qr.setParameter("Objects", hiddenObjects);
             qr.setParameter("IsShowQueryDialog", false);
             MessageBus.sendQuery(qr);
@@ -169,7 +169,7 @@ namespace bravobex.Executors
             }
   
             // Unlike hideUnusedMeshes, no form update message follows this hide request.
-            CQuery qr = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.HIDE_MESHES);
+            CQuery qr = new CQuery((int)telrara.Info.QueryCode.DELETE_OBJECT);
             qr.setParameter("Objects", hiddenObjects);
             qr.setParameter("IsShowQueryDialog", false);
             MessageBus.sendQuery(qr);

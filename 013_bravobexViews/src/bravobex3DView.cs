@@ -142,7 +142,7 @@ namespace bravobex.Views
 		}
 		#endregion
 
-		public void setCameraByManager(I3dModelManager mgr)
+		public override void setCameraByManager(I3dModelManager mgr)
 		{
 			if (mgr == null)
 				return;

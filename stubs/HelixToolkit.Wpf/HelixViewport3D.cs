@@ -1,6 +1,7 @@
 // Stand-in for HelixToolkit.Wpf (vendor library, not served by NuGet here). Written from the calls
 // made by C3DView, bravobex3DViewBase, bravobex3DView and bravobex3DExecutor only. It is a plain
-// WPF Viewport3D with a camera; it adds no drawing of its own.
+// WPF Viewport3D with a camera; it adds no drawing of its own, and it reads no model files: a
+// loaded file is an empty model group.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -106,13 +107,14 @@ namespace HelixToolkit.Wpf
     }
 
     /// <summary>
-    /// Model file import. The stand-in has no file format readers.
+    /// Model file import. The stand-in has no file format readers: every file loads as an empty
+    /// group, so the view shows no model and no meshes are made from it.
     /// </summary>
     public class ModelImporter
     {
         public Model3DGroup Load(string path, Dispatcher dispatcher, bool freeze)
         {
-            throw new NotSupportedException("The HelixToolkit stand-in cannot import model files: " + path);
+            return new Model3DGroup();
         }
     }
 

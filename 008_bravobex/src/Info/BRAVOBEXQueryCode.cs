@@ -27,9 +27,5 @@ namespace bravobex.Info
     IMPORT_SPRUT_DATA,
     ADD_DATA_TO_SPR_EXPORTER,
     EXPORT_STRUCTURE_TO_FTP,
-    /// <summary>
-    /// Hide the given meshes ("Objects"). No executor answers it: a mesh has no visibility of its own.
-    /// </summary>
-    HIDE_MESHES,
   }
 }
