@@ -79,7 +79,7 @@ namespace bravobex.Instruments
 
       query.setParameter("DataSourceID", dataSourceIDs);
 
-      query.setParameter("IsCheckMeasureTime", true);
+      query.setParameter("IsCheckUnique", true);
 
       MessageBus.sendQuery(query);
 

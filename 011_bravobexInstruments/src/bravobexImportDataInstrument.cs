@@ -85,7 +85,7 @@ namespace bravobex.Instruments
 
         query.setParameter("FileNames", fileNames);
         query.setParameter("FileName", path);
-        query.setParameter("IsCheckMeasureTime", true);
+        query.setParameter("IsCheckUnique", true);
 
         MessageBus.sendQuery(query);
 

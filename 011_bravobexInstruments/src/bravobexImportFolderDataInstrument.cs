@@ -86,8 +86,9 @@ namespace bravobex.Instruments
       query.setParameter("Registrator", registrator);
       query.setParameter("FileNames", fileNames);
 
-      // Like the single-file import, this asks for measure times to be checked.
+      // Unlike the single-file import, this also asks for measure times to be checked.
       query.setParameter("IsCheckMeasureTime", true);
+      query.setParameter("IsCheckUnique", true);
 
 
 

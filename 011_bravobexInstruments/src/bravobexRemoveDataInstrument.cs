@@ -32,6 +32,12 @@ namespace bravobex.Instruments
       addComponentName("mnuRemoveData");
     }
 
+    protected override IObject castToParent(IObject obj)
+    {
+      if (obj == null) return null;
+      return obj.getObject<ISensor>();
+    }
+
     public override bool isCreatable()
     {
       return true;

@@ -20,9 +20,6 @@ namespace bravobex.Instruments
 
       setCheckCursor(true);
 
-      // It is marked hidden while locked, the same flag that the lock sets.
-      IsUnvisibleIfFileLocked = true;
-
       addComponentName("mnuUnlockFile");
     }
 
