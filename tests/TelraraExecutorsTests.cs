@@ -232,6 +232,20 @@ namespace tests
         }
 
         [Fact]
+        public void LastRecordsQueryGivesEachSourceItsLatestRecordFromFileOrMemory()
+        {
+            add("sensors", record("last a", 0, 1), record("last a", 1, 2), record("last b", 0, 3));
+            send(new CQuery(31));
+            add("sensors", record("last a", 2, 4), record("last a", 3, 5), record("last a", 9, 6), record("last c", 1, 7));
+
+            var filter = new CFindFilter("sensors", "last a") { EndDate = _start.AddSeconds(3) };
+            filter.SourceID.AddRange(new[] { "last b", "last c", "last none" });
+            var last = send(new CQuery(32, "Filter", filter)).getParameter<List<IDataRecord>>("DataRecords");
+
+            Assert.Equal(new[] { "last a 5", "last b 3", "last c 7" }, last.Select(r => r.SourceID + " " + r.Value).OrderBy(s => s));
+        }
+
+        [Fact]
         public void RecordsAreCopiedToAnotherSourceAndPeaksRemovedInMemoryAndFile()
         {
             add("sensors", record("peaks", 0, 10), record("peaks", 1, 50), record("peaks", 2, 11));

@@ -351,6 +351,47 @@ namespace telrara.Data
             {
                 return;
             }
+
+            if (filter == null)
+            {
+                return;
+            }
+
+            string sectionId = filter.SectionID;
+            lock (_records)
+            {
+                var data = getDataSection(sectionId, false);
+                foreach (string sourceId in filter.SourceID)
+                {
+                    // The source's latest record within the filter's dates, both ends inclusive.
+                    IDataRecord last = null;
+                    foreach (IDataRecord record in data)
+                    {
+                        if (record.SourceID == sourceId && record.MeasureTime >= filter.StartDate && record.MeasureTime <= filter.EndDate
+                            && (last == null || record.MeasureTime > last.MeasureTime))
+                        {
+                            last = record;
+                        }
+                    }
+
+                    if (last == null)
+                    {
+                        continue;
+                    }
+
+                    // It takes the place of the source's record already in the list (from the
+                    // disk) when that one is older, so each source has one record.
+                    int index = records.FindIndex(record => record.SourceID == sourceId);
+                    if (index < 0)
+                    {
+                        records.Add(last);
+                    }
+                    else if (records[index].MeasureTime < last.MeasureTime)
+                    {
+                        records[index] = last;
+                    }
+                }
+            }
         }
 
         //! Метод возвращает список записей по идентификатору секции, если секция не найдена и createIfNoExists = true, то создается новая секция и возвращается ее список.
