@@ -114,6 +114,11 @@ namespace telrara.Views
 		public virtual void fullUpdate()
 		{
 			if (_viewPort == null) return;
+			if (!_viewPort.Dispatcher.CheckAccess())
+			{
+				_viewPort.Dispatcher.BeginInvoke(new Action(fullUpdate));
+				return;
+			}
 			// A call that arrives during an update is not run again here; it only sets
 			// _isNeedUpdate.
 			if (_isInUpdate)
@@ -122,8 +127,21 @@ namespace telrara.Views
 				return;
 			}
 			_isInUpdate = true;
+			try
+			{
+				updateScene();
+			}
+			finally
+			{
+				_isInUpdate = false;
+			}
+		}
 
-			_isInUpdate = false;
+		/// <summary>
+		/// The update itself, run on the viewport's dispatcher by fullUpdate.
+		/// </summary>
+		protected virtual void updateScene()
+		{
 		}
 
 		protected virtual void updateMinMaxTimeIndicators(DateTime minTime, DateTime maxTime)

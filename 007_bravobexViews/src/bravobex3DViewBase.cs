@@ -374,43 +374,24 @@ namespace bravobex.Views
         }
 
         /// <summary>
-        /// Runs on the viewport's dispatcher. When the manager's model file is not the one shown,
-        /// loads and shows it and sets the camera from the manager (zooming to the model while no
-        /// camera is stored); then refreshes the parts' records and colours.
+        /// When the manager's model file is not the one shown, loads and shows it and sets the
+        /// camera from the manager (zooming to the model while no camera is stored); then
+        /// refreshes the parts' records and colours.
         /// </summary>
-        public override void fullUpdate()
+        protected override void updateScene()
         {
-            if (_viewPort == null) return;
-            if (!_viewPort.Dispatcher.CheckAccess())
+            var manager = _model.getFirstObject<bravobex.Objects.I3dModelManager>() as bravobex.Objects.I3dModelManager;
+            if (manager != null && manager.ModelFileName != _loadedModel)
             {
-                _viewPort.Dispatcher.BeginInvoke(new Action(fullUpdate));
-                return;
+                manager.Current3DModel = loadModelFromFile(manager.ModelFileName);
+                showModel(manager.Current3DModel);
+                if (double.IsNaN(manager.CameraPosition.X) || double.IsNaN(manager.CameraLookDirection.X))
+                    zoomExtents();
+                else
+                    setCameraByManager(manager);
             }
-            if (_isInUpdate)
-            {
-                _isNeedUpdate = true;
-                return;
-            }
-            _isInUpdate = true;
-            try
-            {
-                var manager = _model.getFirstObject<bravobex.Objects.I3dModelManager>() as bravobex.Objects.I3dModelManager;
-                if (manager != null && manager.ModelFileName != _loadedModel)
-                {
-                    manager.Current3DModel = loadModelFromFile(manager.ModelFileName);
-                    showModel(manager.Current3DModel);
-                    if (double.IsNaN(manager.CameraPosition.X) || double.IsNaN(manager.CameraLookDirection.X))
-                        zoomExtents();
-                    else
-                        setCameraByManager(manager);
-                }
-                updateSourceData();
-                updateMeshColors();
-            }
-            finally
-            {
-                _isInUpdate = false;
-            }
+            updateSourceData();
+            updateMeshColors();
         }
 
         public abstract void setCameraByManager(bravobex.Objects.I3dModelManager mgr);

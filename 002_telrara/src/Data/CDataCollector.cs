@@ -352,44 +352,22 @@ namespace telrara.Data
                 return;
             }
 
-            if (filter == null)
-            {
-                return;
-            }
+            List<IDataRecord> inMemory = new List<IDataRecord>();
+            getMemoryListData(inMemory, filter);
 
-            string sectionId = filter.SectionID;
-            lock (_records)
+            // Each source's latest in-memory record takes the place of its record already in the
+            // list (from the disk) when that one is older, so each source has one record.
+            foreach (var source in inMemory.GroupBy(record => record.SourceID))
             {
-                var data = getDataSection(sectionId, false);
-                foreach (string sourceId in filter.SourceID)
+                IDataRecord last = source.Aggregate((latest, record) => record.MeasureTime > latest.MeasureTime ? record : latest);
+                int index = records.FindIndex(record => record.SourceID == source.Key);
+                if (index < 0)
                 {
-                    // The source's latest record within the filter's dates, both ends inclusive.
-                    IDataRecord last = null;
-                    foreach (IDataRecord record in data)
-                    {
-                        if (record.SourceID == sourceId && record.MeasureTime >= filter.StartDate && record.MeasureTime <= filter.EndDate
-                            && (last == null || record.MeasureTime > last.MeasureTime))
-                        {
-                            last = record;
-                        }
-                    }
-
-                    if (last == null)
-                    {
-                        continue;
-                    }
-
-                    // It takes the place of the source's record already in the list (from the
-                    // disk) when that one is older, so each source has one record.
-                    int index = records.FindIndex(record => record.SourceID == sourceId);
-                    if (index < 0)
-                    {
-                        records.Add(last);
-                    }
-                    else if (records[index].MeasureTime < last.MeasureTime)
-                    {
-                        records[index] = last;
-                    }
+                    records.Add(last);
+                }
+                else if (records[index].MeasureTime < last.MeasureTime)
+                {
+                    records[index] = last;
                 }
             }
         }
