@@ -374,14 +374,14 @@ namespace bravobex.Views
         }
 
         /// <summary>
-        /// When the manager's model file is not the one shown, loads and shows it and sets the
-        /// camera from the manager (zooming to the model while no camera is stored); then
+        /// When the manager's model file is not the one shown, or the manager (new after New or
+        /// Open) has no model yet, loads and shows it and sets the camera from the manager (zooming to the model while no camera is stored); then
         /// refreshes the parts' records and colours.
         /// </summary>
         protected override void updateScene()
         {
             var manager = _model.getFirstObject<bravobex.Objects.I3dModelManager>() as bravobex.Objects.I3dModelManager;
-            if (manager != null && manager.ModelFileName != _loadedModel)
+            if (manager != null && (manager.ModelFileName != _loadedModel || manager.Current3DModel == null))
             {
                 manager.Current3DModel = loadModelFromFile(manager.ModelFileName);
                 showModel(manager.Current3DModel);
