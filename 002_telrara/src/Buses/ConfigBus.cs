@@ -75,6 +75,16 @@ namespace telrara.Buses
 				if (type == null && type_string == "System.Windows.Media.Color")
 					type = Colors.Red.GetType();
 
+				// Types from other assemblies are looked up among the loaded assemblies.
+				if (type == null)
+				{
+					foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+					{
+						type = assembly.GetType(type_string);
+						if (type != null) break;
+					}
+				}
+
 				object result = null;
 				try
 				{
@@ -87,6 +97,10 @@ namespace telrara.Buses
 					else if (type_string == "System.Windows.Media.Color") //Только для цвета
 					{
 						result = (Color)ColorConverter.ConvertFromString(value);
+					}
+					else if (type.IsEnum)
+					{
+						result = Enum.Parse(type, value);
 					}
 				}
 				catch (Exception)
