@@ -69,10 +69,9 @@ namespace telrara.Buses
 				return;
 			}
 
-			// BeginInvoke on a delegate runs it on a thread-pool thread, is supported only on .NET
-			// Framework, and throws for a delegate with several subscribers. Exceptions are only
-			// raised by EndInvoke, which is never called.
-			handler.BeginInvoke(message, null, null);
+			// Runs the delegate, with all its subscribers, on a thread-pool thread. Exceptions stay
+			// in the task, which is never observed.
+			System.Threading.Tasks.Task.Factory.StartNew(() => handler(message));
 		}
 
 		/// <summary>
