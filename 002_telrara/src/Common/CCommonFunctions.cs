@@ -24,10 +24,10 @@ namespace telrara.Common
         {
             // Both separators are tried, so "1,5" and "1.5" both parse whatever the current
             // culture's decimal separator is.
-            if (double.TryParse(str.Replace(",", "."), out value))
+            if (double.TryParse(str.Replace(",", "."), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                 return true;
 
-            // The second try applies when the current culture uses a comma; a null str throws
+            // The second try uses the current culture when the first fails; a null str throws
             // before either parse.
             return double.TryParse(str.Replace(".", ","), out value);
         }
