@@ -65,18 +65,17 @@ namespace telrara.Data
                             else
                             {
                                 var dataContainer = new Dictionary<string, List<IDataRecord>>();
-                                // Without data.xml all records go under "sensors", ignoring
-                                // sectionId.
-                                dataContainer.Add("sensors", records);
+                                // Without data.xml all records go under sectionId.
+                                dataContainer.Add(sectionId, records);
                                 XMLDataSerializer serializer = new XMLDataSerializer();
                                 serializer.serialize(dataContainer, ms);
                             }
                         }
                         catch (Exception e)
                         {
-                            // A read failure is swallowed, so an empty or partial stream can still
-                            // be saved below, replacing data.xml.
+                            // A read failure is passed on, so data.xml is not replaced.
                             string errorMessage = LocalizerBus.getL(@"ExtractResourceError") + @": " + e.Message;
+                            throw;
                         }
                     }
 
