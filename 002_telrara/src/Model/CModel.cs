@@ -159,13 +159,18 @@ namespace telrara.Model
                     if (removingObjects.Contains(linkedObject))
                     {
 						// Adding to the list while its callers loop over it by index lets the loop
-						// reach these new objects as well. One link pass, however, does not go
-						// back over the owners it added.
+						// reach these new objects as well. After owners are added, the link pass
+						// starts over so that earlier links to them are also found.
 						if (linkProperty.isRemoveOwnerWithLinkedObject)
 						{
-							// если нужно удалять объект, владеющий свойством, то добавляем его в список объектов на удаление
-							removingObjects.Add(obj);
-							obj.getAllChilds(removingObjects);
+							if (!removingObjects.Contains(obj))
+							{
+								// если нужно удалять объект, владеющий свойством, то добавляем его в список объектов на удаление
+								removingObjects.Add(obj);
+								obj.getAllChilds(removingObjects);
+								i = -1;
+								break;
+							}
 						}
 						else
 						{
@@ -384,6 +389,7 @@ namespace telrara.Model
 
             IObject result = null;
 
+            lock (_objects)
             lock (_objectIdCache)
             {
                 // либо уже есть в кэше
