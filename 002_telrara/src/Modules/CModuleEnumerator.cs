@@ -37,7 +37,7 @@ namespace telrara.Modules
             }
 
             // получаем список всех библиотек
-            string[] libraries = Directory.GetFiles(folderName, "*.dll");
+            string[] libraries = Directory.GetFiles(Path.GetFullPath(folderName), "*.dll");
 
             // обрабатываем все библиотеки в указанной папке
             foreach (string fileName in libraries)
