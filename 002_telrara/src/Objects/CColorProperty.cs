@@ -22,7 +22,7 @@ namespace telrara.Objects
         public override object parse(string str)
         {
             // Short text returns black without storing it.
-            if (string.IsNullOrWhiteSpace(str) || str.Length<7)
+            if (string.IsNullOrWhiteSpace(str) || str.Length<9)
             {
                 return Color.FromRgb(0, 0, 0);
             }
@@ -35,7 +35,7 @@ namespace telrara.Objects
             int currentIndex = 1;
 
             // The first character is skipped. A pair of characters that is not hex leaves that
-            // channel at 0. Text of 7 or 8 characters makes Substring throw.
+            // channel at 0.
             byte.TryParse(str.Substring(currentIndex, 2), System.Globalization.NumberStyles.HexNumber, null, out transparency);
             currentIndex += 2;
             byte.TryParse(str.Substring(currentIndex, 2), System.Globalization.NumberStyles.HexNumber, null, out red);
