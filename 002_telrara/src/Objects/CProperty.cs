@@ -63,6 +63,8 @@ namespace telrara.Objects
         /// </summary>
         public void setValue(T value)
         {
+            synchronizeField();
+
             // если значения одинаковые, то пропускаем 
             if (value == null && _value == null)
             {
@@ -122,7 +124,8 @@ namespace telrara.Objects
 
         /// <summary>
         /// Looks for a static Parse(string) on T. If there is none, the raw string is passed on to
-        /// setValue(object). If Parse throws, default(T) is returned and the current value stays as
+        /// setValue(object) only if it is a T; otherwise default(T) is returned and the current
+        /// value stays. If Parse throws, default(T) is returned and the current value stays as
         /// it is.
         /// </summary>
         public virtual object parse(string str)
@@ -143,8 +146,12 @@ namespace telrara.Objects
                 return default(T);
             }
 
-            // A value that is still not a T here goes back into setValue(object) and from there
-            // into parse again.
+            // A value that is still not a T here is not stored.
+            if (val != null && !(val is T))
+            {
+                return default(T);
+            }
+
             setValue(val);
 
             return val; 
