@@ -54,7 +54,7 @@ namespace telrara.Project
                 sw.WriteLine("Section: " + pair.Key);
 
                 List<IDataRecord> records = pair.Value;
-                for (int ti=0; ti < records.Count; ti++) 
+                for (int ti=0; records != null && ti < records.Count; ti++) 
                 { 
                     serializeDataRecord(sw, records[ti]);
                     curCount++;
