@@ -366,7 +366,8 @@ List<IDataRecord> data, IFindFilter filter, bool isCheckUnique)
                         if (sectionElement.Elements("DataRecord").Any(
                             element => element.Attribute("sourceId").Value ==
                                 data[ti].SourceID && DateTime.Parse(
-                            element.Element("MeasureTime").Value) == data[ti].MeasureTime))
+                            element.Element("MeasureTime").Value) == data[ti].MeasureTime.AddTicks(
+                                -(data[ti].MeasureTime.Ticks % TimeSpan.TicksPerSecond))))
                         {
                             continue;
                         }
