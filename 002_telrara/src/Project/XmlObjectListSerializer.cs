@@ -27,14 +27,16 @@ namespace telrara.Project
 
             IObject currObject = null;
             int currPercent = 0;
+            bool skipRead = false;
 
             // The reader reads the stream ahead in blocks, so stream.Position is only an
             // approximate progress measure.
             using (XmlReader reader = XmlReader.Create(stream))
             {
 
-                while (reader.Read())
+                while (skipRead || reader.Read())
                 {
+                    skipRead = false;
                     switch (reader.NodeType)
                     {
 
@@ -69,6 +71,7 @@ namespace telrara.Project
                                 // A Property is applied to the latest Object read; when that
                                 // object could not be created, its properties are dropped.
                                 deserializeProperty(currObject, reader);
+                                skipRead = true;
                             }
 
                             break;
@@ -168,8 +171,8 @@ namespace telrara.Project
             string name = reader.GetAttribute("name");
             string type = reader.GetAttribute("type");
 
-            // ReadElementContentAsString moves the reader past the element, so the following Read
-            // in the main loop continues after it.
+            // ReadElementContentAsString moves the reader past the element onto the next node, so
+            // the main loop handles that node without calling Read first.
             string value = reader.ReadElementContentAsString();
 
             if (obj != null)
