@@ -149,6 +149,7 @@ namespace telrara.Executors
             }
             catch (Exception e)
             {
+                File.Delete(fileName);
             }
         }
 
