@@ -103,11 +103,10 @@ namespace telrara.Views
 		public override void onCursorChanged()
 		{
 			base.onCursorChanged();
-			// Runs the full redraw on a thread-pool thread, so the cursor handler returns without
-			// waiting. A second redraw that starts while one is running is caught by the
+			// Runs the full redraw on the calling thread, so the chart control is touched only from
+			// that thread. A second redraw requested while one is running is caught by the
 			// _isInUpdate check below.
-			Action act = delegate() { fullUpdateChart(); };
-			act.BeginInvoke(null, null);
+			fullUpdateChart();
 		}
 		/// <summary>
 		/// Fully update chart.
@@ -127,6 +126,8 @@ namespace telrara.Views
 				return;
 			}
 			_isInUpdate = true;
+			try
+			{
 
 			// Legend settings.
 			bool isLegendDocking = ConfigBus.getParameter<bool>("isChartLegendDocking", true);
@@ -222,8 +223,11 @@ namespace telrara.Views
 			// Called after the control is updated and with the same sorted list.
 			setReverseData(resultSeries);
 			updateMinMaxTimeIndicators(minTime, maxTime);
-
-			_isInUpdate = false;
+			}
+			finally
+			{
+				_isInUpdate = false;
+			}
 		}
 		/// <summary>
 		/// Update indicators of min and max level's time if they are in range of the time axis.
