@@ -52,16 +52,18 @@ namespace bravobex.Adapters
     /// </summary>
     public void onMessagePackAnswer(IHardwareMessage message)
     {
-      if (message == null) return;
+      if (message == null || IsComplete) return;
+      bool matched = false;
       foreach (IHardwareMessagePackItem messsage_item in _messages)
       {
         if (messsage_item.Level != _current_level) continue;
         if (messsage_item.Message.DestinationDeviceUID != message.SenderDeviceUID) continue;
         if (messsage_item.Message.CommandCode != message.CommandCode) continue;
         messsage_item.Result = ResultCode.RESULT_SUCCESS;
+        matched = true;
         break;
       }
-      checkState();
+      if (matched) checkState();
     }
 
 
@@ -88,6 +90,8 @@ namespace bravobex.Adapters
       {
         if (messsage_item.Level != _current_level) continue;
 
+        // A sent item waits for its answer.
+        messsage_item.Result = ResultCode.RESULT_UNKNOWN;
         telrara.Executors.CQuery query = new telrara.Executors.CQuery();
         query.OperationCode = 2013;
         query.setParameter("uid", messsage_item.Message.DestinationDeviceUID);
@@ -99,9 +103,12 @@ namespace bravobex.Adapters
 
     private void checkState()
     {
-      // The flag is always true, so any answer advances the level, even when other items of the
-      // same level have not answered.
+      // The level is complete only when every item of the current level has answered successfully.
       bool isLevelComplete = true;
+      foreach (IHardwareMessagePackItem messsage_item in _messages)
+      {
+        if (messsage_item.Level == _current_level && messsage_item.Result != ResultCode.RESULT_SUCCESS) { isLevelComplete = false; break; }
+      }
 
       if (isLevelComplete)
       {
