@@ -42,9 +42,7 @@ namespace bravobex.Adapters
                 return true;
 
             ISoftwareHost soft_host = null;
-            // The result is discarded and soft_host stays null, so this method returns true at the
-            // next check.
-            obj_bravobex.getObject<ISoftwareHost>();
+            soft_host = obj_bravobex.getObject<ISoftwareHost>() as ISoftwareHost;
             if (soft_host == null)
                 return true;
 
@@ -1804,7 +1802,7 @@ namespace bravobex.Adapters
             if (cycle_stage == 3)
             {
                 controller.CycleStageState = MELRILIOControllerCycleStageState.STAGE_WORKING;
-                CZigBeeDecoderHelper.getDeviceParameter((controller as IActiveDevice).DeviceUID, controller, false, 1); 
+                CZigBeeDecoderHelper.getDeviceParameter((controller as IActiveDevice).DeviceUID, controller, false, 0); 
                 // get device base time
                 return;
             }
@@ -2318,11 +2316,11 @@ namespace bravobex.Adapters
         {
             if (string.IsNullOrEmpty(device_uid))
                 return null;
-            // Unlike the newer path, the lookup uses the full UID, so suffixed sensor UIDs find no
-            // buffer entry and return null.
-            if (!_pre_create_info.ContainsKey(device_uid))
+            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
+            string uid = device_uid.Length > 16 ? device_uid.Substring(0, 16) : device_uid;
+            if (!_pre_create_info.ContainsKey(uid))
                 return null;
-            CPrepareCreateDeviceInfo cr_info = _pre_create_info[device_uid];
+            CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
 
             // Parse info string!!!!
             int addr = 24;   // type_id and info string 
@@ -2406,7 +2404,8 @@ namespace bravobex.Adapters
         {
             if (sensor == null)
                 return;
-            string uid = sensor.DataObjectUid;
+            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
+            string uid = sensor.DataObjectUid.Length > 16 ? sensor.DataObjectUid.Substring(0, 16) : sensor.DataObjectUid;
             if (!_pre_create_info.ContainsKey(uid))
                 return;
             CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
@@ -2432,7 +2431,8 @@ namespace bravobex.Adapters
         {
             if (sensor == null)
                 return;
-            string uid = sensor.DataObjectUid;
+            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
+            string uid = sensor.DataObjectUid.Length > 16 ? sensor.DataObjectUid.Substring(0, 16) : sensor.DataObjectUid;
             if (!_pre_create_info.ContainsKey(uid))
                 return;
             CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
@@ -2463,7 +2463,8 @@ namespace bravobex.Adapters
         {
             if (sensor == null)
                 return;
-            string uid = sensor.DataObjectUid;
+            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
+            string uid = sensor.DataObjectUid.Length > 16 ? sensor.DataObjectUid.Substring(0, 16) : sensor.DataObjectUid;
             if (!_pre_create_info.ContainsKey(uid))
                 return;
             CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
@@ -2494,7 +2495,8 @@ namespace bravobex.Adapters
         {
             if (sensor == null)
                 return;
-            string uid = sensor.DataObjectUid;
+            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
+            string uid = sensor.DataObjectUid.Length > 16 ? sensor.DataObjectUid.Substring(0, 16) : sensor.DataObjectUid;
             if (!_pre_create_info.ContainsKey(uid))
                 return;
             CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
