@@ -610,9 +610,8 @@ namespace bravobex.Adapters
 
 
             CDataRecord measure_record = new CDataRecord();
-            // adevice is dereferenced here without a null check, even though the block above
-            // allows it to be null.
-            measure_record.Uid = adevice.DataObjectUid;
+            // When adevice is null, the sender UID from the message is used instead.
+            measure_record.Uid = adevice != null ? adevice.DataObjectUid : uid;
             measure_record.MeasureTime = last_caused_state_time;
             measure_record.Value = parseControllerStateDataString(message_string.Substring(index, 18), controller);
 
