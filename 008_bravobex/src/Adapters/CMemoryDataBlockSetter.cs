@@ -62,7 +62,7 @@ namespace bravobex.Adapters
             memory_table.Size = 0;
 
             int current_address = 0;
-            BinaryReader reader = new BinaryReader(System.IO.File.Open(filename, FileMode.Open));
+            BinaryReader reader = new BinaryReader(System.IO.File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
             try
             {
                 int bytes_read = 0;
