@@ -336,30 +336,33 @@ namespace bravobex.Adapters
         /// </summary>
         protected void sendNextCommand()
         {
-            // если адаптер занят, ничего не делаем
-            if (State != ModemAdapterState.READY)
+            lock (_command_queue)
             {
-                return;
+                // если адаптер занят, ничего не делаем
+                if (State != ModemAdapterState.READY)
+                {
+                    return;
+                }
+
+                // если команда отправки заблокированна
+                if (_is_sending_lock)
+                {
+                    return;
+                }
+
+                IATCommand atc = getNextCommand();
+
+                if (atc == null)
+                {
+                    return;
+                }
+
+                // getLastCommandForAnswer finds the in-flight command only through the log, so this
+                // must happen before sending.
+                addToCommandLog(atc);
+
+                sendATCommand(atc);
             }
-
-            // если команда отправки заблокированна
-            if (_is_sending_lock)
-            {
-                return;
-            }
-
-            IATCommand atc = getNextCommand();
-
-            if (atc == null)
-            {
-                return;
-            }
-
-            // getLastCommandForAnswer finds the in-flight command only through the log, so this
-            // must happen before sending.
-            addToCommandLog(atc);
-
-            sendATCommand(atc);
         }
 
         private void sendATCommand(IATCommand cmd)
@@ -373,6 +376,7 @@ namespace bravobex.Adapters
             State = ModemAdapterState.ANSWER_WAIT;
 
             cmd.SendTime = DateTime.Now;
+            _last_sended_at_command = cmd;
 
             // запускаем таймер
             _time_out_timer.Interval = cmd.TimeOut.TotalSeconds * 1000;
@@ -605,6 +609,11 @@ namespace bravobex.Adapters
             // With no command pending, the adapter just moves on to the next queued command.
             IATCommand cmd = getLastCommandForAnswer();
 
+            if (cmd == null && State == ModemAdapterState.ANSWER_WAIT)
+            {
+                cmd = _last_sended_at_command;
+            }
+
             if (cmd == null)
             {
                 sendNextCommand();
@@ -633,6 +642,11 @@ namespace bravobex.Adapters
                 }
                 else
                 {
+                    lock (_command_log)
+                    {
+                        _command_log.Clear();
+                    }
+
                     // переводим адаптер в режим готовности
                     State = ModemAdapterState.READY;
 
