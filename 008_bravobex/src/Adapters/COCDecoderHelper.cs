@@ -414,12 +414,14 @@ namespace bravobex.Adapters
                                 ISensor sensor = device as ISensor;
                                 if (sensor != null)
                                 {
-                                    // The sensor interval keeps only minutes and seconds of the
-                                    // period. For example, period 3725 gives i1 = (3725 / 60) % 60
-                                    // = 2 and i2 = 3725 % 60 = 5, so the interval is 00:02:05.
+                                    // The sensor interval keeps hours, minutes and seconds of the
+                                    // period. For example, period 3725 gives i0 = 3725 / 3600 = 1,
+                                    // i1 = (3725 / 60) % 60 = 2 and i2 = 3725 % 60 = 5, so the
+                                    // interval is 01:02:05.
+                                    int i0 = period / 3600;
                                     int i1 = (period / 60) % 60;
                                     int i2 = period % 60;
-                                    sensor.Interval = new TimeSpan(0, i1, i2);
+                                    sensor.Interval = new TimeSpan(i0, i1, i2);
                                 }
                             }
                         }
