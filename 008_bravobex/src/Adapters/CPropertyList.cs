@@ -175,8 +175,7 @@ namespace bravobex.Adapters
 
         /// <summary>
         /// Copies value, visibility and read-only from the other list by name, but only into
-        /// properties flagged NeedCopyWithObject. The loop runs to this list's Count while indexing
-        /// the other list, so both lists are expected to have at least that many entries.
+        /// properties flagged NeedCopyWithObject. The loop walks every entry of the other list.
         /// </summary>
         public void SyncronizeProperties(CPropertyList list)
         {
@@ -184,7 +183,7 @@ namespace bravobex.Adapters
             {
                 return;
             }
-            for (int i = 0; i < Count; i++)
+            for (int i = 0; i < list.Count; i++)
             {
                 if (list[i] == null)
                 {
