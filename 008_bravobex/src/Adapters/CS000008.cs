@@ -332,10 +332,10 @@ namespace bravobex.Adapters
 			foreach (var dr in data_records)
 			{
 				var crv = dr.Value as CCustomizeDataRecordValue;
-				// The first record without customized values ends the whole call, so nothing is
-				// sent, not even records already converted.
+				// Records without customized values are skipped; the rest are still converted and
+				// sent.
 				if (crv == null)
-					return;
+					continue;
 				foreach (CDataRecordValueParameter param in crv.getParameters())
 				{
 					// Only parameters "T" and "F" are forwarded; all others are dropped.
