@@ -29,12 +29,11 @@ namespace bravobex.Adapters
         /// <returns></returns>
         public IEnumerable<CStateParameter> getParameters()
         {
-            // Returns the live Values collection. The lock only covers fetching it, so enumerating
-            // it while another thread adds or removes entries can throw.
+            // Returns a copy of the values taken under the lock, so callers can enumerate it safely.
             IEnumerable<CStateParameter> res = null;
             lock (_parameters)
             {
-                res = _parameters.Values;
+                res = new List<CStateParameter>(_parameters.Values);
             }
             return res;
         }
@@ -157,18 +156,17 @@ namespace bravobex.Adapters
         public void removeMeasuredParameters()
         {
             List<String> keys = new List<String>();
-            // Keys are collected outside the lock, so this enumeration can race with concurrent
-            // additions.
-            foreach(KeyValuePair<String, CStateParameter> pair in _parameters)
-            {
-                CStateParameter param = pair.Value;
-                if (param.IsMeasuredParameter)
-                {
-                    keys.Add(pair.Key);
-                }
-            }
             lock (_parameters) // приватное свойство, можно блокировать
             {
+                // Keys are collected under the same lock as the removal.
+                foreach(KeyValuePair<String, CStateParameter> pair in _parameters)
+                {
+                    CStateParameter param = pair.Value;
+                    if (param.IsMeasuredParameter)
+                    {
+                        keys.Add(pair.Key);
+                    }
+                }
                 foreach(String key in keys)
                 {
                     _parameters.Remove(key);
