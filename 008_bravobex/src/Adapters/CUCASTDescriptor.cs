@@ -37,7 +37,7 @@ namespace bravobex.Adapters
             }
 
             // разбиваем строку на лексемы
-            string[] arr = str.Split(',');
+            string[] arr = str.Split(new char[] { ',' }, 2);
             int count = arr.Length;
 
             if (count >= 1)
