@@ -56,11 +56,12 @@ namespace bravobex.Adapters
             // window, not just the valid ones.
             _command_to_decode++;
 
-            // A message that already carries a command code is dispatched here and then decoded
-            // again below, so it can be handled twice.
+            // A message that already carries a command code is dispatched here and is not decoded
+            // again below.
             if (message.CommandCode > 0)
             {
                 executeOperation(message.CommandCode, reply_to_message);
+                return true;
             }
             // Non-null binary data takes precedence over the string form.
             if (message.MessageData != null)
@@ -126,9 +127,9 @@ namespace bravobex.Adapters
         /// </summary>
         Boolean DecodeBinaryData(IHardwareMessage decoding_message)
         {
-            // _coral_decoder is never assigned in this class, so it must be set elsewhere before
-            // any binary message arrives.
-            if (_coral_decoder.Decode(decoding_message))
+            // _coral_decoder is never assigned in this class, so binary messages are passed on
+            // only when it is set.
+            if (_coral_decoder != null && _coral_decoder.Decode(decoding_message))
                 _correct_commands_count++;
             return true;
         }
