@@ -127,10 +127,10 @@ namespace telrara.Data
                                 Symbol = par_symbol,
                                 DescriptionOwner = obj
                             };
-                            // String.Replace swaps every occurrence of the match, so a symbol
-                            // repeated in the script maps to a single _p_N entry only when the
-                            // same match text is not met again.
-                            script = script.Replace(match, par_name);
+                            // Every occurrence of the match is replaced, so a symbol repeated in
+                            // the script maps to a single _p_N entry only when the same match
+                            // text is not met again.
+                            script = replaceSymbol(script, match, par_name);
                             // UID and ValueParameterName are not set here; updateParameterValues
                             // finds no group for a parameter until the caller fills in UID.
                             lua_string_parameters.Add(par_name, ss);
@@ -330,8 +330,19 @@ namespace telrara.Data
 
             // Replaces every occurrence of the full match, prefix included, with the literal value
             // text.
-            script = script.Replace(match, val);
+            script = replaceSymbol(script, match, val);
             return true;
+        }
+
+        /// <summary>
+        /// Replaces every occurrence of the match that does not stand inside a longer name, so a
+        /// symbol such as p leaves a generated name such as _p_0 as it is.
+        /// </summary>
+        private static string replaceSymbol(string script, string match, string value)
+        {
+            // A position between two name characters lies inside a name.
+            const string edge = @"(?<![A-Za-z0-9_ƐͰ-Ͽ](?=[A-Za-z0-9_ƐͰ-Ͽ]))";
+            return Regex.Replace(script, edge + Regex.Escape(match) + edge, m => value);
         }
 
         /// <summary>
@@ -362,7 +373,7 @@ namespace telrara.Data
 
             // The float cast drops precision, and ToString uses the current culture, so a comma
             // may appear here that createResultScript later converts.
-            script = script.Replace(match, ((float)val).ToString());
+            script = replaceSymbol(script, match, ((float)val).ToString());
             return true;
         }
 
