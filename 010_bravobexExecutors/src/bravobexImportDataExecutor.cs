@@ -451,9 +451,9 @@ namespace bravobex.Executors
             if (string.IsNullOrWhiteSpace(sstring))
                 return null;
             double value;
-            // The result is not checked. An unparsable non-empty value is still stored as a record
-            // with whatever value TryStrToDouble returns.
-            telrara.Common.CCommonFunctions.TryStrToDouble(sstring, out value);
+            // A line whose value cannot be parsed is dropped.
+            if (!telrara.Common.CCommonFunctions.TryStrToDouble(sstring, out value))
+                return null;
 
             ISensor sensor = findOrCreateSensor(registrator, channel, parameter_name, out isCreated);
             if (sensor == null)
