@@ -249,6 +249,7 @@ namespace bravobex.Executors
             // The current model and data cache are cleared before loading starts, so if loading
             // fails the application is left with an empty project rather than the previous one.
             MessageBus.sendQuery(ResetModelQuery);
+            ParameterBus.setParameter("ProjectFileName", string.Empty);
             MessageBus.sendQuery(ResetDataCacheQuery);
             MessageBus.sendMessage(UpdateTreeViewMessage, null);
 
@@ -286,15 +287,14 @@ namespace bravobex.Executors
         {
             if (string.IsNullOrWhiteSpace(fileName)) return;
 
-            // The database file is created before the try block, so a failure in createProjectDB
-            // propagates to the worker thread rather than reaching the message box below.
-            CSQLiteDataStorage storage = new CSQLiteDataStorage();
-            storage.createProjectDB(fileName);
-            storage.DBFileName = fileName;
-
-
+            // The database file is created inside the try block, so a failure in createProjectDB
+            // reaches the message box below.
             try
             {
+                CSQLiteDataStorage storage = new CSQLiteDataStorage();
+                storage.createProjectDB(fileName);
+                storage.DBFileName = fileName;
+
                 updateProgress("SavingProject", 0);
 
                 List<IObject> objects = _model.getAllObjects();
