@@ -117,13 +117,16 @@ namespace bravobex.Views
         /// </summary>
         void _updateTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            if (_isNeedUpdate)
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                // The flag is cleared before the rebuild, so data arriving during the rebuild sets
-                // it again and is picked up on the next tick.
-                _isNeedUpdate = false;
-                fullUpdateChart();
-            }
+                if (_isNeedUpdate)
+                {
+                    // The flag is cleared before the rebuild, so data arriving during the rebuild sets
+                    // it again and is picked up on the next tick.
+                    _isNeedUpdate = false;
+                    fullUpdateChart();
+                }
+            }));
         }
 
         /// <summary>
