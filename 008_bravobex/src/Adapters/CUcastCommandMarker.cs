@@ -39,7 +39,7 @@ namespace bravobex.Adapters
                 msg = msg.Substring(0, index_of_new_string + "\r\n".Length);
             }
             // разбиваем строку на два блока, первый будет маркером
-            string[] arr = msg.Split(',');
+            string[] arr = msg.Split(new char[] { ',' }, 2);
             if (arr.Length < 2)
             {
                 return false;
@@ -115,7 +115,7 @@ namespace bravobex.Adapters
                 return;
             }
 
-            string[] arr = msg.Split(',');
+            string[] arr = msg.Split(new char[] { ',' }, 2);
             if (arr.Length < 2)
             {
                 return;
