@@ -121,12 +121,17 @@ namespace tests
                 line("05.03.2021 14:00:00", 1, "T", "20.5"),
                 line("05.03.2021 14:00:00", 2, "VW", "1500"),
                 "05.03.2021;14:30:00;7;1.2;A;T;1",
-                line("05.03.2021 14:30:00", 1, "T", "21"));
+                line("05.03.2021 14:30:00", 1, "T", "21"),
+                line("05.03.2021 14:45:00", 1, "T", "n/a"));
             string second = file("15050321.bravobex",
                 line("05.03.2021 15:00:00", 1, "T", "21,5"),
                 line("05.03.2021 15:00:00", 2, "VW", "1510"));
 
-            import(logger, first, second);
+            // Under a culture whose group separator is the dot, "21,5" is still 21.5.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { import(logger, first, second); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
 
             Assert.Equal(new[] { "01_T", "02_VW" }, logger.getChildsCast<ISensor>().Select(s => s.getName()).OrderBy(n => n));
             ISensor t = sensor(logger, "01_T");

@@ -211,6 +211,30 @@ namespace tests
             Assert.Equal(2, silent.RepeatCounterState);
             // A critical command that fails clears the queue; otherwise the next one goes out.
             Assert.Equal(critical ? ATCommandState.NOT_SENDED : ATCommandState.ANSWER_WAIT, next.CommandState);
+            if (!critical)
+            {
+                // The next reply answers the next command, not the dropped one.
+                modem.receive("\r\nOK\r\n");
+                Assert.Equal(ATCommandState.SUCCESS, next.CommandState);
+            }
+        }
+
+        [Fact]
+        public void CommandThatItsAnswerMarksFailedIsRepeatedThenNextIsSent()
+        {
+            var modem = new BravobexTestModemAdapter();
+            modem.Initialize();
+            var refused = new CATCommand { CommandText = "AT+EN\r", RepeatCount = 1, OnAnswer = o => ((IATCommand)o).CommandState = ATCommandState.FAILTURE };
+            var next = new CATCommand { CommandText = "ATZ\r" };
+
+            modem.addATCommand(refused);
+            modem.addATCommand(next);
+            modem.receive("\r\nERROR:28\r\n");
+            Assert.Equal(1, refused.RepeatCounterState);
+            Assert.Equal(ATCommandState.ANSWER_WAIT, refused.CommandState);
+            modem.receive("\r\nERROR:28\r\n");
+
+            Assert.Equal(ATCommandState.ANSWER_WAIT, next.CommandState);
         }
 
         // --- Timeout table: resend, then give up ---

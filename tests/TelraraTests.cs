@@ -155,17 +155,24 @@ namespace tests
         public void RemovingObjectRemovesChildrenAndClearsLinksToThem()
         {
             var model = new CModel();
+            var early = createObject(model);
+            var owner = createObject(model);
             var parent = createObject(model);
             var child = createObject(model);
             var watcher = createObject(model);
             child.setParent(parent);
             watcher.setPropertyValue("Target", child);
+            // The owner goes with the child it links to; the earlier object's link to it is cleared.
+            ((CLinkProperty)owner.getProperty("Target")).isRemoveOwnerWithLinkedObject = true;
+            owner.setPropertyValue("Target", child);
+            early.setPropertyValue("Target", owner);
 
             model.removeObject(parent);
 
-            Assert.Equal(new IObject[] { watcher }, model.getAllObjects());
+            Assert.Equal(new IObject[] { early, watcher }, model.getAllObjects());
             Assert.Null(child.getParent());
             Assert.Null(watcher.Target);
+            Assert.Null(early.Target);
         }
 
         [Fact]
