@@ -402,7 +402,7 @@ namespace bravobex.Executors
         #region factory
         private IObject createObject(string className)
         {
-            CQuery query = new CQuery(1, "ClassName", className);
+            CQuery query = new CQuery((int)telrara.Info.QueryCode.CREATE_OBJECT, "ClassName", className);
             MessageBus.sendQuery(query);
             return query.getParameter<IObject>("Object", null);
         }

@@ -96,7 +96,7 @@ namespace bravobex.Executors
 
             if (other_software.IsAutoImportFromFolderEnabled)
             {
-                telrara.Buses.MessageBus.sendQuery(4111);
+                telrara.Buses.MessageBus.sendQuery((int)bravobex.Info.BRAVOBEXQueryCode.IMPORT_SPRUT_DATA);
             }
 
         }
@@ -116,7 +116,7 @@ namespace bravobex.Executors
                 return;
             string message;
             message = registrator.getName() + ". Получение списка файлов";
-            telrara.Buses.MessageBus.sendMessage(12, message);
+            telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
 
             List<string> fileList = new List<string>();
             // Files in the root of the data folder are filtered by the same hour-level rule as on
@@ -217,7 +217,7 @@ namespace bravobex.Executors
             q.setParameter("IsCheckMeasureTime", true);
             // The request goes over bus channel 1 and is expected to come back to execute() as
             // operation 4097.
-            telrara.Buses.MessageBus.sendMessage(1, q);
+            telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, q);
 
             // Set whenever files were found, whether or not their records are new.
             registrator.LastDataImportTime = DateTime.Now;
@@ -332,7 +332,7 @@ namespace bravobex.Executors
             // Message 2 is sent once after all files, and only when at least one sensor was
             // created.
             if (isNewObjectsCreated)
-                telrara.Buses.MessageBus.sendMessage(2, null);
+                telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         /// <summary>
@@ -352,7 +352,7 @@ namespace bravobex.Executors
                 percentages = 100;
             string message;
             message = "Импорт данных из файла: " + url + "  " + percentages.ToString() + "% (" + readBytes.ToString() + "/" + totalBytes.ToString() + ")";
-            telrara.Buses.MessageBus.sendMessage(12, message);
+            telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
         }
 
         /// <summary>

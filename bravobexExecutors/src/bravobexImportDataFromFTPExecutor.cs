@@ -110,7 +110,7 @@ namespace bravobex.Executors
             if (registrator == null)
                 return;
             string message = registrator.getName() + ". Установка времени для ftp://" + registrator.IPAddress + "...";
-            telrara.Buses.MessageBus.sendMessage(12, message);
+            telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
 
             FTPConnectionString csn = new FTPConnectionString();
             csn.Url = "ftp://" + registrator.IPAddress + "/";
@@ -134,14 +134,14 @@ namespace bravobex.Executors
                         ms.Position = 0;
                         FTPHelper.uploadFile(csn.Url, csn.UserName, csn.Password, @"time.dat", ms);
                         message = registrator.getName() + ". Установка времени для ftp://" + registrator.IPAddress + " Файл time.dat сохранен.";
-                        telrara.Buses.MessageBus.sendMessage(12, message);
+                        telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
                     }
                 }
             }
             catch (Exception ex)
             {
                 message = registrator.getName() + ". Ошибка FTP: " + ex.Message;
-                telrara.Buses.MessageBus.sendMessage(12, message);
+                telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
             }
         }
 
@@ -201,7 +201,7 @@ namespace bravobex.Executors
                 return;
             string message;
             message = registrator.getName() + ". Получение списка файлов с ftp://" + registrator.IPAddress;
-            telrara.Buses.MessageBus.sendMessage(12,  message);
+            telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR,  message);
 
             FTPConnectionString connection_string = new FTPConnectionString();
             // The logger stores its files under DAT/<year>/<month>/. Listing starts at DAT/, and
@@ -220,7 +220,7 @@ namespace bravobex.Executors
             catch (Exception ex)
             {
                 message = registrator.getName() + ". Ошибка FTP: " + ex.Message;
-                telrara.Buses.MessageBus.sendMessage(12, message);
+                telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
             }
 
             // A listing failure has already been reported above. Returning here leaves
@@ -251,7 +251,7 @@ namespace bravobex.Executors
                     catch (Exception ex)
                     {
                         message = registrator.getName() + ". Ошибка FTP: " + ex.Message;
-                        telrara.Buses.MessageBus.sendMessage(12, message);
+                        telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
                     }
                     if (level2_files == null || level2_files.Count == 0)
                     {
@@ -313,7 +313,7 @@ namespace bravobex.Executors
                             catch (Exception ex)
                             {
                                 message = registrator.getName() + ". Ошибка FTP: " + ex.Message;
-                                telrara.Buses.MessageBus.sendMessage(12, message);
+                                telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
                             }
                         }
                     }
@@ -334,7 +334,7 @@ namespace bravobex.Executors
             catch (Exception ex)
             {
                 message = registrator.getName() + ". Ошибка: " + ex.Message;
-                telrara.Buses.MessageBus.sendMessage(12, message);
+                telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
             }
             // The backup copy runs after the import request has been sent and reads the same
             // temporary folder, so it has to finish before the folder is deleted.
@@ -347,7 +347,7 @@ namespace bravobex.Executors
                 catch (Exception ex)
                 {
                     message = registrator.getName() + ". Ошибка: " + ex.Message;
-                    telrara.Buses.MessageBus.sendMessage(12, message);
+                    telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
                 }
             }
             try
@@ -357,7 +357,7 @@ namespace bravobex.Executors
             catch (Exception ex)
             {
                 message = registrator.getName() + ". Ошибка: " + ex.Message;
-                telrara.Buses.MessageBus.sendMessage(12, message);
+                telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
             }
 
             // Set even when some downloads failed. Files that were missed are picked up on a later
@@ -417,7 +417,7 @@ namespace bravobex.Executors
                 catch (Exception ex)
                 {
                     string message = registrator.getName() + ". Ошибка: " + ex.Message;
-                    telrara.Buses.MessageBus.sendMessage(12, message);
+                    telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
                 }
             }
         }
@@ -463,11 +463,11 @@ namespace bravobex.Executors
                 if (!isFileInFolder(folder, destFileName))
                 {
                     message = registrator.getName() + ". Ошибка: недопустимое имя файла " + file.Name;
-                    telrara.Buses.MessageBus.sendMessage(12, message);
+                    telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
                     continue;
                 }
                 message = registrator.getName() + ". Загрузка файла " + url;
-                telrara.Buses.MessageBus.sendMessage(12, message);
+                telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
 
                 try
                 {
@@ -478,11 +478,11 @@ namespace bravobex.Executors
                 catch (Exception ex)
                 {
                     message = registrator.getName() + ". Ошибка FTP: " + ex.Message;
-                    telrara.Buses.MessageBus.sendMessage(12, message);
+                    telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
                     continue;
                 }
                 message = registrator.getName() + ". Загрузка файла завершена " + url;
-                telrara.Buses.MessageBus.sendMessage(12, message);
+                telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
 
                 fileNames.Add(destFileName);
             }
@@ -495,7 +495,7 @@ namespace bravobex.Executors
             q.setParameter("Registrator", registrator);
             q.setParameter("FileNames", fileNames);
             q.setParameter("IsCheckMeasureTime", true);
-            telrara.Buses.MessageBus.sendMessage(1, q);
+            telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, q);
         }
 
         /// <summary>
@@ -529,7 +529,7 @@ namespace bravobex.Executors
                 percentages = 100;
             string message;
             message = "Загрузка файла: " + url + "  " + percentages.ToString() + "% (" + readBytes.ToString() + "/" + totalBytes.ToString() + ")";
-            telrara.Buses.MessageBus.sendMessage(12, message);
+            telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
         }
     }
 }

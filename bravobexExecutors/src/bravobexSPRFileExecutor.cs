@@ -153,7 +153,7 @@ namespace bravobex.Executors
 
             // Получаем список файлов.
             var msg = controller.getName() + ". Получение списка файлов";
-            MessageBus.sendMessage(12, msg);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, msg);
 
             List<String> fileNames = new List<string>();
             //Определяем время разрешенного импорта
@@ -177,11 +177,11 @@ namespace bravobex.Executors
                 return;
 
             // Запускаем импорт spr-файла
-            var queryParse = new CQuery(4110);
+            var queryParse = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.IMPORT_SPR_FILE);
             queryParse.setParameter("Controller", controller);
             queryParse.setParameter("FileNames", fileNames);
             queryParse.setParameter("IsUpdateControllerProperties", true);
-            MessageBus.sendMessage(1, queryParse);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, queryParse);
 
             // The import time is stamped only when at least one file was queued. An empty or
             // unreadable folder is retried on the next 4111 call.
@@ -224,7 +224,7 @@ namespace bravobex.Executors
                     return;
 
                 string msgImport = "Импорт данных из файла: " + fileName;
-                MessageBus.sendMessage(12, msgImport);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, msgImport);
 
                 string[] fileLines = null;
                 try { fileLines = File.ReadAllLines(fileName); }
@@ -282,7 +282,7 @@ namespace bravobex.Executors
             {
                 // Query 7 is sent synchronously with sendQuery, unlike the posted 4110. The
                 // records go to the "sensors" section.
-                CQuery dataQuery = new CQuery(7);
+                CQuery dataQuery = new CQuery((int)telrara.Info.QueryCode.ADD_DATA_RECORDS);
                 dataQuery.setParameter("DataRecords", records);
                 dataQuery.setParameter("SectionId", "sensors");
                 MessageBus.sendQuery(dataQuery);
@@ -311,7 +311,7 @@ namespace bravobex.Executors
 
             // Если надо - обновляем дерево
             if (isNotificationNeeded)
-                MessageBus.sendMessage(2, null);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         /// <summary>

@@ -122,7 +122,7 @@ namespace bravobex.Objects
 		/// </summary>
 		private void onZoneChanged(object args)
 		{
-			MessageBus.sendMessage(2, null);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, null);
 		}
 
 		public override bool isCreatable()
@@ -145,7 +145,7 @@ namespace bravobex.Objects
 
 			IFindFilter filter = new CFindFilter("sensors", this.getDataSourceID());
 
-			IQuery query = new CQuery(26);
+			IQuery query = new CQuery((int)telrara.Info.QueryCode.REMOVE_RECORDS);
 			query.setParameter("Filter", filter);
 			MessageBus.sendQuery(query);
 		}

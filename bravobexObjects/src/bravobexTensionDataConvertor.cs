@@ -158,7 +158,7 @@ namespace bravobex.Objects
             sourceFilter.SectionID = "sensors";
             sourceFilter.SourceID = sourceIDs;
 
-            CQuery queryFindData = new CQuery(8);
+            CQuery queryFindData = new CQuery((int)telrara.Info.QueryCode.GET_RECORDS);
             queryFindData.setParameter("SectionId", "sensors");
             queryFindData.setParameter("Filter", sourceFilter);
             MessageBus.sendQuery(queryFindData);

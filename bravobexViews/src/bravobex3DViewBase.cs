@@ -211,7 +211,7 @@ namespace bravobex.Views
             var sourceID = device.getDataSourceID();
             // The records come back in the same query object under "DataRecords" once sendQuery
             // has run. This code reads them right after that call.
-            var query = new CQuery(8);
+            var query = new CQuery((int)telrara.Info.QueryCode.GET_RECORDS);
             query.setParameter("SectionId", "sensors");
             query.setParameter("SourceId", sourceID);
             query.setParameter("LinkedObject", device);
@@ -255,7 +255,7 @@ namespace bravobex.Views
             foreach (var item in listOfSources)
                 getFilterForObject(item.Value, findSensorsFilter);
 
-            var findSensorsQuery = new CQuery(8);
+            var findSensorsQuery = new CQuery((int)telrara.Info.QueryCode.GET_RECORDS);
             findSensorsQuery.setParameter("SectionId", "sensors");
             findSensorsQuery.setParameter("Filter", findSensorsFilter);
             MessageBus.sendQuery(findSensorsQuery);
@@ -282,7 +282,7 @@ namespace bravobex.Views
 
             // The earliest-to-latest reading range is sent on the bus before the watch time is
             // computed from it.
-            MessageBus.sendMessage(4097, findLastRecordsFilter);
+            MessageBus.sendMessage((int)bravobex.Info.BRAVOBEXMessageCode.MIN_MAX_INDICATOR_CHANGED, findLastRecordsFilter);
 
             var watchTime = DateTime.MaxValue; 
 

@@ -164,7 +164,7 @@ namespace bravobex.Views
 
             // The query is sent synchronously through the message bus. The records are read back
             // from its "DataRecords" parameter after sendQuery returns.
-            CQuery query = new CQuery(8);
+            CQuery query = new CQuery((int)telrara.Info.QueryCode.GET_RECORDS);
             query.setParameter("SectionId", "sensors");
             query.setParameter("SourceId", dataId);
             query.setParameter("LinkedObject", device);

@@ -73,7 +73,7 @@ namespace telrara.Data
 						string message = "Сохранение данных: " + progress.ToString() + "% (" + (i + 1).ToString() + "/" + parsedRecords.Count.ToString() + ")";
 
 						// A progress message is sent once per record.
-						MessageBus.sendMessage(12, message);
+						MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS_STATUS_BAR, message);
 
 						// если записали > 1000 записей, то коммитим транзакцию
 						if (i % 1000 == 0 && i > 0 && i != parsedRecords.Count - 1)
@@ -882,7 +882,7 @@ namespace telrara.Data
 		{
 			// The object is created by whatever handler answers the query on the message bus. The
 			// result is null when no handler sets "Object".
-			CQuery query = new CQuery(1);
+			CQuery query = new CQuery((int)telrara.Info.QueryCode.CREATE_OBJECT);
 			query.setParameter("ClassName", className);
 			MessageBus.sendQuery(query);
 			return query.getParameter<IObject>("Object", null);

@@ -130,7 +130,7 @@ namespace telrara.Executors
             List<IDataRecord> dataRecords = query.getParameter<List<IDataRecord>>("DataRecords", null);
             string sectionId = query.getParameter<string>("SectionId", string.Empty);
             _collector.addData(sectionId, dataRecords, true);
-            MessageBus.sendMessage(17, dataRecords);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.NEW_DATA_ADDED, dataRecords);
         }
 
         private void getRecords(telrara.Executors.IQuery query)

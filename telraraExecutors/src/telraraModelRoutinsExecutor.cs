@@ -101,8 +101,8 @@ namespace telrara.Executors
             telrara.Objects.IObject prevObject = null;
             foreach (string defClassName in CModel.getDefaultObjectClassNames())
             {
-                IQuery newQuery = new CQuery(1, "ClassName", defClassName);
-                MessageBus.sendMessage(1, newQuery);
+                IQuery newQuery = new CQuery((int)telrara.Info.QueryCode.CREATE_OBJECT, "ClassName", defClassName);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, newQuery);
                 IObject newObject = newQuery.getParameter<IObject>("Object");
 
                 if (newObject != null)

@@ -105,13 +105,13 @@ namespace telrara.Executors
             }
 
             new Action<string>(downloadUpdates).BeginInvoke(updatesUrl, new AsyncCallback(onDownloadFinished), updatesUrl);
-            MessageBus.sendQuery(28);
+            MessageBus.sendQuery((int)telrara.Info.QueryCode.SET_LONG_OPERATION_START);
         }
 
         private void onDownloadFinished(IAsyncResult result)
         {
             // Конец загрузки
-            MessageBus.sendQuery(29);
+            MessageBus.sendQuery((int)telrara.Info.QueryCode.SET_LONG_OPERATION_END);
             string fileName = result.AsyncState as string;
             if (string.IsNullOrWhiteSpace(fileName))
                 return; // Файл не скачан
@@ -183,7 +183,7 @@ namespace telrara.Executors
             if (procent >= 100)
                 progressInfo.Timeout = 0;
 
-            MessageBus.sendMessage(11, progressInfo);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_PROGRESS, progressInfo);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace bravobex.Adapters {
             catch (Exception) {
                 string message = "Ошибка при открытии порта " + _serial_port.PortName;
                 CHardwareEventSender.sendNewHardwareEvent(
-                    24579,
+                    (int)MELRILIOHardwareEventCode.COM_PORT_ERROR,
                     "SoftwareHost",
                     message
                 );
@@ -95,7 +95,7 @@ namespace bravobex.Adapters {
             catch (Exception) {
                 string message = "Ошибка при закрытии порта " + _serial_port.PortName;
                 CHardwareEventSender.sendNewHardwareEvent(
-                    24579,
+                    (int)MELRILIOHardwareEventCode.COM_PORT_ERROR,
                     "SoftwareHost",
                     message
                 );
@@ -113,7 +113,7 @@ namespace bravobex.Adapters {
             catch (Exception) {
                 string message = "Ошибка порта " + _serial_port.PortName;
                 CHardwareEventSender.sendNewHardwareEvent(
-                    24579,
+                    (int)MELRILIOHardwareEventCode.COM_PORT_ERROR,
                     "SoftwareHost",
                     message
                 );
@@ -212,7 +212,7 @@ namespace bravobex.Adapters {
             }
             catch (Exception) {
                 string message = "Com port error";
-                CHardwareEventSender.sendNewHardwareEvent(24579, "SoftwareHost", message);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.COM_PORT_ERROR, "SoftwareHost", message);
             }
         }
 
@@ -224,7 +224,7 @@ namespace bravobex.Adapters {
             }
             catch (Exception) {
                 string message = "Com port error";
-                CHardwareEventSender.sendNewHardwareEvent(24579, "SoftwareHost", message);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.COM_PORT_ERROR, "SoftwareHost", message);
             }
         }
 

@@ -312,7 +312,7 @@ namespace bravobex.Adapters
 		{
 			// Every event is stamped with hardware time here, so callers never set EventTime.
 			new_event.EventTime = CHardwareHelper.getHardwareTime();
-			MessageBus.sendMessage(2004, new_event);
+			MessageBus.sendMessage((int)MELRILIOMessageCode.NEW_HARDWARE_EVENT, new_event);
 		}
 	}
 
@@ -357,9 +357,9 @@ namespace bravobex.Adapters
 			if (string.IsNullOrEmpty(uid)==true)
 				return null;
 			CQuery request = new CQuery();
-			request.OperationCode = 2015;
+			request.OperationCode = (int)MELRILIOQueryCode.GET_DEVICE_BY_UID;
 			request.setParameter("uid", uid); 
-			MessageBus.sendMessage(1, request);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, request);
 			return request.getParameter<IObject>("object"); 
 		}
 
@@ -429,12 +429,12 @@ namespace bravobex.Adapters
 
 		public static IObject getDeviceBySerialNumber(DeviceType deviceType, string serialNumber)
 		{
-			CQuery query = new CQuery(2016);
+			CQuery query = new CQuery((int)MELRILIOQueryCode.GET_DEVICE_BY_SERIAL_NUMBER);
 			query.setParameter("device_group", deviceType.Group); 
 			query.setParameter("device_type", deviceType.Type); 
 			query.setParameter("device_code", deviceType.Code);
 			query.setParameter("serial_number", serialNumber);
-			MessageBus.sendMessage(1, query);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
 			return query.getParameter<IObject>("object");
 		}
 
@@ -451,7 +451,7 @@ namespace bravobex.Adapters
 		{
 			CQuery request = new CQuery();
 
-			request.OperationCode = 2017;
+			request.OperationCode = (int)MELRILIOQueryCode.CREATE_DEVICE;
 			request.setParameter("device_group", device_group);
 			request.setParameter("device_type", device_type);
 			request.setParameter("device_code", device_code);
@@ -461,7 +461,7 @@ namespace bravobex.Adapters
 			request.setParameter("add_to_model", false);
 			request.setParameter("try_set_parent", false);
 
-			MessageBus.sendMessage(1, request);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, request);
 
 			IObject obj = null;
 
@@ -631,9 +631,9 @@ namespace bravobex.Adapters
 		{
             if (device == null)
                 return;
-			var request = new CQuery(2137);
+			var request = new CQuery((int)MELRILIOQueryCode.UPDATE_VALUE_TYPE_BY_DEVICE_TYPE);
 			request.setParameter("Device", device);
-			MessageBus.sendMessage(1, request);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, request);
 
 			checkElectronicMarkProperties(device);
 		}
@@ -642,9 +642,9 @@ namespace bravobex.Adapters
 		{
             if (device == null)
                 return;
-			var request = new CQuery(2138);
+			var request = new CQuery((int)MELRILIOQueryCode.UPDATE_CATALOGUE_PROPERTIES);
 			request.setParameter("Device", device);
-			MessageBus.sendMessage(1, request);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, request);
 		}
 		#endregion
 
@@ -665,10 +665,10 @@ namespace bravobex.Adapters
 		/// <returns>Описание устройства</returns>
 		public static IDeviceHandbookDescription getDeviceHandbookDescription(int device_group, int device_type)
 		{
-			var request = new CQuery(2154);
+			var request = new CQuery((int)MELRILIOQueryCode.GET_HANDBOOK_DEVICE_DESCRIPTION);
 			request.setParameter("device_group", device_group);
 			request.setParameter("device_type", device_type);
-			MessageBus.sendMessage(1, request);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, request);
 			// A missing "description" result gives null instead of an exception from getParameter.
 			if (request.isParameterExists("description") == false)
 				return null;
@@ -767,9 +767,9 @@ namespace bravobex.Adapters
         /// <returns>Время последней записи</returns>
         public static DateTime getLastDataRecordDateTime(string uid)
         {
-            CQuery request = new CQuery(2135);
+            CQuery request = new CQuery((int)MELRILIOQueryCode.GET_LAST_DATARECORD_DATETIME);
             request.setParameter("uid", uid);
-            MessageBus.sendMessage(1, request);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, request);
             // No recorded archive time returns MinValue, so callers can treat it as "start from
             // the beginning".
             if (request.isParameterExists("date_time") == false)
@@ -868,9 +868,9 @@ namespace bravobex.Adapters
 			curProgress.ProgressPercent = progressPercent;
 			curProgress.Text = msg;
 			curProgress.Timeout = 10;
-			CQuery query = new CQuery(2175);
+			CQuery query = new CQuery((int)MELRILIOQueryCode.SEND_PROCESS_ALL_CLIENTS);
 			query.setParameter("Process", curProgress);
-			MessageBus.sendMessage(1, query);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
 		}
 
 		/// <summary>
@@ -881,7 +881,7 @@ namespace bravobex.Adapters
 			// The text goes through the parameter bus; message 24 carries no payload and only
 			// tells listeners to read it.
 			ParameterBus.setParameter("status_message", msg);
-			MessageBus.sendMessage(24, null);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.SHOW_STATUS_MESSAGE, null);
 		}
 
 		#endregion //Передача сообщений в окружение
@@ -894,9 +894,9 @@ namespace bravobex.Adapters
 		{
             if (device == null)
                 return;
-			var request = new CQuery(2193);
+			var request = new CQuery((int)MELRILIOQueryCode.CHECK_ELECTRONIC_MARK_PROPERTIES);
 			request.setParameter("device", device);
-			MessageBus.sendMessage(1, request);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, request);
 		}
 
 		#region Методы для работы с датчиками

@@ -369,14 +369,14 @@ namespace bravobex.Adapters
 				}
 			}
 			// The query is sent even when records is empty.
-			var query = new CQuery(7);
+			var query = new CQuery((int)telrara.Info.QueryCode.ADD_DATA_RECORDS);
 			query.setParameter("DataRecords", records);
 			query.setParameter("SectionId", @"sensors");
 			MessageBus.sendQuery(query);
 
 			if (controller != null && controller.IsDublicateData)//дублировать данные на модели сенсоров контроллера
 			{
-				var dquery = new CQuery(4112);
+				var dquery = new CQuery((int)bravobex.Info.BRAVOBEXQueryCode.ADD_DATA_TO_SPR_EXPORTER);
 				dquery.setParameter("DataRecords", records);
 				var uid = "";
 				// A duplicating controller must also be an IDataSourceDevice, otherwise this cast
@@ -418,7 +418,7 @@ namespace bravobex.Adapters
 		/// </summary>
 		public void sendUpdateViewsMessage()
 		{
-			MessageBus.sendMessage(20, null);
+			MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, null);
 		}
 
 		/// <summary>

@@ -93,10 +93,10 @@ namespace bravobex.Adapters
         // A sent item waits for its answer.
         messsage_item.Result = ResultCode.RESULT_UNKNOWN;
         telrara.Executors.CQuery query = new telrara.Executors.CQuery();
-        query.OperationCode = 2013;
+        query.OperationCode = (int)MELRILIOQueryCode.SEND_DATA_TO_DEVICE;
         query.setParameter("uid", messsage_item.Message.DestinationDeviceUID);
         query.setParameter("message", messsage_item.Message.MessageString);
-        telrara.Buses.MessageBus.sendMessage(1, query);
+        telrara.Buses.MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
       }
     }
 

@@ -64,7 +64,7 @@ namespace bravobex.Adapters
                 string msg = "";
                 msg = obj_bravobex.getName() + ". ";
                 msg += "Устройство ожидает освобождения канала.";
-                CHardwareEventSender.sendNewHardwareEvent(4103, controller, msg);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_WAIT_CHANNEL_FREE, controller, msg);
                 return false;
             }
             else
@@ -143,7 +143,7 @@ namespace bravobex.Adapters
                                     string msg = "";
                                     msg = msg_device.getName() + ". ";
                                     msg += "Ожидание возможности обмена.";
-                                    CHardwareEventSender.sendNewHardwareEvent(4103, controller, msg);
+                                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_WAIT_CHANNEL_FREE, controller, msg);
                                     // A held message returns true as handled so it is not decoded
                                     // further; onTimeslotTableRecordAction restarts the exchange
                                     // once the channel is released.
@@ -334,7 +334,7 @@ namespace bravobex.Adapters
                     msg = obj_obj.getName() + ". ";
                 }
                 msg += "Разрешен обмен по каналу связи.";
-                CHardwareEventSender.sendNewHardwareEvent(4104, controller, msg);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_WAIT_CHANNEL_FREE_FINISHED, controller, msg);
                 CIglaDecoder.readyToExchange(controller);
             }
         }
@@ -461,7 +461,7 @@ namespace bravobex.Adapters
                     s += "Код ошибки: " + error_code.ToString();
                 if (!string.IsNullOrWhiteSpace(standart_error_description))
                     s += " " + standart_error_description;
-                CHardwareEventSender.sendNewHardwareEvent(16422, controller, s);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SET_PARAMETER_VALUE_ERROR, controller, s);
             }
             else
             {
@@ -562,7 +562,7 @@ namespace bravobex.Adapters
                     s += "Код ошибки: " + error_code.ToString();
                 if (!string.IsNullOrWhiteSpace(standart_error_description))
                     s += " " + standart_error_description;
-                CHardwareEventSender.sendNewHardwareEvent(16422, controller, s);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.SET_PARAMETER_VALUE_ERROR, controller, s);
             }
             else
             {
@@ -603,7 +603,7 @@ namespace bravobex.Adapters
                         if (obj != null)
                             s = obj.getName() + ". ";
                         s += "Получено имя устройства: " + device_name_from_controller;
-                        CHardwareEventSender.sendNewHardwareEvent(16391, 
+                        CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_NAME_RECEIVED, 
                             controller, s);
                     }
                     // The received name is stored even when empty, so a missing name overwrites
@@ -621,7 +621,7 @@ namespace bravobex.Adapters
                             if (obj_dev != null)
                                 s = obj_dev.getName() + ". ";
                             s += "Имя устройства изменено";
-                            CHardwareEventSender.sendNewHardwareEvent(4105,
+                            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_NAME_CHANGED,
                                 controller, s);
                         }
                     }
@@ -651,7 +651,7 @@ namespace bravobex.Adapters
                     if (obj != null)
                         s = obj.getName() + ". ";
                     s += "Получено описание устройства: " + device_desription_from_controller;
-                    CHardwareEventSender.sendNewHardwareEvent(16392,
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_DESCRIPTION_RECEIVED,
                         controller, s);
                     
                     controller.ControllerReceivedDescription = device_desription_from_controller;
@@ -744,7 +744,7 @@ namespace bravobex.Adapters
                     error_description = COCDecoderHelper.getStandartErrorDescription(error_code);
                 string s = String.Format("Ошибка получения данных (код операции 0x40). Код ошибки: {0}. {1}",
                     error_code, error_description);
-                CHardwareEventSender.sendNewHardwareEvent(16389,
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.GET_SENSOR_DATA_ERROR,
                     device, s);
                 if(controller.CycleStage == 16)
                 {
@@ -759,7 +759,7 @@ namespace bravobex.Adapters
             if (uid == "000000000000")
             {
                 string err = "Ошибка получение данных с датчика. Неверный идентификатор.";
-                CHardwareEventSender.sendNewHardwareEvent(16389, device, err);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.GET_SENSOR_DATA_ERROR, device, err);
                 if (controller.CycleStage == 16)
                 {
                     nextCycleStage(controller);
@@ -818,7 +818,7 @@ namespace bravobex.Adapters
                     error_description = COCDecoderHelper.getStandartErrorDescription(error_code);
                 s += String.Format("Ошибка перехода в сон. Код ошибки: {0}. {1}",
                     error_code, error_description);
-                CHardwareEventSender.sendNewHardwareEvent(16393, device, s);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.EXCHANGE_FINISH_ERROR, device, s);
                 return;
             }
 
@@ -837,7 +837,7 @@ namespace bravobex.Adapters
             }
 
             s += "Получено подтверждение завершения обмена.";
-            CHardwareEventSender.sendNewHardwareEvent(16394, device, s);
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.EXCHANGE_FINISHED, device, s);
         }
 
         private void getMemoryDataCountHandler(IHardwareMessage message)
@@ -857,9 +857,9 @@ namespace bravobex.Adapters
                     error_description = COCDecoderHelper.getStandartErrorDescription(error_code);
                 String s = String.Format("Ошибка запроса количества данных в памяти. Код ошибки: {0}. {1}",
                     error_code, error_description);
-                CHardwareEventSender.sendNewHardwareEvent(16397, device, s);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.GET_MEMORY_DATA_COUNT_ERROR, device, s);
                 MessageBus.sendMessage(
-                    23,
+                    (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                     4097);
                 // Memory reading runs at stage 12 in the normal cycle and 32 in the alternate one;
                 // both advance on error so the cycle does not stall.
@@ -882,10 +882,10 @@ namespace bravobex.Adapters
                 if (memory_data_view_table.IsOperationCancelled)
                 {
                     string err = "Операция отменена пользователем";
-                    CHardwareEventSender.sendNewHardwareEvent(4110, device, err);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.OPERATION_CANCELLED_BY_USER, device, err);
                     CHardwareHelper.showStatusMessage(err);
                     MessageBus.sendMessage(
-                        23,
+                        (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                         4097);
                     nextCycleStage(controller);
                     return;
@@ -901,7 +901,7 @@ namespace bravobex.Adapters
                 else
                 {
                     MessageBus.sendMessage(
-                        23,
+                        (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                         4097);
                     nextCycleStage(controller);
                     return;
@@ -914,10 +914,10 @@ namespace bravobex.Adapters
                 if (memory_data_view_table.IsOperationCancelled)
                 {
                     string err = "Операция отменена пользователем";
-                    CHardwareEventSender.sendNewHardwareEvent(4110, device, err);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.OPERATION_CANCELLED_BY_USER, device, err);
                     CHardwareHelper.showStatusMessage(err);
                     MessageBus.sendMessage(
-                        23,
+                        (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                         4097);
                     return;
                 }
@@ -932,7 +932,7 @@ namespace bravobex.Adapters
                 else
                 {
                     MessageBus.sendMessage(
-                        23,
+                        (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                         4097);
                 }
             }
@@ -955,14 +955,14 @@ namespace bravobex.Adapters
                     error_description = COCDecoderHelper.getStandartErrorDescription(error_code);
                 string s = String.Format("Ошибка получения данных из памяти. Код ошибки: {0}. {1}",
                     error_code, error_description);
-                CHardwareEventSender.sendNewHardwareEvent(16398, device, s);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.GET_MEMORY_DATA_ERROR, device, s);
                 if (controller.CycleStage == 12 ||
                     controller.CycleStage == 32)
                 {
                     nextCycleStage(controller);
                 }
                 MessageBus.sendMessage(
-                        23,
+                        (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                         4097);
                 return;
             }
@@ -1020,7 +1020,7 @@ namespace bravobex.Adapters
             int page_number = readExtendedInfoPage(message);
             string s = obj_controller.getName() + ". Получена расширенная информация устройства " + (device_requested == null ? "UID: " + device_requested_uid : device_requested.getName());
             s += " Страница: " + page_number.ToString();
-            CHardwareEventSender.sendNewHardwareEvent(16395, controller,
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.EXTENDED_INFO_RECEIVED, controller,
                 s);
 
             bool new_device_was_created = false;
@@ -1087,7 +1087,7 @@ namespace bravobex.Adapters
 
             if (new_device_was_created)
             {
-                MessageBus.sendMessage(20, null);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, null);
             }
 
             // The stage advances only when no topology record still needs extended info; otherwise
@@ -1158,7 +1158,7 @@ namespace bravobex.Adapters
                 if (error_code > 0)
                     err_description = COCDecoderHelper.getStandartErrorDescription(error_code);
                 s = "Ошибка обновления данных датчиков. Код ошибки: " + error_code.ToString() + ". " + err_description;
-                CHardwareEventSender.sendNewHardwareEvent(16404, controller,
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.UPDATE_SENSORS_DATA_ERROR, controller,
                     s);
 
                 CHardwareHelper.sendMessageToClients(s, false, 0, "");
@@ -1169,7 +1169,7 @@ namespace bravobex.Adapters
             else
             {
                 s = "Обновление данных...";
-                CHardwareEventSender.sendNewHardwareEvent(16402, controller, s);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.UPDATE_SENSORS_DATA_BEGIN, controller, s);
 
                 CHardwareHelper.sendMessageToClients(s, false, 0, "");
 
@@ -1238,7 +1238,7 @@ namespace bravobex.Adapters
             IObjectControllerBase controller = message.SenderDevice as IObjectControllerBase;
 
             string s = "Удаление данных завершено";
-            CHardwareEventSender.sendNewHardwareEvent(16401, controller,
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.ERASE_MEMORY_DATA_FINISHED, controller,
                 s);
         }
 
@@ -1246,7 +1246,7 @@ namespace bravobex.Adapters
         {
             // The completion message is posted before any checks, even for null or error replies.
             MessageBus.sendMessage(
-                23,
+                (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                 4096);
             
             if (message == null)
@@ -1266,7 +1266,7 @@ namespace bravobex.Adapters
             if (message.Flags != 0)
             {
                 s = "Ошибка обновления данных";
-                CHardwareEventSender.sendNewHardwareEvent(16404, controller,
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.UPDATE_SENSORS_DATA_ERROR, controller,
                     s);
 
                 CHardwareHelper.sendMessageToClients(s, false, 0, "");
@@ -1291,7 +1291,7 @@ namespace bravobex.Adapters
                 }
 
                 s = "Обновление данных завершено";
-                CHardwareEventSender.sendNewHardwareEvent(16403, controller, s);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.UPDATE_SENSORS_DATA_FINISHED, controller, s);
 
                 CHardwareHelper.sendMessageToClients(s, false, 0, "");
 
@@ -1338,7 +1338,7 @@ namespace bravobex.Adapters
                     error_description = COCDecoderHelper.getStandartErrorDescription(error_code);
                 string s = "Ошибка сброса флагов состояния. Код ошибки: " +
                     error_code.ToString() + ". " + error_description;
-                CHardwareEventSender.sendNewHardwareEvent(16405, controller,
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.RESET_DEVICE_FLAGS_ERROR, controller,
                 s);
             }
             if (controller.CycleStage == 10)
@@ -1382,7 +1382,7 @@ namespace bravobex.Adapters
                     error_description = COCDecoderHelper.getStandartErrorDescription(error_code);
                 string s = "Ошибка смены каталога. Код ошибки: " +
                     error_code.ToString() + ". " + error_description;
-                CHardwareEventSender.sendNewHardwareEvent(16416, controller,
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DIRECTORY_CHANGE_ERROR, controller,
                 s);
                 if (controller.CycleStage == 11)
                 {
@@ -1399,7 +1399,7 @@ namespace bravobex.Adapters
             else
             {
                 string s = "Каталог изменен";
-                CHardwareEventSender.sendNewHardwareEvent(16415, controller,
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DIRECTORY_CHANGED, controller,
                     s);
                 controller.FileListReceivedTable.TimeoutAttempts = 3;
                 if (controller.CycleStage == 11)
@@ -1429,7 +1429,7 @@ namespace bravobex.Adapters
                     error_description = COCDecoderHelper.getStandartErrorDescription(error_code);
                 string s = "Ошибка чтения каталога. Код ошибки: " +
                     error_code.ToString() + ". " + error_description;
-                CHardwareEventSender.sendNewHardwareEvent(16417, controller,
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.GET_FILE_LIST_ERROR, controller,
                 s);
             }
             else
@@ -1439,7 +1439,7 @@ namespace bravobex.Adapters
                 {
                     string s = "Файл: " + file_info.FileName + ", #" + file_info.FileIndex.ToString() +
                         ", size: " + file_info.FileSize.ToString() + ", " + file_info.ModifyTime;
-                    CHardwareEventSender.sendNewHardwareEvent(16418, controller,
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.GET_FILE_LIST_RECORD, controller,
                     s);
                     controller.FileListReceivedTable.setReceivedFlag(file_info);
                     if (controller.FileListReceivedTable.isAllDataReceived())
@@ -1448,13 +1448,13 @@ namespace bravobex.Adapters
                         if (controller.CycleStage == 11 ||
                             controller.CycleStage == 49)
                         {
-                            CQuery query = new CQuery(2192);
+                            CQuery query = new CQuery((int)MELRILIOQueryCode.UPDATE_DEVICE_FILE_LIST_TABLE);
                             query.setParameter("device", controller);
-                            MessageBus.sendMessage(1, query);
+                            MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, query);
                             nextCycleStage(controller);
                         }
                         MessageBus.sendMessage(
-                        23,
+                        (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                         4098);
                     }
 
@@ -1654,9 +1654,9 @@ namespace bravobex.Adapters
                 CHardwareHelper.updateValueTypeByDeviceType(device);
                 CHardwareHelper.updateCatalogueProperties(device);
                 updated = true;
-                CQuery q = new CQuery(2090);
+                CQuery q = new CQuery((int)MELRILIOQueryCode.UPDATE_PARAMETERS_CHILD_OBJECTS);
                 q.setParameter("object", device as object);
-                MessageBus.sendMessage(1, q);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.QUERY, q);
             }
 
             if(group_code == 1 && type_code == 9)
@@ -1683,7 +1683,7 @@ namespace bravobex.Adapters
             new_device_was_created_ = new_bravobex_device_was_created;
             if (new_bravobex_device_was_created || updated)
             {
-                MessageBus.sendMessage(20, this);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, this);
             }
             return device;
         }
@@ -2113,7 +2113,7 @@ namespace bravobex.Adapters
             s += "Получены данные с датчика ";
             if (sensor != null)
                 s += sensor.getName() + ".";
-            CHardwareEventSender.sendNewHardwareEvent(16390, device, s);
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.GET_SENSOR_DATA_SUCCESS, device, s);
 
         }
 
@@ -2133,10 +2133,10 @@ namespace bravobex.Adapters
                 if (memory_data_view_table.IsOperationCancelled)
                 {
                     string err = "Операция отменена пользователем";
-                    CHardwareEventSender.sendNewHardwareEvent(4110, controller, err);
+                    CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.OPERATION_CANCELLED_BY_USER, controller, err);
                     CHardwareHelper.showStatusMessage(err);
                     MessageBus.sendMessage(
-                        23,
+                        (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                         4097);
                     return;
                 }
@@ -2238,7 +2238,7 @@ namespace bravobex.Adapters
                     if (memory_data_view_table.IsOperationCancelled)
                     {
                         string err = "Операция отменена пользователем";
-                        CHardwareEventSender.sendNewHardwareEvent(4110, controller, err);
+                        CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.OPERATION_CANCELLED_BY_USER, controller, err);
                         CHardwareHelper.showStatusMessage(err);
                     }
                     else if (last_time < memory_data_view_table.end_time)
@@ -2252,12 +2252,12 @@ namespace bravobex.Adapters
                 
                 }
                 string s = "Чтение данных из памяти завершено";
-                CHardwareEventSender.sendNewHardwareEvent(8199,
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.MEMORY_DATA_RECEIVED,
                     controller, s);
                 CHardwareHelper.sendMessageToClients(s, false, 0, "");
                 CHardwareHelper.showStatusMessage(s);
                 MessageBus.sendMessage(
-                        23,
+                        (int)telrara.Info.MessageCode.ASYNC_OPERATION_FINISHED,
                         4097);
             }
             if (controller.CycleStage == 12 ||
@@ -2305,7 +2305,7 @@ namespace bravobex.Adapters
 
             if (changed_list.Count > 0)
             {
-                MessageBus.sendMessage(20, null);
+                MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_TREE_VIEW, null);
             }
         }
 

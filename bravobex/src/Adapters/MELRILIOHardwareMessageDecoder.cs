@@ -490,7 +490,7 @@ namespace bravobex.Adapters
             string description = LocalizerBus.getL("Autorization") + ": ";
             if (device_timer != null)
                 description += device_timer.getName();
-            CHardwareEventSender.sendNewHardwareEvent(4096, device_timer, description);
+            CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.AUTORIZATION, device_timer, description);
 
             fillRouteTable(adapter, device_timer);
 
@@ -639,7 +639,7 @@ namespace bravobex.Adapters
             {
                 device.updateInformationalActivityTime(MELRILIOConnectionState.ZIG_BEE_CONNECTED);
                 string description = device.getName() + ": Ответ на Ping";
-                CHardwareEventSender.sendNewHardwareEvent(16419, device, description);
+                CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.PING_RESPONCE, device, description);
 
                 //обнуление счётчика попыток запроса
                 IActiveDevice active_device = device as IActiveDevice;

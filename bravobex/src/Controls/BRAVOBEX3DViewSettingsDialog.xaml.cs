@@ -24,7 +24,7 @@ namespace bravobex.Controls
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery(19, "Window", this);
+            MessageBus.sendQuery((int)telrara.Info.QueryCode.LOCALIZE_WINDOW, "Window", this);
             this.txtCriticalHighColor.Text = ConfigBus.getParameter<Color>("CriticalHighColor", Colors.Red).ToString();
             this.txtWarningHighColor.Text = ConfigBus.getParameter<Color>("WarningHighColor", Colors.Yellow).ToString();
             this.txtWarningLowColor.Text = ConfigBus.getParameter<Color>("WarningLowColor", Colors.Yellow).ToString();

@@ -21,7 +21,7 @@ namespace bravobex.Controls
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            MessageBus.sendQuery(19, "Window", this);
+            MessageBus.sendQuery((int)telrara.Info.QueryCode.LOCALIZE_WINDOW, "Window", this);
             // The "v" prefix is always added, so a missing version parameter shows just "v".
             string verStr = "v" + ParameterBus.getParameter<string>("ProgramVersionString", "");
             this.lblVersion.Content = verStr;

@@ -21,7 +21,7 @@ namespace bravobex.Controls
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Query code 19 hands this window to the bus on every load.
-            MessageBus.sendQuery(19, "Window", this);
+            MessageBus.sendQuery((int)telrara.Info.QueryCode.LOCALIZE_WINDOW, "Window", this);
             // Focus goes to the password box so the user can type at once.
             this.txtPass.Focus();
         }

@@ -88,7 +88,7 @@ namespace bravobex.Objects
 
         private void onZoneChanged(object args)
         {
-            MessageBus.sendMessage(2, null);
+            MessageBus.sendMessage((int)telrara.Info.MessageCode.UPDATE_ALL_VIEWS, null);
         }
 
         public override Boolean isCreatable()
@@ -116,7 +116,7 @@ namespace bravobex.Objects
                     return;
 
             IDataSource ds = null;
-            CQuery query = new CQuery(1, "ClassName", "bravobexDataSource");
+            CQuery query = new CQuery((int)telrara.Info.QueryCode.CREATE_OBJECT, "ClassName", "bravobexDataSource");
             MessageBus.sendQuery(query);
             ds = query.getParameter<IDataSource>("Object", null);
 

@@ -32,7 +32,7 @@ namespace telrara.Controls
 
 		void Window_Loaded(object sender, RoutedEventArgs e)
 		{
-			MessageBus.sendQuery(19, "Window", this);
+			MessageBus.sendQuery((int)telrara.Info.QueryCode.LOCALIZE_WINDOW, "Window", this);
 		}
 
         public void setVersion(string version)

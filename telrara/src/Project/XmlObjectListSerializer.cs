@@ -254,7 +254,7 @@ namespace telrara.Project
         private IObject createObjectByClassName(string className)
         {
 
-            CQuery query = new CQuery(1);
+            CQuery query = new CQuery((int)telrara.Info.QueryCode.CREATE_OBJECT);
             query.setParameter("ClassName", className);
             MessageBus.sendQuery(query);
             return query.getParameter<IObject>("Object", null);
