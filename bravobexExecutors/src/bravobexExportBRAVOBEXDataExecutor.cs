@@ -188,8 +188,7 @@ namespace bravobex.Executors
                 // Channel numbers are padded to two digits. For example, channel 3 becomes "03".
                 string serialNumber = sensor.ChannelNumber.ToString("00");
 
-                IRegistrator registrator = null;
-                registrator = sensor.getObjectCast<IRegistrator>();
+                IRegistrator registrator = sensor.getObjectCast<IRegistrator>();
 
                 IObjectControllerBase device = null;
 

@@ -54,8 +54,7 @@ namespace telrara.Data
 				{
 					conn.Open();
 
-					List<IDataRecord> parsedRecords = null;
-					parsedRecords = records;
+					List<IDataRecord> parsedRecords = records;
 
 					// Writing inside a transaction avoids a separate commit for each insert.
 					beginTransaction(conn);

@@ -41,8 +41,7 @@ namespace bravobex.Adapters
             if (obj_bravobex == null)
                 return true;
 
-            ISoftwareHost soft_host = null;
-            soft_host = obj_bravobex.getObject<ISoftwareHost>() as ISoftwareHost;
+            ISoftwareHost soft_host = obj_bravobex.getObject<ISoftwareHost>() as ISoftwareHost;
             if (soft_host == null)
                 return true;
 
@@ -61,8 +60,7 @@ namespace bravobex.Adapters
             {
                 AdaptersOwner.addDeviceTimeslotRecord(device_uid, onTimeslotTableRecordAction);
                 controller.IsHolding = true;
-                string msg = "";
-                msg = obj_bravobex.getName() + ". ";
+                string msg = obj_bravobex.getName() + ". ";
                 msg += "Устройство ожидает освобождения канала.";
                 CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_WAIT_CHANNEL_FREE, controller, msg);
                 return false;
@@ -140,8 +138,7 @@ namespace bravobex.Adapters
                                     IObjectControllerBase controller = message.SenderDevice as IObjectControllerBase;
                                     if (controller != null)
                                         controller.IsHolding = true;
-                                    string msg = "";
-                                    msg = msg_device.getName() + ". ";
+                                    string msg = msg_device.getName() + ". ";
                                     msg += "Ожидание возможности обмена.";
                                     CHardwareEventSender.sendNewHardwareEvent((int)MELRILIOHardwareEventCode.DEVICE_WAIT_CHANNEL_FREE, controller, msg);
                                     // A held message returns true as handled so it is not decoded

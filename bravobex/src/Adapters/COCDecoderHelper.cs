@@ -1079,14 +1079,12 @@ namespace bravobex.Adapters
                 getGlobalTimeTableSettings(device_cont, out base_time, out period, out zigbee_timeout);
             }
 
-            uint i_base_time = 0;
-            i_base_time = (uint)base_time.TotalSeconds;
+            uint i_base_time = (uint)base_time.TotalSeconds;
             // BitConverter writes the uint in machine byte order, as 4 bytes, one per parameter
             // tag.
             CZigBeeDecoderHelper.setDeviceParameter(device_uid, obj, true, 0x00, BitConverter.GetBytes(i_base_time));
 
-            uint i_period = 30;
-            i_period = (uint)period.TotalSeconds;
+            uint i_period = (uint)period.TotalSeconds;
             CZigBeeDecoderHelper.setDeviceParameter(device_uid, obj, true, 0x01, BitConverter.GetBytes(i_period));
 
             CZigBeeDecoderHelper.setDeviceParameter(device_uid, obj, true, 0x02, BitConverter.GetBytes((uint)zigbee_timeout));
@@ -1116,8 +1114,7 @@ namespace bravobex.Adapters
                 getGlobalTimeTableSettings(controller, out base_time, out period, out zigbee_timeout);
             }
 
-            uint i_period = 30;
-            i_period = (uint)period.TotalSeconds;
+            uint i_period = (uint)period.TotalSeconds;
             CZigBeeDecoderHelper.setDeviceParameter((controller as IActiveDevice).DeviceUID, controller, false, 0x01, BitConverter.GetBytes(i_period));
 
             CZigBeeDecoderHelper.setDeviceParameter((controller as IActiveDevice).DeviceUID, controller, false, 0x02, BitConverter.GetBytes((uint)zigbee_timeout));
@@ -1146,13 +1143,11 @@ namespace bravobex.Adapters
             if (controller.NeedUpdateBaseTime)
             {
                 controller.NeedUpdateBaseTime = false;
-                uint i_base_time = 0;
-                i_base_time = (uint)controller.CalculatedBaseTime.TotalSeconds;
+                uint i_base_time = (uint)controller.CalculatedBaseTime.TotalSeconds;
                 CZigBeeDecoderHelper.setDeviceParameter((controller as IActiveDevice).DeviceUID, controller, false, 0x00, BitConverter.GetBytes(i_base_time));
             }
 
-            uint i_period = 30;
-            i_period = (uint)period.TotalSeconds;
+            uint i_period = (uint)period.TotalSeconds;
             CZigBeeDecoderHelper.setDeviceParameter((controller as IActiveDevice).DeviceUID, controller, false, 0x01, BitConverter.GetBytes(i_period));
 
             zigbee_timeout = controller.ZigBeeActivityTimeout;
@@ -1180,9 +1175,7 @@ namespace bravobex.Adapters
                 int zigbee_timeout;
                 getGlobalTimeTableSettings(controller, out base_time, out period, out zigbee_timeout);
             }
-            int i_base_time;
-            i_base_time = 0;
-            i_base_time = (int)base_time.TotalSeconds;
+            int i_base_time = (int)base_time.TotalSeconds;
 
             // Firmware 1.2 or later is compared by raw base-time seconds. Older controllers are
             // compared by the next measure time, so base times that lead to the same next
@@ -1197,8 +1190,7 @@ namespace bravobex.Adapters
                 return;
             }
 
-            int i_period = 30;
-            i_period = (int)period.TotalSeconds;
+            int i_period = (int)period.TotalSeconds;
             DateTime next_measure_time = CHardwareHelper.getNextMeasureTime(i_base_time, i_period);
             DateTime next_measure_time_2 = CHardwareHelper.getNextMeasureTime(value, i_period);
             if (next_measure_time != next_measure_time_2)
