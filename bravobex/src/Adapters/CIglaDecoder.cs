@@ -2307,14 +2307,21 @@ namespace bravobex.Adapters
         }
 
         /// <summary>
+        /// Suffixed sensor UIDs share the extended-info buffer of their 16-character device UID.
+        /// </summary>
+        private static string getBufferUid(string uid)
+        {
+            return uid.Length > 16 ? uid.Substring(0, 16) : uid;
+        }
+
+        /// <summary>
         /// Создание устройства - используется в ситуации, когда полная конфигурация не известна
         /// </summary>
         private object createDeviceUsingPrecreatingInfoOLD(string device_uid, ref bool new_device_was_created_)
         {
             if (string.IsNullOrEmpty(device_uid))
                 return null;
-            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
-            string uid = device_uid.Length > 16 ? device_uid.Substring(0, 16) : device_uid;
+            string uid = getBufferUid(device_uid);
             if (!_pre_create_info.ContainsKey(uid))
                 return null;
             CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
@@ -2401,8 +2408,7 @@ namespace bravobex.Adapters
         {
             if (sensor == null)
                 return;
-            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
-            string uid = sensor.DataObjectUid.Length > 16 ? sensor.DataObjectUid.Substring(0, 16) : sensor.DataObjectUid;
+            string uid = getBufferUid(sensor.DataObjectUid);
             if (!_pre_create_info.ContainsKey(uid))
                 return;
             CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
@@ -2428,8 +2434,7 @@ namespace bravobex.Adapters
         {
             if (sensor == null)
                 return;
-            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
-            string uid = sensor.DataObjectUid.Length > 16 ? sensor.DataObjectUid.Substring(0, 16) : sensor.DataObjectUid;
+            string uid = getBufferUid(sensor.DataObjectUid);
             if (!_pre_create_info.ContainsKey(uid))
                 return;
             CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
@@ -2460,8 +2465,7 @@ namespace bravobex.Adapters
         {
             if (sensor == null)
                 return;
-            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
-            string uid = sensor.DataObjectUid.Length > 16 ? sensor.DataObjectUid.Substring(0, 16) : sensor.DataObjectUid;
+            string uid = getBufferUid(sensor.DataObjectUid);
             if (!_pre_create_info.ContainsKey(uid))
                 return;
             CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
@@ -2492,8 +2496,7 @@ namespace bravobex.Adapters
         {
             if (sensor == null)
                 return;
-            // Suffixed sensor UIDs share the buffer of their 16-character device UID.
-            string uid = sensor.DataObjectUid.Length > 16 ? sensor.DataObjectUid.Substring(0, 16) : sensor.DataObjectUid;
+            string uid = getBufferUid(sensor.DataObjectUid);
             if (!_pre_create_info.ContainsKey(uid))
                 return;
             CPrepareCreateDeviceInfo cr_info = _pre_create_info[uid];
