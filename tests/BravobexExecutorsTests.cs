@@ -293,8 +293,14 @@ namespace tests
             string second = Path.Combine(_folder, "second.prj");
 
             save(first);
-            save(second);
-            open(second);
+            // A file that cannot be created is reported, and the storage's earlier file keeps its tables.
+            var storage = new CSQLiteDataStorage { DBFileName = first };
+            Assert.ThrowsAny<Exception>(() => storage.createProjectDB(Path.Combine(_folder, "missing", "third.prj")));
+            // Under a culture with a decimal comma, the data moved to the new file stay numbers.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { save(second); open(second); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
 
             IRegistrator opened = TelraraQueryHost.Model.getObjectsCast<IRegistrator>().Single();
             Assert.NotSame(logger, opened);

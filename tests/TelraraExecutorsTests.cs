@@ -218,6 +218,15 @@ namespace tests
             send(single);
             Assert.Equal(new[] { 1.5, 2.5, 3.5 }, values(filter));
 
+            // A flush into a file without the data table stores nothing and keeps the records.
+            string noTables = Path.Combine(Path.GetTempPath(), "telrara-empty-" + Guid.NewGuid().ToString() + ".db3");
+            System.Data.SQLite.SQLiteConnection.CreateFile(noTables);
+            ParameterBus.setParameter("ProjectFileName", noTables);
+            send(new CQuery(31));
+            ParameterBus.setParameter("ProjectFileName", TelraraQueryHost.ProjectFile);
+            File.Delete(noTables);
+            Assert.Equal(new[] { 1.5, 2.5, 3.5 }, values(filter));
+
             send(new CQuery(31));
 
             var inFile = new List<IDataRecord>();
@@ -248,13 +257,16 @@ namespace tests
         [Fact]
         public void RecordsAreCopiedToAnotherSourceAndPeaksRemovedInMemoryAndFile()
         {
-            add("sensors", record("peaks", 0, 10), record("peaks", 1, 50), record("peaks", 2, 11));
+            add("sensors", record("peaks", 0, 10), record("peaks", 1, 50), record("peaks", 2, 11), record("peaks b", 0, 100), record("peaks b", 2, 101));
             send(new CQuery(31));
-            add("sensors", record("peaks", 3, 12), record("peaks", 4, 90), record("peaks", 5, 13));
+            add("sensors", record("peaks", 3, 12), record("peaks", 4, 90), record("peaks", 5, 13), record("peaks b", 4, 102));
 
+            // Each source is compared with itself: the other source's level is no peak.
             var peaks = new CFindFilter("sensors", "peaks") { MaxPeakHeight = 20, MaxPeakWidth = 5 };
+            peaks.SourceID.Add("peaks b");
             send(new CQuery(27, "Filter", peaks));
-            Assert.Equal(new[] { 10.0, 11, 12, 13 }, values(peaks));
+            Assert.Equal(new[] { 10.0, 11, 12, 13 }, values(new CFindFilter("sensors", "peaks")));
+            Assert.Equal(new[] { 100.0, 101, 102 }, values(new CFindFilter("sensors", "peaks b")));
 
             var copy = new CFindFilter("sensors", "peaks") { DestinationID = "peaks copy", StartDate = _start.AddSeconds(2) };
             send(new CQuery(33, "Filter", copy));

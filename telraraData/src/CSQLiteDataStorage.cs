@@ -42,6 +42,9 @@ namespace telrara.Data
 			// as it can when the project file is absent.
 			if (records == null || records.Count == 0) return false;
 
+			// A record that could not be inserted or committed makes the call return false, so the
+			// caller keeps the records.
+			bool isWritten = true;
 			lock (_lockObject)
 			{
 				// The file name is read again on every call, so readings go to whichever project
@@ -63,7 +66,7 @@ namespace telrara.Data
 						// Duplicates are not checked here. The unique index on (source_id,
 						// measure_time) together with INSERT OR REPLACE means a later reading for
 						// the same source and second overwrites the earlier one.
-						writeDataRecord(conn, parsedRecords[i], false);
+						if (!writeDataRecord(conn, parsedRecords[i], false)) isWritten = false;
 
 						// Percent is computed from the 1-based count. For example, record index 0
 						// of 3 gives (1/3)*100, truncated to 33.
@@ -77,18 +80,18 @@ namespace telrara.Data
 						// если записали > 1000 записей, то коммитим транзакцию
 						if (i % 1000 == 0 && i > 0 && i != parsedRecords.Count - 1)
 						{
-							endTransaction(conn);
+							if (!endTransaction(conn)) isWritten = false;
 							beginTransaction(conn);
 						}
 					}
 
-					endTransaction(conn);
+					if (!endTransaction(conn)) isWritten = false;
 
 					conn.Close();
 				}
 			}
 
-			return true;
+			return isWritten;
 		}
 
 		// -----------------------------------------------------------------------
@@ -111,7 +114,7 @@ namespace telrara.Data
 		}
 
 		// -----------------------------------------------------------------------
-		private void endTransaction(SQLiteConnection conn)
+		private bool endTransaction(SQLiteConnection conn)
 		{
 			// закрываем транзакцию на запись
 			SQLiteCommand cmd = conn.CreateCommand();
@@ -126,7 +129,9 @@ namespace telrara.Data
 			}
 			catch (SQLiteException)
 			{
+				return false;
 			}
+			return true;
 		}
 
 		// -----------------------------------------------------------------------
@@ -155,12 +160,12 @@ namespace telrara.Data
 		}
 
 		// -----------------------------------------------------------------------
-		private void writeDataRecord(SQLiteConnection conn, IDataRecord record, bool isCheckUnique)
+		private bool writeDataRecord(SQLiteConnection conn, IDataRecord record, bool isCheckUnique)
 		{
 			// The lock is re-entrant, so taking it again from inside addData does not block.
 			lock (_lockObject)
 			{
-				if (isCheckUnique && checkIsRecordExists(conn, record)) return;
+				if (isCheckUnique && checkIsRecordExists(conn, record)) return true;
 
 				// The decimal comma of the current culture is replaced with a point so that SQLite
 				// reads the text as a number. For example, "3,5" becomes "3.5".
@@ -182,7 +187,9 @@ namespace telrara.Data
 				}
 				catch (SQLiteException)
 				{
+					return false;
 				}
+				return true;
 			}
 		}
 
@@ -380,7 +387,9 @@ namespace telrara.Data
 								string source_id = reader["source_id"].ToString();
 								string measure_time = reader["measure_time"].ToString();
 								string parameterName = reader["parameter_name"].ToString();
-								string measureValue = reader["measure_value"].ToString();
+								// The stored value is copied as it is: its text in the current culture
+								// could hold a decimal comma, which SQLite would keep as text.
+								object measureValue = reader["measure_value"];
 
 								SQLiteCommand cmd2 = conn.CreateCommand();
 								// This is a plain INSERT, so a row whose source and time already
@@ -424,7 +433,7 @@ namespace telrara.Data
 			if (filter == null) return;
 			if (filter.SourceID == null) return;
 
-			List<long> timesToRemove = new List<long>();
+			List<long> idsToRemove = new List<long>();
 
 				lock (_lockObject)
 				{
@@ -449,13 +458,13 @@ namespace telrara.Data
 
 						// measure_time is read as the stored integer, not through datetime(). The
 						// width test therefore works in seconds.
-						string queryText = "SELECT source_id, parameter_name, measure_time, measure_value FROM data WHERE (source_id IN (" + sourceIdsSb.ToString() + ")) ";
+						string queryText = "SELECT id, source_id, parameter_name, measure_time, measure_value FROM data WHERE (source_id IN (" + sourceIdsSb.ToString() + ")) ";
 						if (filter.StartDate > DateTime.MinValue) queryText += "AND measure_time >= " + startDate + " ";
 						if (filter.EndDate < DateTime.MaxValue) queryText += "AND measure_time <= " + endDate;
 
-						// Ordering by time is required, because each reading is compared only with
-						// the one kept before it.
-						queryText += " ORDER BY measure_time;";
+						// Ordering by source and time is required, because each reading is compared
+						// only with the one of its source kept before it.
+						queryText += " ORDER BY source_id, measure_time;";
 
 						cmd.CommandText = queryText;
 						for (int i = 0; i < filter.SourceID.Count; i++) cmd.Parameters.AddWithValue("@sourceId" + i, filter.SourceID[i] ?? string.Empty);
@@ -464,15 +473,20 @@ namespace telrara.Data
 						// kept and becomes the reference.
 						double prevValue = double.NaN;
 						long prevTime = 0;
+						string prevSourceId = null;
 
 						try
 						{
 							SQLiteDataReader reader = cmd.ExecuteReader();
 
-							// Readings of all the listed sources are read as one sequence ordered
-							// by time, not separately for each source.
+							// Each source's readings form their own sequence: a new source starts
+							// with no reading kept.
 							while (reader.Read())
 							{
+								string sourceId = reader["source_id"].ToString();
+								if (sourceId != prevSourceId) prevValue = double.NaN;
+								prevSourceId = sourceId;
+
 								long mt;
 								long.TryParse(reader["measure_time"].ToString(), out mt);
 
@@ -481,7 +495,7 @@ namespace telrara.Data
 
 								if (!double.IsNaN(prevValue) && Math.Abs(measureValue - prevValue) > filter.MaxPeakHeight && (mt - prevTime) < filter.MaxPeakWidth)
 								{
-									timesToRemove.Add(mt);
+									idsToRemove.Add(Convert.ToInt64(reader["id"]));
 								}
 								else
 								{
@@ -496,15 +510,15 @@ namespace telrara.Data
 						}
 						catch (SQLiteException) { }
 
-						if (timesToRemove.Count > 0)
+						if (idsToRemove.Count > 0)
 						{
-							string toRemove = string.Join(",", timesToRemove);
+							string toRemove = string.Join(",", idsToRemove);
 
 							cmd = conn.CreateCommand();
 
-							// Removes by time across all listed sources, so every listed source's
-							// row at a spike second is deleted.
-							queryText = "DELETE FROM data WHERE (source_id IN (" + sourceIdsSb.ToString() + ")) AND measure_time IN (" + toRemove + ")";
+							// Removes the spike rows themselves, so another source's row at the same
+							// second stays.
+							queryText = "DELETE FROM data WHERE (source_id IN (" + sourceIdsSb.ToString() + ")) AND id IN (" + toRemove + ")";
 							queryText += "; ";
 							cmd.CommandText = queryText;
 							for (int i = 0; i < filter.SourceID.Count; i++) cmd.Parameters.AddWithValue("@sourceId" + i, filter.SourceID[i] ?? string.Empty);
@@ -802,11 +816,11 @@ namespace telrara.Data
 				try
 				{
 					SQLiteConnection.CreateFile(fileName);
-					// _dbFileName changes only when the file is created successfully. Otherwise
-					// the tables below go to the previously set file.
 					_dbFileName = fileName;
 				}
-				catch (Exception) { }
+				// A file that cannot be created is reported to the caller, so no tables are
+				// dropped and created in the previously set file.
+				catch (Exception) { throw; }
 
 				using (SQLiteConnection conn = new SQLiteConnection(getConnectionString()))
 				{

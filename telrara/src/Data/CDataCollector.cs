@@ -227,26 +227,30 @@ namespace telrara.Data
             // Marks a point as a peak when it jumps at least MaxPeakHeight from the last kept
             // point within MaxPeakWidth seconds, e.g. values 10, 50, 11 at 0, 1, 2 s with height
             // 20 and width 5 mark only the 50.
-            List<DateTime> peakTime = new List<DateTime>();
+            List<IDataRecord> peakRecords = new List<IDataRecord>();
             List<IDataRecord> list = new List<IDataRecord>();
             getMemoryListData(list, filter);
 
-            // Records of all filter sources are ordered together, so points of different sources
-            // are compared with each other.
-            var ordered = list.OrderBy(x => x.MeasureTime);
+            // Records are ordered by source, then time, so each point is compared only with
+            // points of its own source.
+            var ordered = list.OrderBy(x => x.SourceID).ThenBy(x => x.MeasureTime);
 
             double oldValue = double.NaN;
             DateTime oldTime = DateTime.MinValue;
+            string oldSourceId = null;
 
             foreach (IDataRecord record in ordered)
             {
+                if (record.SourceID != oldSourceId) oldValue = double.NaN;
+                oldSourceId = record.SourceID;
+
                 if (!double.IsNaN(oldValue) && Math.Abs(record.Value - oldValue) >= filter.MaxPeakHeight)
                 {
                     // A peak point is skipped without becoming the reference, so the next point is
                     // again compared with the last kept value.
                     if ((record.MeasureTime - oldTime).TotalSeconds <= filter.MaxPeakWidth)
                     {
-                        peakTime.Add(record.MeasureTime);
+                        peakRecords.Add(record);
                         continue;
                     }
                 }
@@ -255,7 +259,7 @@ namespace telrara.Data
                 oldTime = record.MeasureTime;
             }
 
-            if (peakTime.Count > 0)
+            if (peakRecords.Count > 0)
             {
                 lock (_records)
                 {
@@ -264,9 +268,9 @@ namespace telrara.Data
                         var section = _records[filter.SectionID];
                         if (section != null)
                         {
-                            // Removes by time only, so any listed source's record at a peak time
-                            // is removed too.
-                            section.RemoveAll(record => filter.SourceID.Contains(record.SourceID) && peakTime.Contains(record.MeasureTime));
+                            // Removes the peak records themselves, so another source's record at
+                            // a peak time stays.
+                            section.RemoveAll(record => peakRecords.Contains(record));
                         }
                     }
                 }
