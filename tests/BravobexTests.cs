@@ -21,6 +21,14 @@ namespace tests
         public override void Initialize() { base.Initialize(); _serial_port = null; }
         public void receive(string modem_text) { _enable_message_parsing = true; parseIncomingString(modem_text); }
         public override void sendMessageToDevice(IHardwareMessage message) { Sent.Add(message); }
+
+        /// <summary>One watchdog tick right after port activity, the last device message the given time before.</summary>
+        public void watchdogTick(TimeSpan? since_last_message_to_decoder = null)
+        {
+            _last_activity_time = DateTime.Now;
+            if (since_last_message_to_decoder.HasValue) _last_message_to_decoder = DateTime.Now - since_last_message_to_decoder.Value;
+            typeof(CZigBeeAdapter).GetMethod("_check_state_timer_Elapsed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(this, new object[] { null, null });
+        }
     }
 
     /// <summary>AT-command modem without a COM port (sendDataString writes nothing).</summary>
@@ -67,8 +75,9 @@ namespace tests
         private bool _allow = true;
 
         /// <summary>
-        /// Stands in for the host's executors on the bus: answers the authorization (2014) and
-        /// finds no device for 2015, as an empty project would; collects hardware events (2004).
+        /// Stands in for the host's executors on the bus: answers the authorization (2014), finds no
+        /// device for 2015 and gives the default period of one minute, as an empty project would;
+        /// collects hardware events (2004).
         /// </summary>
         public BravobexTests()
         {
@@ -79,6 +88,7 @@ namespace tests
                 lock (_queries) _queries.Add(q);
                 if (q.OperationCode == (int)MELRILIOQueryCode.AUTORIZE_DEVICE) q.setParameter("autorization_result", _allow);
                 if (q.OperationCode == 2015) q.setParameter("object", null);
+                if (q.OperationCode == QueryKind.WCF_GET_LAST_MESSAGE_TIME_PERIOD) q.setParameter("period", TimeSpan.FromMinutes(1));
             });
             _event_handle = MessageBus.subscribeToMessage(2004, args => { lock (_events) _events.Add((IHardwareEvent)args); });
         }
@@ -128,6 +138,37 @@ namespace tests
             Assert.Equal(EUI, adapter.Sent[0].DestinationAddress);
             // Only an allowed device is bound to its address.
             Assert.Equal(allow ? "0807060504030201" : "", adapter.getDeviceUID(EUI));
+        }
+
+        [Fact]
+        public void UcastMarkerTakesDeclaredDataWithItsLineEnd()
+        {
+            var marker = new CUcastCommandMarker(null);
+            string reply = "\r\nUCAST:" + EUI + ",08=C90057E0\r\n";
+
+            marker.updateVariableDataLength(reply);
+
+            Assert.True(marker.isMessageRelevant(reply));
+            Assert.Equal(reply.Length, marker.StringLength + marker.DataLength);
+        }
+
+        [Fact]
+        public void WatchdogResetsModemOnceWhenNoDeviceMessageCameForTwoMinutes()
+        {
+            var adapter = startZigBee(new MELRILIOHardwareMessageDecoder());
+
+            try
+            {
+                adapter.watchdogTick(TimeSpan.FromMinutes(3));
+                // resetHost: ATI, then ATZ.
+                Assert.Equal(CModemAdapter.ModemAdapterState.ANSWER_WAIT, adapter.State);
+                adapter.receive("\r\nOK\r\n");
+                adapter.receive("\r\nOK\r\n");
+                adapter.watchdogTick();
+
+                Assert.Equal(CModemAdapter.ModemAdapterState.READY, adapter.State);
+            }
+            finally { adapter.disableHost(); }
         }
 
         [Fact]

@@ -103,8 +103,8 @@ namespace bravobex.Adapters
         }
 
         /// <summary>
-        /// Sets the variable data length from the hex length prefix plus 2 for CR LF, capped at the
-        /// data actually received. It is left at 0 whenever the format does not match.
+        /// Sets the variable data length from the hex length prefix, capped at the data actually
+        /// received, plus 2 for CR LF. It is left at 0 whenever the format does not match.
         /// </summary>
         public override void updateVariableDataLength(string msg)
         {
@@ -174,18 +174,11 @@ namespace bravobex.Adapters
                 //проверяем, что строка, записанная в подблоке достаточно длинна, как заявлено
                 if (io_string.Length < _variable_data_length)
                 {
-                    // The cap is applied both before and after adding the 2, so the result never
-                    // exceeds the characters that are present.
                     _variable_data_length = io_string.Length;
                 }
 
                 // высчитываем, какая длина строки соответствует блоку данных
                 _variable_data_length += 2;
-
-                if (io_string.Length < _variable_data_length)
-                {
-                    _variable_data_length = io_string.Length;
-                }
             }
             catch (FormatException)
             {

@@ -222,11 +222,14 @@ namespace bravobex.Adapters
 
         /// <summary>
         /// A lighter recovery than disable/enable: no network rebuild, just a queue clear, ATI and
-        /// ATZ, with the watchdog re-armed.
+        /// ATZ, with the watchdog re-armed. The time of the last message to the decoder is reset to
+        /// now, so the watchdog does not reset again on every tick while no device sends.
         /// </summary>
         public void resetHost()
         {
             clearCommandQueue();
+
+            _last_message_to_decoder = DateTime.Now;
 
             _acked_message = 0;
             _nacked_message = 0;
