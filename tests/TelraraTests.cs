@@ -223,7 +223,7 @@ namespace tests
         }
 
         [Fact]
-        public void DateTimePropertyKeepsValueOnTextInOtherFormat()
+        public void DateTimeAndEnumPropertiesKeepValueOnUnmatchedText()
         {
             var obj = createObject(new CModel());
             IProperty property = obj.getProperty("CheckTime");
@@ -233,6 +233,11 @@ namespace tests
 
             Assert.Equal(new DateTime(2021, 6, 5, 7, 8, 9), obj.getPropertyValue<DateTime>("CheckTime"));
             Assert.Equal("05/06/2021 07:08:09", property.ToString());
+
+            var day = new CEnumProperty<DayOfWeek>();
+            day.parse("Friday");
+            day.parse("friday");
+            Assert.Equal(DayOfWeek.Friday, day.getValue());
         }
 
         [Fact]

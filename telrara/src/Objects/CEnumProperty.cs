@@ -67,8 +67,10 @@ namespace telrara.Objects
         public override object parse(string str)
         {
             var opts = Enum.GetValues(typeof(T)).OfType<object>().ToArray();
-            // Matching is exact and case-sensitive; with no match, null is cast to T and throws.
-            this.setValue((T)opts.FirstOrDefault(x => x.ToString() == str));
+            // Matching is exact and case-sensitive; with no match the current value stays.
+            var selected = opts.FirstOrDefault(x => x.ToString() == str);
+            if (selected != null)
+                this.setValue((T)selected);
             return this._value;
         }
     }
