@@ -88,15 +88,17 @@ namespace tests
             Assert.Equal(convertor.getDataSourceID(), value.SourceID);
         }
 
-        [Fact]
-        public void FormulaConvertorRunsItsLuaScriptOnInterpolatedSourceValues()
+        [Theory]
+        [InlineData("I1*2+I2")]
+        [InlineData("math.max(I1, 0,5)*2+I2")]
+        public void FormulaConvertorRunsItsLuaScriptOnInterpolatedSourceValues(string script)
         {
             IObject first = create("bravobexSensor");
             IObject second = create("bravobexSensor");
             IDataConvertor formula = (IDataConvertor)create("bravobexDataConvertor");
             formula.addDataSource(first);
             formula.addDataSource(second);
-            formula.setPropertyValue("CalculationScript", "I1*2+I2");
+            formula.setPropertyValue("CalculationScript", script);
             store(first.getDataSourceID(), 0, 1, 10, 3);
             store(second.getDataSourceID(), 5, 10);
 

@@ -303,9 +303,9 @@ namespace telrara.Data
                 }
             }
 
-            // Commas in the script itself are also turned into dots, so any comma in the
-            // expression, including an argument separator, becomes a dot.
-            sb.Append("result=" + script.Replace(",", ".") + "\n");
+            // A decimal comma in the script itself, a comma between digits that follow no name, is
+            // also turned into a dot; a comma that separates arguments stays.
+            sb.Append("result=" + Regex.Replace(script, @"(?<![A-Za-z0-9_ƐͰ-Ͽ])([0-9]+),(?=[0-9])", "$1.") + "\n");
             return sb.ToString();
         }
 
