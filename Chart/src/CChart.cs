@@ -333,9 +333,6 @@ namespace Chart
                     {
                         axis = chart.Axes.AddCustomAxis(AxisOrientation.Y, AxisDockZone.Left);
                         axis.Anchor = new NDockAxisAnchor(AxisDockZone.Left, true);
-                        // A new axis is also put in the pool, so removeAllAxis can find it again
-                        // without adding it twice.
-                        _axisPool.Add(axis);
                     }
                     _axisTable.Add(axisId, axis);
                 }
