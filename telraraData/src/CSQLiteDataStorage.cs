@@ -813,14 +813,10 @@ namespace telrara.Data
 
 			lock (_lockObject)
 			{
-				try
-				{
-					SQLiteConnection.CreateFile(fileName);
-					_dbFileName = fileName;
-				}
 				// A file that cannot be created is reported to the caller, so no tables are
 				// dropped and created in the previously set file.
-				catch (Exception) { throw; }
+				SQLiteConnection.CreateFile(fileName);
+				_dbFileName = fileName;
 
 				using (SQLiteConnection conn = new SQLiteConnection(getConnectionString()))
 				{
