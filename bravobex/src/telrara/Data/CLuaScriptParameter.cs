@@ -55,6 +55,9 @@ namespace telrara.Data
     /// </summary>
     public static class CScriptCalculationsHelper
     {
+        /// <summary>A character that can stand in a name, as a class for a regular expression.</summary>
+        private const string NameCharacter = "[A-Za-z0-9_ƐͰ-Ͽ]";
+
         /// <summary>
         /// Подготовка скрипта к вычислениям.
         /// </summary>
@@ -305,7 +308,7 @@ namespace telrara.Data
 
             // A decimal comma in the script itself, a comma between digits that follow no name, is
             // also turned into a dot; a comma that separates arguments stays.
-            sb.Append("result=" + Regex.Replace(script, @"(?<![A-Za-z0-9_ƐͰ-Ͽ])([0-9]+),(?=[0-9])", "$1.") + "\n");
+            sb.Append("result=" + Regex.Replace(script, "(?<!" + NameCharacter + ")([0-9]+),(?=[0-9])", "$1.") + "\n");
             return sb.ToString();
         }
 
@@ -341,7 +344,7 @@ namespace telrara.Data
         private static string replaceSymbol(string script, string match, string value)
         {
             // A position between two name characters lies inside a name.
-            const string edge = @"(?<![A-Za-z0-9_ƐͰ-Ͽ](?=[A-Za-z0-9_ƐͰ-Ͽ]))";
+            const string edge = "(?<!" + NameCharacter + "(?=" + NameCharacter + "))";
             return Regex.Replace(script, edge + Regex.Escape(match) + edge, m => value);
         }
 
